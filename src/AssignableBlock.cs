@@ -1,0 +1,17 @@
+using System.Runtime.CompilerServices;
+using Microsoft.VisualC;
+
+/// <summary>
+/// Assignment forwards to Module1.a with the target first.
+/// </summary>
+[NativeCppClass]
+[MiscellaneousBits(64)]
+[DebugInfoInPDB]
+internal struct AssignableBlock
+{
+	[SpecialName]
+	public unsafe static void AssignFrom(AssignableBlock* target, AssignableBlock* source)
+	{
+		Module1.a(target, source);
+	}
+}

@@ -1,0 +1,1334 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+	/// <summary>
+	/// The result takes the table's owner word and its end position; when begin lies past end, ak
+	/// is called before the result is filled.
+	/// </summary>
+	internal static unsafe NativeRegionRef* MakeRangeView(NativeRegionTable* table, NativeRegionRef* result)
+	{
+		NativeGcHandleHolder** last = (NativeGcHandleHolder**)*(int*)((byte*)table + 16);
+		*(int*)result = 0;
+		if (!((uint)*(int*)((byte*)table + 12) <= (uint)last))
+		{
+			ak();
+		}
+		*(int*)result = *(int*)table;
+		*(int*)((byte*)result + 4) = (int)last;
+		return result;
+	}
+
+	/// <summary>
+	/// Layout used throughout: begin at +12, end at +16 and limit at +20, with 4-byte slots. For
+	/// example, 12 bytes between begin and end gives 3 elements.
+	/// </summary>
+	internal static unsafe uint GetElementCount(NativeRegionTable* table)
+	{
+		return (uint)(*(int*)((byte*)table + 16) - *(int*)((byte*)table + 12) >> 2);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsSameHandle(guk* left, guk* right)
+	{
+		uint owner = (uint)*(int*)left;
+		int hasOwner;
+		if (owner == 0u)
+		{
+			hasOwner = 0;
+		}
+		else
+		{
+			hasOwner = 1;
+		}
+		if ((byte)hasOwner == 0 || (int)owner != *(int*)right)
+		{
+			ak();
+		}
+		return *(int*)((byte*)left + 4) != *(int*)((byte*)right + 4);
+	}
+
+	internal static unsafe void ReleaseHandle(gg7* node)
+	{
+		v(*(int*)node);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsSameIterator(RefCountedHandle* left, RefCountedHandle* right)
+	{
+		return khy(left, c((StringStorage*)right)) != 0;
+	}
+
+	/// <summary>
+	/// A table with no storage reports 0 instead of subtracting from a null begin.
+	/// </summary>
+	internal static unsafe uint GetCapacity(NativeRegionTable* table)
+	{
+		uint first = (uint)*(int*)((byte*)table + 12);
+		int capacity;
+		if (first == 0u)
+		{
+			capacity = 0;
+		}
+		else
+		{
+			capacity = *(int*)((byte*)table + 20) - (int)first >> 2;
+		}
+		return (uint)capacity;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool AllocateBuffer(NativeRegionTable* table, uint count)
+	{
+		*(int*)((byte*)table + 12) = 0;
+		*(int*)((byte*)table + 16) = 0;
+		*(int*)((byte*)table + 20) = 0;
+		if (count == 0u)
+		{
+			return false;
+		}
+		// The cap keeps count * 4 within 32 bits: 1073741823 * 4 = 4294967292, while one more
+		// would wrap the byte size to 0.
+		if (1073741823u < count)
+		{
+			bm0();
+		}
+		// Begin and end both start at the new storage, so the table is empty but has room for
+		// count slots; the limit sits at begin + count * 4.
+		NativeGcHandleHolder** storage = a((d3h*)((byte*)table + 8), count);
+		*(int*)((byte*)table + 12) = (int)storage;
+		*(int*)((byte*)table + 16) = (int)storage;
+		*(int*)((byte*)table + 20) = (int)((byte*)storage + count * 4u);
+		return true;
+	}
+
+	internal static unsafe void NoOpAssignRange(NativeRegionTable* table, NativeGcHandleHolder** first, NativeGcHandleHolder** last)
+	{
+	}
+
+	internal static unsafe void ClearAndFree(NativeRegionTable* table)
+	{
+		// Storage is handed to v only when begin is set, and all three slots are then zeroed, so a
+		// second call skips v.
+		uint first = (uint)*(int*)((byte*)table + 12);
+		if (first != 0u)
+		{
+			v(first);
+		}
+		*(int*)((byte*)table + 12) = 0;
+		*(int*)((byte*)table + 16) = 0;
+		*(int*)((byte*)table + 20) = 0;
+	}
+
+	/// <summary>
+	/// The return value is computed from count alone, so it equals destination + count * 4 even
+	/// when count is 0.
+	/// </summary>
+	internal static unsafe NativeGcHandleHolder** FillCopyRange(NativeRegionTable* table, NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value)
+	{
+		uint remaining = count;
+		NativeGcHandleHolder** cursor = destination;
+		if (0u < count)
+		{
+			do
+			{
+				*(int*)cursor = *(int*)value;
+				remaining--;
+				cursor = (NativeGcHandleHolder**)((byte*)cursor + 4);
+			}
+			while (remaining > 0u);
+		}
+		return (NativeGcHandleHolder**)((byte*)destination + count * 4u);
+	}
+
+	internal static unsafe gg7* AllocateNode(gg7* node, d3h* allocator)
+	{
+		void* block = e(4u);
+		SlotPointer* created;
+		SlotPointer* pending = (SlotPointer*)block;
+		bool done = false;
+		try
+		{
+			if (block != null)
+			{
+				*(int*)block = (int)node;
+				created = (SlotPointer*)block;
+			}
+			else
+			{
+				created = null;
+			}
+			done = true;
+		}
+		finally
+		{
+			if (!done)
+			{
+				f((void*)pending, block);
+			}
+		}
+		*(int*)node = (int)created;
+		return node;
+	}
+
+	internal static unsafe void ReleaseNodeHandle(esk* node)
+	{
+		v(*(int*)node);
+	}
+
+	internal static unsafe d3h* PassThroughIterator(d3h* iterator)
+	{
+		return iterator;
+	}
+
+	[SpecialName]
+	internal static unsafe d3h* AssignIterator(d3h* target, d3h* source)
+	{
+		return target;
+	}
+
+	internal static unsafe NativeRegionRef* InitIteratorRange(NativeRegionRef* result, NativeGcHandleHolder** position, AllocatorState* state)
+	{
+		*(int*)result = 0;
+		// The position must lie between the owner's begin and end, inclusive; a null owner or an
+		// out-of-range position reaches ak.
+		if (state == null || (uint)*(int*)((byte*)state + 12) > (uint)position || !((uint)position <= (uint)*(int*)((byte*)state + 16)))
+		{
+			ak();
+		}
+		*(int*)result = *(int*)state;
+		*(int*)((byte*)result + 4) = (int)position;
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsSameHandleChecked(guk* left, guk* right)
+	{
+		uint owner = (uint)*(int*)left;
+		int hasOwner;
+		if (owner == 0u)
+		{
+			hasOwner = 0;
+		}
+		else
+		{
+			hasOwner = 1;
+		}
+		if ((byte)hasOwner == 0 || (int)owner != *(int*)right)
+		{
+			ak();
+		}
+		return *(int*)((byte*)left + 4) == *(int*)((byte*)right + 4);
+	}
+
+	internal static unsafe uint GetMaxSize(NativeRegionTable* table)
+	{
+		// This matches the count limit in AllocateBuffer.
+		return 1073741823u;
+	}
+
+	internal static unsafe esk* AllocateNodeHandle(esk* node, d3h* allocator)
+	{
+		void* block = e(4u);
+		SlotPointer* created;
+		SlotPointer* pending = (SlotPointer*)block;
+		bool done = false;
+		try
+		{
+			if (block != null)
+			{
+				*(int*)block = (int)node;
+				created = (SlotPointer*)block;
+			}
+			else
+			{
+				created = null;
+			}
+			done = true;
+		}
+		finally
+		{
+			if (!done)
+			{
+				f((void*)pending, block);
+			}
+		}
+		*(int*)node = (int)created;
+		return node;
+	}
+
+	internal static unsafe void DeallocateBlock(d3h* allocator, NativeGcHandleHolder** block, uint count)
+	{
+		v((void*)block);
+	}
+
+	internal static unsafe void DeallocateRaw(ChunkRef* chunk, SlotPointer* block, uint count)
+	{
+		v((void*)block);
+	}
+
+	internal static unsafe guk* InitSpan(guk* result, NativeGcHandleHolder** position, AllocatorState* state)
+	{
+		*(int*)result = 0;
+		// The same bounds rule as InitIteratorRange applies: the position must lie within begin
+		// and end, inclusive.
+		if (state == null || (uint)*(int*)((byte*)state + 12) > (uint)position || !((uint)position <= (uint)*(int*)((byte*)state + 16)))
+		{
+			ak();
+		}
+		*(int*)result = *(int*)state;
+		*(int*)((byte*)result + 4) = (int)position;
+		return result;
+	}
+
+	/// <summary>
+	/// Both sides must share the same nonzero owner or ak is called. The result is in slots, so
+	/// positions 8 bytes apart give 2.
+	/// </summary>
+	internal static unsafe int GetDistance(guk* left, guk* right)
+	{
+		uint owner = (uint)*(int*)left;
+		int hasOwner;
+		if (owner == 0u)
+		{
+			hasOwner = 0;
+		}
+		else
+		{
+			hasOwner = 1;
+		}
+		if ((byte)hasOwner == 0 || (int)owner != *(int*)right)
+		{
+			ak();
+		}
+		return *(int*)((byte*)left + 4) - *(int*)((byte*)right + 4) >> 2;
+	}
+
+	internal static unsafe csy* InitZeroCsy(csy* value)
+	{
+		*(int*)value = 0;
+		return value;
+	}
+
+	internal static unsafe dpa* InitZeroDpa(dpa* value)
+	{
+		*(int*)value = 0;
+		return value;
+	}
+
+	internal static unsafe uint GetMaxAllocation(d3h* allocator)
+	{
+		// This is the same limit as GetMaxSize.
+		return 1073741823u;
+	}
+
+	internal static unsafe NativeRegionRef* InitFromInt(NativeRegionRef* range, int value)
+	{
+		a((guk*)range, value);
+		return range;
+	}
+
+	/// <summary>
+	/// The copy runs as one block of count * 4 bytes, and the end of the written range is returned.
+	/// For example, 3 slots copy 12 bytes and return destination + 12.
+	/// </summary>
+	internal static unsafe NativeGcHandleHolder** UninitCopyBackward(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination)
+	{
+		int count = (int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = count * 4;
+		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
+		if (count > 0)
+		{
+			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return end;
+	}
+
+	internal static unsafe void NoOpDestroyRange(NativeGcHandleHolder** first, NativeGcHandleHolder** last, d3h* allocator)
+	{
+	}
+
+	internal static unsafe void FillNTimes(NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value, d3h* allocator)
+	{
+		uint remaining = count;
+		NativeGcHandleHolder** cursor = destination;
+		if (0u < count)
+		{
+			do
+			{
+				*(int*)cursor = *(int*)value;
+				remaining--;
+				cursor = (NativeGcHandleHolder**)((byte*)cursor + 4);
+			}
+			while (remaining > 0u);
+		}
+	}
+
+	internal static unsafe NativeGcHandleHolder** UninitCopyForward(NativeRegionTable* table, NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination)
+	{
+		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = (int)count * 4;
+		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
+		if (count > 0u)
+		{
+			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return end;
+	}
+
+	/// <summary>
+	/// The loop stops only when the cursor equals last, so last must be reachable from first in
+	/// 4-byte steps.
+	/// </summary>
+	internal static unsafe void CopyRangeForward(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** value)
+	{
+		NativeGcHandleHolder** cursor = first;
+		if (first != last)
+		{
+			do
+			{
+				*(int*)cursor = *(int*)value;
+				cursor = (NativeGcHandleHolder**)((byte*)cursor + 4);
+			}
+			while (cursor != last);
+		}
+	}
+
+	/// <summary>
+	/// The destination is given by its end. The start is that end minus the byte count and is
+	/// returned, so 2 slots written ending at E begin at E - 8.
+	/// </summary>
+	internal static unsafe NativeGcHandleHolder** CopyRangeBackward(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destinationEnd)
+	{
+		int count = (int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = count * 4;
+		NativeGcHandleHolder** start = (NativeGcHandleHolder**)((byte*)destinationEnd - bytes);
+		if (count > 0)
+		{
+			b((void*)start, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return start;
+	}
+
+	internal static unsafe ChunkRef* PassThroughDx8(ChunkRef* chunk, d3h* allocator)
+	{
+		return chunk;
+	}
+
+	internal static unsafe NativeGcHandleHolder** GetFirstPointer(NativeGcHandleHolder*** pointer)
+	{
+		return (NativeGcHandleHolder**)*(int*)pointer;
+	}
+
+	internal static unsafe SlotOwner* PassThroughD9d(SlotOwner* owner, NativeGcHandleHolder*** first, NativeGcHandleHolder*** last)
+	{
+		return owner;
+	}
+
+	internal static unsafe SlotCursor MakeEmptyHqj(NativeGcHandleHolder*** first, NativeGcHandleHolder*** last)
+	{
+		return default(SlotCursor);
+	}
+
+	internal static unsafe NativeGcHandleHolder** UninitCopyBackwardPolicy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, SlotOwner owner, SlotCursor cursor, AllocatorTag tag)
+	{
+		int count = (int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = count * 4;
+		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
+		if (count > 0)
+		{
+			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return end;
+	}
+
+	internal static unsafe void NoOpDestroyPolicy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, d3h* allocator, SlotCursor cursor)
+	{
+	}
+
+	internal static unsafe void FillNTimesPolicy(NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value, d3h* allocator, SlotCursor cursor, AllocatorTag tag)
+	{
+		uint remaining = count;
+		NativeGcHandleHolder** position = destination;
+		if (0u < count)
+		{
+			do
+			{
+				*(int*)position = *(int*)value;
+				remaining--;
+				position = (NativeGcHandleHolder**)((byte*)position + 4);
+			}
+			while (remaining > 0u);
+		}
+	}
+
+	internal static unsafe NativeGcHandleHolder** UninitCopyBackwardAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, d3h* allocator)
+	{
+		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = (int)count * 4;
+		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
+		if (count > 0u)
+		{
+			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return end;
+	}
+
+	internal static unsafe void FillRange(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** value)
+	{
+		if (first != last)
+		{
+			do
+			{
+				*(int*)first = *(int*)value;
+				first = (NativeGcHandleHolder**)((byte*)first + 4);
+			}
+			while (first != last);
+		}
+	}
+
+	internal static unsafe SlotCopy MakeEmptyGcy(NativeGcHandleHolder*** pointer)
+	{
+		return default(SlotCopy);
+	}
+
+	internal static unsafe NativeGcHandleHolder** CopyRangeBackwardGcy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destinationEnd, SlotOwner owner, SlotCopy copy, AllocatorTag tag)
+	{
+		int count = (int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = count * 4;
+		NativeGcHandleHolder** start = (NativeGcHandleHolder**)((byte*)destinationEnd - bytes);
+		if (count > 0)
+		{
+			b((void*)start, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return start;
+	}
+
+	internal static unsafe NativeGcHandleHolder** GetPointerFromHp(NativeGcHandleHolder*** pointer, SlotKey key)
+	{
+		return (NativeGcHandleHolder**)*(int*)pointer;
+	}
+
+	internal static unsafe void FillNCopy(NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value)
+	{
+		NativeGcHandleHolder** cursor;
+		uint remaining = count;
+		cursor = destination;
+		if (0u < count)
+		{
+			do
+			{
+				*(int*)cursor = *(int*)value;
+				remaining--;
+				cursor = (NativeGcHandleHolder**)((byte*)cursor + 4);
+			}
+			while (remaining > 0u);
+		}
+	}
+
+	internal static unsafe NativeGcHandleHolder** UninitCopyForwardGcy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, d3h* allocator, SlotCopy copy, AllocatorTag tag)
+	{
+		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = (int)count * 4;
+		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
+		if (count > 0u)
+		{
+			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return end;
+	}
+
+	internal static unsafe NativeGcHandleHolder** CopyRangeBackwardHqj(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destinationEnd, SlotOwner owner, SlotCursor cursor, AllocatorTag tag)
+	{
+		int count = (int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = count * 4;
+		NativeGcHandleHolder** start = (NativeGcHandleHolder**)((byte*)destinationEnd - bytes);
+		if (count > 0)
+		{
+			b((void*)start, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return start;
+	}
+
+	internal static unsafe SlotOwner* PassThroughD9dPointer(SlotOwner* owner, NativeGcHandleHolder*** pointer)
+	{
+		return owner;
+	}
+
+	internal static unsafe void FillNPolicy(NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value, SlotOwner owner, AllocatorTag tag)
+	{
+		NativeGcHandleHolder** cursor;
+		uint remaining = count;
+		cursor = destination;
+		if (0u < count)
+		{
+			do
+			{
+				*(int*)cursor = *(int*)value;
+				remaining--;
+				cursor = (NativeGcHandleHolder**)((byte*)cursor + 4);
+			}
+			while (remaining > 0u);
+		}
+	}
+
+	internal static unsafe NativeGcHandleHolder** UninitCopyForwardAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, d3h* allocator)
+	{
+		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = (int)count * 4;
+		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
+		if (count > 0u)
+		{
+			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return end;
+	}
+
+	internal static unsafe void FillNBounded(NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value, AllocatorTag tag)
+	{
+		if (0u < count)
+		{
+			do
+			{
+				*(int*)destination = *(int*)value;
+				count--;
+				destination = (NativeGcHandleHolder**)((byte*)destination + 4);
+			}
+			while (count > 0u);
+		}
+	}
+
+	internal static unsafe NativeGcHandleHolder** UninitCopyForwardHqj(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, d3h* allocator, SlotCursor cursor, AllocatorTag tag)
+	{
+		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		int bytes = (int)count * 4;
+		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
+		if (count > 0u)
+		{
+			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+		}
+		return end;
+	}
+
+	internal static unsafe ac0* GetDefaultAc0()
+	{
+		return bp6();
+	}
+
+	internal static unsafe b73* GetB73FromCrm(crm* value)
+	{
+		return blz();
+	}
+
+	internal static unsafe void NoOpCrm(crm* value)
+	{
+	}
+
+	internal static unsafe void NoOpCrmAlt(crm* value)
+	{
+	}
+
+	internal static unsafe ac0* GetAc0Fallback()
+	{
+		return bl0();
+	}
+
+	internal static unsafe b73* GetB73FromB18(b18* value)
+	{
+		return blw();
+	}
+
+	internal static unsafe int ReturnOne(b18* value)
+	{
+		return 1;
+	}
+
+	internal static unsafe ac0* GetAc0Secondary()
+	{
+		return bl0();
+	}
+
+	internal static unsafe b73* GetB73FromDxo(dxo* value)
+	{
+		return blt();
+	}
+
+	internal static unsafe int GetCy0Field204(NativeContextBlock* block)
+	{
+		return *(int*)((byte*)block + 204);
+	}
+
+	internal static unsafe ManagedContext GetTargetAfe(NativeGcHandleHolder* holder)
+	{
+		// The GCHandle is stored as a 32-bit int at +92. A zero slot makes the conversion throw,
+		// and a target of another type fails the cast.
+		IntPtr handle = new IntPtr(*(int*)((byte*)holder + 92));
+		GCHandle gcHandle = (GCHandle)handle;
+		return (ManagedContext)gcHandle.Target;
+	}
+
+	internal static unsafe string[] GetTargetStringArray(NativeGcHandleHolder* holder)
+	{
+		// Same pattern as GetTargetAfe, with the slot at +100 and a string array as the target.
+		IntPtr handle = new IntPtr(*(int*)((byte*)holder + 100));
+		GCHandle gcHandle = (GCHandle)handle;
+		return (string[])gcHandle.Target;
+	}
+
+	internal static unsafe int GetEaxField164(NativeFlagsA* flags)
+	{
+		return *(int*)((byte*)flags + 164);
+	}
+
+	internal static unsafe int GetEaxField168(NativeFlagsA* flags)
+	{
+		return *(int*)((byte*)flags + 168);
+	}
+
+	internal static unsafe int GetEaxField172(NativeFlagsA* flags)
+	{
+		return *(int*)((byte*)flags + 172);
+	}
+
+	internal static unsafe int GetEaxField192(NativeFlagsA* flags)
+	{
+		return *(int*)((byte*)flags + 192);
+	}
+
+	internal static unsafe int GetAzeField272(NativeSessionContext* context)
+	{
+		return *(int*)((byte*)context + 272);
+	}
+
+	internal static unsafe int GetAzeField276(NativeSessionContext* context)
+	{
+		return *(int*)((byte*)context + 276);
+	}
+
+	/// <summary>
+	/// The source holds a byte length at +0 and a character pointer at +4. For example, a byte
+	/// length of 10 gives 5 chars, a capacity of 6, a 12-byte allocation and a terminator at index
+	/// 5.
+	/// </summary>
+	internal static unsafe char* CreateCharBufferCopy(c5y* source)
+	{
+		uint byteLength = (uint)*(int*)source;
+		if (byteLength != 0u && *(int*)((byte*)source + 4) != 0)
+		{
+			int length = (int)(byteLength >> 1);
+			int capacity = length + 1;
+			int size;
+			if ((uint)capacity <= 2147483647u)
+			{
+				size = capacity << 1;
+			}
+			else
+			{
+				size = -1;
+			}
+			char* copy = (char*)d((uint)size);
+			if (copy != null)
+			{
+				a(copy, (uint)capacity, *(int*)((byte*)source + 4), (uint)length);
+				// The terminator is written only when the allocation succeeded; a null copy is
+				// returned as is.
+				copy[length] = '\0';
+			}
+			return copy;
+		}
+		// A zero length or a null character pointer yields null, not an empty string.
+		return null;
+	}
+
+	internal static unsafe char* AllocateCharBuffer()
+	{
+		char* buffer;
+		// The first call passes no buffer, and its result sizes the allocation in chars; zero or a
+		// negative value gives null.
+		int length = a(1024u, 0u, 0, 0, 0, 0);
+		if (length <= 0)
+		{
+			return null;
+		}
+		int size;
+		if ((uint)length <= 2147483647u)
+		{
+			size = length << 1;
+		}
+		else
+		{
+			size = -1;
+		}
+		buffer = (char*)d((uint)size);
+		// When the second call reports more than 64 chars, the text is cut at index 64.
+		if (buffer != null && a(1024u, 0u, 0, 0, buffer, length) > 64)
+		{
+			buffer[64] = '\0';
+		}
+		return buffer;
+	}
+
+	internal static unsafe char* GetOrAllocateCharBuffer()
+	{
+		// AllocateCharBuffer runs only when bkr returns null.
+		char* buffer = bkr();
+		if (buffer != null)
+		{
+			return buffer;
+		}
+		return AllocateCharBuffer();
+	}
+
+	internal static unsafe int CallEnumHelper(e6k* value)
+	{
+		return a(value);
+	}
+
+	internal static unsafe ha8* GetHa8Instance()
+	{
+		return (ha8*)*(int*)((byte*)an() + 64);
+	}
+
+	internal static unsafe void SetHa8Field40(ha8* target, int value)
+	{
+		*(int*)((byte*)target + 40) = value;
+	}
+
+	internal static unsafe void SetHa8Field44(ha8* target, int value)
+	{
+		*(int*)((byte*)target + 44) = value;
+	}
+
+	internal static void SetDjp(int value)
+	{
+		djp = value;
+	}
+
+	internal static void SetDjc(int value)
+	{
+		djc = value;
+	}
+
+	internal static void SetDxu(int value)
+	{
+		dxu = value;
+	}
+
+	internal static void SetDxa(int value)
+	{
+		dxa = value;
+	}
+
+	internal static unsafe b73* GetB73FromCy0(NativeContextBlock* block)
+	{
+		return bjp();
+	}
+
+	internal static unsafe ac0* GetAc0Ad()
+	{
+		return ad();
+	}
+
+	internal static unsafe void UpdateCy0Limits(NativeContextBlock* block)
+	{
+		// The int at +192 serves both as the argument to bd and as a NativeFlagsA pointer. Its
+		// field at +168 is stored at +204, which GetCy0Field204 reads.
+		int flags = *(int*)((byte*)block + 192);
+		if (bd(flags) != 0)
+		{
+			dxu = (int)n(flags, 250u);
+			dxa = (int)m(flags, 1000u);
+			*(int*)((byte*)block + 204) = GetEaxField168((NativeFlagsA*)flags);
+		}
+	}
+
+	/// <summary>
+	/// Writes go through a fixed offset from the source cursor, and the terminating zero is copied
+	/// before the loop ends.
+	/// </summary>
+	internal static unsafe sbyte* CopyCString(sbyte* destination, sbyte* source)
+	{
+		sbyte* cursor = source;
+		sbyte current;
+		int offset = (int)(destination - source);
+		do
+		{
+			current = *cursor;
+			*(cursor + offset) = current;
+			cursor++;
+		}
+		while (current != 0);
+		return destination;
+	}
+
+	internal static uint GetConstantThree()
+	{
+		return 3u;
+	}
+
+	internal static unsafe int GetBwiField8(NativeQueue* queue)
+	{
+		return *(int*)((byte*)queue + 8);
+	}
+
+	internal static unsafe byte* GetBwiBytePointer(NativeQueue* queue)
+	{
+		return (byte*)*(int*)((byte*)queue + 4);
+	}
+
+	internal static unsafe int GetF56Count(f56* array)
+	{
+		return *(int*)((byte*)array + 8);
+	}
+
+	internal static unsafe ushort* GetF56ElementAt(f56* array, int index)
+	{
+		// Elements are 2 bytes from the base at +4, and the count is at +8, so index 3 reads base
+		// + 6. An out-of-range index calls at and returns null.
+		if (index >= 0 && index < *(int*)((byte*)array + 8))
+		{
+			return (ushort*)(index * 2 + *(int*)((byte*)array + 4));
+		}
+		at();
+		return null;
+	}
+
+	internal static unsafe int AppendF56Element(f56* array, ushort value)
+	{
+		// The returned index is the count before the append.
+		int index = *(int*)((byte*)array + 8);
+		a(array, index, value);
+		return index;
+	}
+
+	internal static unsafe ushort* GetF56ElementPointer(f56* array, int index)
+	{
+		if (index >= 0 && index < *(int*)((byte*)array + 8))
+		{
+			return (ushort*)(index * 2 + *(int*)((byte*)array + 4));
+		}
+		at();
+		return null;
+	}
+
+	internal static unsafe int IsEmbEmpty(emb* value)
+	{
+		// Returns 1 when the int at +4 is zero and 0 otherwise.
+		return *(int*)((byte*)value + 4) == 0 ? 1 : 0;
+	}
+
+	internal static unsafe char* GetEmbChars(emb* value)
+	{
+		return c((StringStorage*)((byte*)value + 8));
+	}
+
+	internal static unsafe void SetAlyValue(NativeContext* context, ulong value)
+	{
+		*(long*)((byte*)context + 80) = (long)value;
+	}
+
+	internal static unsafe ulong GetAlyValue(NativeContext* context)
+	{
+		return (ulong)*(long*)((byte*)context + 80);
+	}
+
+	internal static unsafe int GetGh9Length(NativeTextBuffer* buffer)
+	{
+		// The length is at +0 and the characters start at +8.
+		return *(int*)buffer;
+	}
+
+	internal static unsafe char* GetGh9Chars(NativeTextBuffer* buffer)
+	{
+		return (char*)((byte*)buffer + 8);
+	}
+
+	internal static unsafe ac0* GetDefaultAc0Alt()
+	{
+		return bp6();
+	}
+
+	internal static unsafe b73* GetB73FromEax(NativeFlagsA* flags)
+	{
+		return bgn();
+	}
+
+	internal static unsafe NativeFlagsA.a* InitEaxA(NativeFlagsA.a* value)
+	{
+		koz((RefCountedHandle*)value);
+		return value;
+	}
+
+	internal static unsafe void ReleaseEaxA(NativeFlagsA.a* value)
+	{
+		kpj((RefCountedHandle*)value);
+	}
+
+	internal static unsafe void* ReleaseDikWithFlag(dik* value, uint flags)
+	{
+		c(value);
+		// Bit 0 of flags decides whether v also receives the object itself; the pointer is
+		// returned either way.
+		if ((flags & 1u) != 0u)
+		{
+			v((void*)value);
+		}
+		return (void*)value;
+	}
+
+	internal static unsafe int GetEaxCountIfLocked(NativeFlagsA* flags)
+	{
+		int count = 0;
+		// ac is called only on the path where l(0) returned nonzero; otherwise the count stays 0.
+		if (l(0) != 0)
+		{
+			count = d(*(int*)((byte*)flags + 112));
+			ac();
+		}
+		return count;
+	}
+
+	internal static unsafe void HandleEaxError(NativeFlagsA* flags, gze* error)
+	{
+		// The subtraction is compared as unsigned, so only codes 28 and 29 pass; lower codes wrap
+		// to large values.
+		if ((uint)(*(ushort*)((byte*)error + 6) - 28) <= 1u)
+		{
+			NativeFlagsB* target = a2(flags);
+			if (target != null)
+			{
+				b(*(int*)((byte*)target + 32), 33830u, 0u, (int)*(ushort*)((byte*)error + 6));
+			}
+		}
+	}
+
+	internal static unsafe NativeFlagsA.a* CopyEaxA(NativeFlagsA.a* target, NativeFlagsA.a* source)
+	{
+		kir((RefCountedHandle*)target, (RefCountedHandle*)source);
+		*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+		*(int*)((byte*)target + 8) = *(int*)((byte*)source + 8);
+		return target;
+	}
+
+	internal static unsafe void UnlockEax(NativeFlagsA* flags)
+	{
+		// au and ac run only when l(0) returns nonzero.
+		if (l(0) != 0)
+		{
+			au(flags);
+			ac();
+		}
+	}
+
+	internal static unsafe int GetEaxSize(NativeFlagsA* flags)
+	{
+		return a5(*(int*)((byte*)flags + 108) + 8);
+	}
+
+	internal static unsafe int GetEaxIndex(NativeFlagsA* flags)
+	{
+		return i(*(int*)((byte*)flags + 108));
+	}
+
+	internal static unsafe void* ReleaseGchWithFlag(gch* value, uint flags)
+	{
+		kpj((RefCountedHandle*)value);
+		// Same flag rule as ReleaseDikWithFlag: bit 0 adds the call to v after kpj.
+		if ((flags & 1u) != 0u)
+		{
+			v((void*)value);
+		}
+		return (void*)value;
+	}
+
+	internal static unsafe void ReleaseGch(gch* value)
+	{
+		kpj((RefCountedHandle*)value);
+	}
+
+	internal static unsafe gch* InitGch(gch* value)
+	{
+		koz((RefCountedHandle*)value);
+		return value;
+	}
+
+	internal static unsafe int IsEaxEmpty(NativeFlagsA* flags)
+	{
+		return e(*(int*)((byte*)flags + 108)) == 0u ? 1 : 0;
+	}
+
+	internal static unsafe uint GetEaxLookup(NativeFlagsA* flags, int index, int value)
+	{
+		return (uint)b(*(int*)((byte*)flags + 32), 33804u, (uint)index, value);
+	}
+
+	internal static unsafe int SetEaxValue(NativeFlagsA* flags, int value)
+	{
+		b(*(int*)((byte*)flags + 32), 33833u, 0u, value);
+		// The result is always 1, whatever b returns.
+		return 1;
+	}
+
+	internal static unsafe int GetEaxFirstIndex(NativeFlagsA* flags)
+	{
+		return a(*(int*)((byte*)flags + 108));
+	}
+
+	internal static unsafe b73* GetB73FromBpm(bpm* value)
+	{
+		return bfp();
+	}
+
+	internal static unsafe int ComputeBpmResult(bpm* value, NativeSeekOrigin* origin)
+	{
+		// The value is -1 when kpk returns -1; otherwise ~(-1) gives 0.
+		int result = -1;
+		if (kpk((NativeWriterHandle*)value) != -1)
+		{
+			result = ~result;
+		}
+		return result;
+	}
+
+	internal static unsafe dnk* AssignDnk(dnk* target, dnk* source)
+	{
+		// Self-assignment returns at once, without passing the fields through kir.
+		if (target == source)
+		{
+			return target;
+		}
+		CopyDnkFields(target, source);
+		return target;
+	}
+
+	internal static unsafe void CopyDnkFields(dnk* target, dnk* source)
+	{
+		// Only the four handles at +4 to +16 are copied; the word at +0 is left as it was.
+		kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+		kir((RefCountedHandle*)((byte*)target + 16), (RefCountedHandle*)((byte*)source + 16));
+	}
+
+	internal static unsafe int AreDnkFieldsEqual(dnk* left, dnk* right)
+	{
+		// The result is 1 only when khy returns 0 for all four handle pairs, and the checks stop
+		// at the first mismatch.
+		if (khy((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) == 0
+			&& khy((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0
+			&& khy((RefCountedHandle*)((byte*)left + 12), c((StringStorage*)((byte*)right + 12))) == 0
+			&& khy((RefCountedHandle*)((byte*)left + 16), c((StringStorage*)((byte*)right + 16))) == 0)
+		{
+			return 1;
+		}
+		return 0;
+	}
+
+	internal static unsafe int AreDnkFieldsNotEqual(dnk* left, dnk* right)
+	{
+		return AreDnkFieldsEqual(left, right) == 0 ? 1 : 0;
+	}
+
+	internal static unsafe void SetCckField24(cck* target, hes value)
+	{
+		// The field at +24 is written only between c and b on the object at +28.
+		NativeLock* guard = (NativeLock*)((byte*)target + 28);
+		c(guard);
+		*(int*)((byte*)target + 24) = (int)value;
+		b(guard);
+	}
+
+	internal static unsafe void AssignCckValue(cck* target, dnk* value)
+	{
+		*(int*)((byte*)target + 72) = 1;
+		k(target);
+		AssignDnk((dnk*)((byte*)target + 4), value);
+		*(int*)((byte*)target + 72) = 0;
+		j(target);
+	}
+
+	internal static void CheckNegativeThrow(int result)
+	{
+		// Only negative results reach a; zero and positive values are ignored.
+		if (result < 0)
+		{
+			a(result);
+		}
+	}
+
+	[SpecialName]
+	internal static unsafe fmj* AssignFmj(fmj* target, fmj* source)
+	{
+		int handle = *(int*)source;
+		*(int*)target = handle;
+		// b is called on handle + 8 only for a nonzero handle, so copying an empty handle leaves
+		// the target as zero.
+		if (handle != 0)
+		{
+			b(handle + 8);
+		}
+		return target;
+	}
+
+	internal static unsafe void ReleaseFmj(fmj* value)
+	{
+		uint handle = (uint)*(int*)value;
+		if (handle != 0u)
+		{
+			b(handle + 8u);
+		}
+	}
+
+	internal static unsafe uint GetFmjAField(fmj.a* value)
+	{
+		fmj.a* field = (fmj.a*)((byte*)value + 8);
+		b((int*)field);
+		return (uint)*(int*)field;
+	}
+
+	[SpecialName]
+	internal static unsafe fze* AssignFze(fze* target, fze* source)
+	{
+		b((NativeStatusCode*)target);
+		// A negative result from the copy is passed to a; the target is returned on every other
+		// result.
+		int result = a((NativeStatusCode*)target, (NativeStatusCode*)source);
+		if (result < 0)
+		{
+			a(result);
+		}
+		return target;
+	}
+
+	internal static unsafe b9p* InitB9pWithCheck(b9p* handle, int value)
+	{
+		*(int*)handle = 0;
+		if (value != 0)
+		{
+			a(-2147467261);
+		}
+		return handle;
+	}
+
+	internal static unsafe g9z* GetB9pChecked(b9p* handle)
+	{
+		uint pointer = (uint)*(int*)handle;
+		// A zero handle is passed to a with the same code that the Init methods use.
+		if (pointer == 0u)
+		{
+			a(-2147467261);
+		}
+		return (g9z*)pointer;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsB9pNonZero(b9p* handle)
+	{
+		return *(int*)handle != 0;
+	}
+
+	internal static unsafe fq1* InitFq1WithCheck(fq1* handle, int value)
+	{
+		*(int*)handle = 0;
+		if (value != 0)
+		{
+			a(-2147467261);
+		}
+		return handle;
+	}
+
+	internal static unsafe dp0* GetFq1Checked(fq1* handle)
+	{
+		uint pointer = (uint)*(int*)handle;
+		if (pointer == 0u)
+		{
+			a(-2147467261);
+		}
+		return (dp0*)pointer;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsFq1NonZero(fq1* handle)
+	{
+		return *(int*)handle != 0;
+	}
+
+	internal static unsafe fb5* InitFb5WithCheck(fb5* handle, int value)
+	{
+		*(int*)handle = 0;
+		if (value != 0)
+		{
+			a(-2147467261);
+		}
+		return handle;
+	}
+
+	internal static unsafe f83* GetFb5Checked(fb5* handle)
+	{
+		uint pointer = (uint)*(int*)handle;
+		if (pointer == 0u)
+		{
+			a(-2147467261);
+		}
+		return (f83*)pointer;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsFb5NonZero(fb5* handle)
+	{
+		return *(int*)handle != 0;
+	}
+
+	internal static unsafe dee* InitDeeWithCheck(dee* handle, int value)
+	{
+		*(int*)handle = 0;
+		if (value != 0)
+		{
+			a(-2147467261);
+		}
+		return handle;
+	}
+
+	internal static unsafe hrw* GetDeeChecked(dee* handle)
+	{
+		uint pointer = (uint)*(int*)handle;
+		if (pointer == 0u)
+		{
+			a(-2147467261);
+		}
+		return (hrw*)pointer;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsDeeNonZero(dee* handle)
+	{
+		return *(int*)handle != 0;
+	}
+
+	internal static unsafe NativeBoolHandle* InitCogWithCheck(NativeBoolHandle* handle, int value)
+	{
+		*(int*)handle = 0;
+		if (value != 0)
+		{
+			a(-2147467261);
+		}
+		return handle;
+	}
+
+	internal static unsafe b8w* GetCogPointer(NativeBoolHandle* handle)
+	{
+		return (b8w*)*(int*)handle;
+	}
+
+	internal static unsafe b8w* GetCogChecked(NativeBoolHandle* handle)
+	{
+		uint pointer = (uint)*(int*)handle;
+		if (pointer == 0u)
+		{
+			a(-2147467261);
+		}
+		return (b8w*)pointer;
+	}
+}

@@ -1,0 +1,583 @@
+using System.Runtime.InteropServices;
+
+internal static partial class Module1
+{
+	/// <summary>
+	/// Takes the node the cursor points at, moves the cursor to that node's first word (the next
+	/// link) and returns the payload 8 bytes in. An empty cursor goes to at() before anything is
+	/// read.
+	/// </summary>
+	internal static unsafe n9** DetachFirstNode(g5u* list, NativeCursor** cursor)
+	{
+		NativeAllocator.a* node = (NativeAllocator.a*)(*(int*)cursor);
+		if (node == null)
+		{
+			at();
+		}
+		*(int*)cursor = *(int*)node;
+		return (n9**)((byte*)node + 8);
+	}
+	internal static unsafe NativeCursor* DetachNode(a16* list, hne* node)
+	{
+		return a((NativeAllocator*)list, (void*)node);
+	}
+	internal static unsafe hne** DetachNodeAt(iz* list, NativeCursor** cursor)
+	{
+		NativeAllocator.a* node = (NativeAllocator.a*)(*(int*)cursor);
+		if (node == null)
+		{
+			at();
+		}
+		*(int*)cursor = *(int*)node;
+		return (hne**)((byte*)node + 8);
+	}
+	internal static unsafe void ReleaseHandle(iz* list)
+	{
+		klj((NativeAllocator*)list);
+	}
+	internal static unsafe void ReleaseBuffer(a16* list)
+	{
+		klj((NativeAllocator*)list);
+	}
+	/// <summary>
+	/// Writes count records of 20 bytes each. A nonzero count with null records goes to at(); a
+	/// zero count writes nothing.
+	/// </summary>
+	internal static unsafe void CopyRecords(NativeStreamState* stream, acg* records, int count)
+	{
+		if (count != 0 && records == null)
+		{
+			at();
+		}
+		uint remaining;
+		acg* current;
+		uint chunk;
+		uint byteCount;
+		// Bit 0 of the word at stream+24 picks the path. The first path ignores what kua returns;
+		// the second checks every chunk.
+		if ((*(int*)((byte*)stream + 24) & 1) == 0)
+		{
+			current = records;
+			remaining = (uint)count;
+			if ((uint)count > 0u)
+			{
+				do
+				{
+					// This caps a chunk at 107374182 records, so chunk * 20 = 2147483640 stays
+					// below 2^31. For example, 250000000 records go out as 107374182, 107374182
+					// and 35251636.
+					if (remaining < 107374182)
+					{
+						chunk = remaining;
+					}
+					else
+					{
+						chunk = 107374182u;
+					}
+					byteCount = chunk * 20;
+					kua(stream, (void*)current, byteCount);
+					remaining -= chunk;
+					current = (acg*)((byte*)current + byteCount);
+				}
+				while (remaining > 0u);
+			}
+			return;
+		}
+		remaining = (uint)count;
+		current = records;
+		if ((uint)count > 0u)
+		{
+			do
+			{
+				if (remaining < 107374182)
+				{
+					chunk = remaining;
+				}
+				else
+				{
+					chunk = 107374182u;
+				}
+				byteCount = chunk * 20;
+				// On a short write, kjw(3, 0) runs and the remaining chunks are skipped.
+				if (a(stream, (void*)current, byteCount) != byteCount)
+				{
+					kjw(3, 0);
+					return;
+				}
+				remaining -= chunk;
+				current = (acg*)((byte*)current + byteCount);
+			}
+			while (remaining > 0u);
+		}
+	}
+	/// <summary>
+	/// Skips the copy when target and source are the same record.
+	/// </summary>
+	internal static unsafe ciw* AssignRecordIfDifferent(ciw* target, ciw* source)
+	{
+		if (target != source)
+		{
+			CopyRecordFields(target, source);
+		}
+		return target;
+	}
+	/// <summary>
+	/// Ints are copied directly. Handle fields go through kir.
+	/// </summary>
+	internal static unsafe void CopyRecordFields(ciw* target, ciw* source)
+	{
+		*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		*(int*)((byte*)target + 12) = *(int*)((byte*)source + 12);
+		*(int*)((byte*)target + 16) = *(int*)((byte*)source + 16);
+		kir((RefCountedHandle*)((byte*)target + 20), (RefCountedHandle*)((byte*)source + 20));
+		kir((RefCountedHandle*)((byte*)target + 24), (RefCountedHandle*)((byte*)source + 24));
+		kir((RefCountedHandle*)((byte*)target + 36), (RefCountedHandle*)((byte*)source + 36));
+		kir((RefCountedHandle*)((byte*)target + 40), (RefCountedHandle*)((byte*)source + 40));
+		kir((RefCountedHandle*)((byte*)target + 28), (RefCountedHandle*)((byte*)source + 28));
+		kir((RefCountedHandle*)((byte*)target + 32), (RefCountedHandle*)((byte*)source + 32));
+	}
+	/// <summary>
+	/// Fields at offsets 36 and 40 are copied by CopyRecordFields but take no part in this
+	/// comparison. Records that differ only there count as equal.
+	/// </summary>
+	internal static unsafe int RecordsEqual(ciw* left, ciw* right)
+	{
+		if (*(int*)((byte*)left + 4) == *(int*)((byte*)right + 4) && knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0 && *(int*)((byte*)left + 16) == *(int*)((byte*)right + 16) && khy((RefCountedHandle*)((byte*)left + 20), c((StringStorage*)((byte*)right + 20))) == 0 && b((RefCountedHandle*)((byte*)left + 24), (RefCountedHandle*)((byte*)right + 24)) && b((RefCountedHandle*)((byte*)left + 28), (RefCountedHandle*)((byte*)right + 28)) && b((RefCountedHandle*)((byte*)left + 32), (RefCountedHandle*)((byte*)right + 32)) && *(int*)((byte*)left + 12) == *(int*)((byte*)right + 12))
+		{
+			return 1;
+		}
+		return 0;
+	}
+	internal static unsafe int RecordsDiffer(ciw* left, ciw* right)
+	{
+		if (RecordsEqual(left, right) != 0)
+		{
+			return 0;
+		}
+		return 1;
+	}
+	/// <summary>
+	/// Same copy as CopyPair, but a self-assignment is skipped.
+	/// </summary>
+	internal static unsafe f1b* AssignPairIfDifferent(f1b* target, f1b* source)
+	{
+		if (target != source)
+		{
+			*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+			kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+			kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+			*(int*)((byte*)target + 16) = *(int*)((byte*)source + 16);
+		}
+		return target;
+	}
+	internal static unsafe void CopyPair(f1b* target, f1b* source)
+	{
+		*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+		*(int*)((byte*)target + 16) = *(int*)((byte*)source + 16);
+	}
+	internal static unsafe int PairsEqual(f1b* left, f1b* right)
+	{
+		if (*(int*)((byte*)left + 4) == *(int*)((byte*)right + 4) && knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0 && knt((RefCountedHandle*)((byte*)left + 12), c((StringStorage*)((byte*)right + 12))) == 0 && *(int*)((byte*)left + 16) == *(int*)((byte*)right + 16))
+		{
+			return 1;
+		}
+		return 0;
+	}
+	internal static unsafe int PairsDiffer(f1b* left, f1b* right)
+	{
+		if (PairsEqual(left, right) != 0)
+		{
+			return 0;
+		}
+		return 1;
+	}
+	internal static unsafe ah8* AssignSingleIfDifferent(ah8* target, ah8* source)
+	{
+		if (target != source)
+		{
+			kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+		}
+		return target;
+	}
+	internal static unsafe void CopySingle(ah8* target, ah8* source)
+	{
+		kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+	}
+	/// <summary>
+	/// A zero result from knt means the strings match.
+	/// </summary>
+	internal static unsafe int SingleEquals(ah8* left, ah8* right)
+	{
+		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) != 0)
+		{
+			return 0;
+		}
+		return 1;
+	}
+	internal static unsafe int SingleDiffers(ah8* left, ah8* right)
+	{
+		int result;
+		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) == 0)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return result;
+	}
+	internal static unsafe acg* AssignQuadIfDifferent(acg* target, acg* source)
+	{
+		if (target != source)
+		{
+			kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+			kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+			kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+			kir((RefCountedHandle*)((byte*)target + 16), (RefCountedHandle*)((byte*)source + 16));
+		}
+		return target;
+	}
+	internal static unsafe void CopyQuad(acg* target, acg* source)
+	{
+		kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+		kir((RefCountedHandle*)((byte*)target + 16), (RefCountedHandle*)((byte*)source + 16));
+	}
+	internal static unsafe int QuadEquals(acg* left, acg* right)
+	{
+		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) == 0 && knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0 && knt((RefCountedHandle*)((byte*)left + 12), c((StringStorage*)((byte*)right + 12))) == 0 && knt((RefCountedHandle*)((byte*)left + 16), c((StringStorage*)((byte*)right + 16))) == 0)
+		{
+			return 1;
+		}
+		return 0;
+	}
+	internal static unsafe int QuadDiffers(acg* left, acg* right)
+	{
+		if (QuadEquals(left, right) != 0)
+		{
+			return 0;
+		}
+		return 1;
+	}
+	internal static unsafe fje* AssignTripleIfDifferent(fje* target, fje* source)
+	{
+		if (target != source)
+		{
+			c(target, source);
+		}
+		return target;
+	}
+	internal static unsafe int TripleDiffers(fje* left, fje* right)
+	{
+		if (b(left, right) != 0)
+		{
+			return 0;
+		}
+		return 1;
+	}
+	/// <summary>
+	/// The count is kept in the word at offset 12 and is not recomputed from the links.
+	/// </summary>
+	internal static unsafe int GetNodeCount(e0d* list)
+	{
+		return *(int*)((byte*)list + 12);
+	}
+	internal static unsafe NativeCursor* GetHeadNode(e0d* list)
+	{
+		return (NativeCursor*)(*(int*)((byte*)list + 4));
+	}
+	/// <summary>
+	/// Unlike DetachFirstNode, there is no empty check here. The cursor must point at a live node.
+	/// </summary>
+	internal static unsafe acg* PopNode(e0d* list, NativeCursor** cursor)
+	{
+		e0d.a* node = (e0d.a*)(*(int*)cursor);
+		*(int*)cursor = *(int*)node;
+		return (acg*)((byte*)node + 8);
+	}
+	internal static unsafe acg* PopNodeCopy(e0d* list, NativeCursor** cursor)
+	{
+		e0d.a* node = (e0d.a*)(*(int*)cursor);
+		*(int*)cursor = *(int*)node;
+		return (acg*)((byte*)node + 8);
+	}
+	internal static unsafe b2o* AssignPairIfDifferentB2o(b2o* target, b2o* source)
+	{
+		if (target != source)
+		{
+			kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+			kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		}
+		return target;
+	}
+	internal static unsafe void CopyTwoFields(b2o* target, b2o* source)
+	{
+		kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+	}
+	internal static unsafe int TwoFieldsEqual(b2o* left, b2o* right)
+	{
+		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) == 0 && knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0)
+		{
+			return 1;
+		}
+		return 0;
+	}
+	internal static unsafe int TwoFieldsDiffer(b2o* left, b2o* right)
+	{
+		int result;
+		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) != 0 || knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) != 0)
+		{
+			result = 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+	/// <summary>
+	/// Returns 1 when the list head is node itself. Otherwise it returns the zero-based position of
+	/// the first list element that also lies on node's chain, or 0 when none does. The byte
+	/// position wraps after 255.
+	/// </summary>
+	internal static unsafe byte CountOccurrences(hn3* list, d05* node)
+	{
+		d05* current;
+		d05* candidate;
+		byte position = 0;
+		uint head = (uint)(*(int*)((byte*)list + 20));
+		if ((d05*)head == node)
+		{
+			return 1;
+		}
+		current = (d05*)head;
+		while (current != null)
+		{
+			candidate = node;
+			while (candidate != null)
+			{
+				if (current == candidate)
+				{
+					return position;
+				}
+				candidate = (d05*)(*(int*)candidate);
+			}
+			position += 1;
+			current = (d05*)(*(int*)current);
+		}
+		return 0;
+	}
+	/// <summary>
+	/// A null device still calls b(), with no argument.
+	/// </summary>
+	internal static unsafe void ReleaseDevice(fdf* device)
+	{
+		if (0 != (nint)device)
+		{
+			b(device);
+		}
+		else
+		{
+			b();
+		}
+	}
+	/// <summary>
+	/// Any nonzero value is stored as 1. A null device returns 2 and writes nothing.
+	/// </summary>
+	internal static unsafe cdm SetDeviceFlag(fdf* device, int value)
+	{
+		if (0 == (nint)device)
+		{
+			return (cdm)2;
+		}
+		int flag;
+		if (value == 0)
+		{
+			flag = 0;
+		}
+		else
+		{
+			flag = 1;
+		}
+		int enabled = flag;
+		*(int*)((byte*)device + 1420) = enabled;
+		return (cdm)0;
+	}
+	internal static unsafe cdm SetDeviceValue(fdf* device, int value)
+	{
+		if (0 == (nint)device)
+		{
+			return (cdm)2;
+		}
+		*(int*)((byte*)device + 1424) = value;
+		return (cdm)0;
+	}
+	internal static unsafe cdm SetDeviceKind(fdf* device, bbw kind)
+	{
+		if (0 == (nint)device)
+		{
+			return (cdm)2;
+		}
+		*(int*)((byte*)device + 1440) = (int)kind;
+		return (cdm)0;
+	}
+	internal static unsafe cdm SetDeviceMode(fdf* device, a5p mode)
+	{
+		if (0 == (nint)device)
+		{
+			return (cdm)2;
+		}
+		*(int*)((byte*)device + 1416) = (int)mode;
+		return (cdm)0;
+	}
+	internal static unsafe cdm SetDeviceBuffer(fdf* device, byte* buffer)
+	{
+		if (0 == (nint)device)
+		{
+			return (cdm)2;
+		}
+		// A null buffer goes to b(device) instead of being stored.
+		if (0 == (nint)buffer)
+		{
+			b(device);
+		}
+		else
+		{
+			cj** entry = b(device, buffer);
+			// When no entry is produced, this returns 2 and the field at 1408 is left as it was.
+			if (0 == (nint)entry)
+			{
+				return (cdm)2;
+			}
+			a(entry, (cj**)((byte*)device + 1408));
+		}
+		return (cdm)0;
+	}
+	/// <summary>
+	/// false logs at level 4 and true at level 2, both with 1 as the second argument.
+	/// </summary>
+	internal static unsafe void WriteFlagMessage([MarshalAs(UnmanagedType.U1)] bool flag, sbyte* message)
+	{
+		int level;
+		if (!flag)
+		{
+			level = 4;
+		}
+		else
+		{
+			level = 2;
+		}
+		NativeInstance instance = (NativeInstance)level;
+		a(instance, 1, message);
+	}
+	internal static cdm GetSuccessCode()
+	{
+		return (cdm)0;
+	}
+	/// <summary>
+	/// Swaps the two bytes, for example 0x1234 becomes 0x3412.
+	/// </summary>
+	internal static ushort SwapBytes(ushort value)
+	{
+		return (ushort)((value << 8) & 0xFF00u | value >> 8);
+	}
+	/// <summary>
+	/// Byte 1 gets the low 8 bits of *length before the six header bytes are added. For example,
+	/// length 20 writes 20 and leaves *length at 26. The return points just past the header.
+	/// </summary>
+	internal static unsafe byte* WriteHeader(ea8* header, ushort* length)
+	{
+		*(sbyte*)header = -35;
+		*((sbyte*)header + 1) = (sbyte)(*length);
+		*((sbyte*)header + 2) = 80;
+		*((sbyte*)header + 3) = 111;
+		*((sbyte*)header + 4) = -102;
+		*((sbyte*)header + 5) = 10;
+		*(short*)length = (short)(*length + 6);
+		return (byte*)header + 6;
+	}
+	/// <summary>
+	/// A null result returns false and writes nothing.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool DecodeFlags(ushort flags, hq1* result)
+	{
+		if (result == null)
+		{
+			return false;
+		}
+		// The low two bits give the type, so the default branch is never reached.
+		uint type = flags & 3u;
+		*(int*)result = (int)type;
+		int typeFlag;
+		switch (type)
+		{
+		case 0u:
+			typeFlag = (flags >> 2) & 1;
+			break;
+		case 1u:
+		case 2u:
+			typeFlag = (flags >> 3) & 1;
+			break;
+		// Type 3 sets the flag when either bit 2 or bit 3 is set.
+		case 3u:
+			if ((flags & 4) == 0 && (flags & 8) == 0)
+			{
+				typeFlag = 0;
+			}
+			else
+			{
+				typeFlag = 1;
+			}
+			break;
+		default:
+			typeFlag = 0;
+			break;
+		}
+		*(int*)((byte*)result + 4) = typeFlag;
+		// Bits 4, 6, 7, 8 and 9 go to offsets 8 through 24; bit 5 is not read. For example, 0x0089
+		// gives type 1, flag 1 and kind 1, with the rest 0.
+		int bit4 = (flags >> 4) & 1;
+		*(int*)((byte*)result + 8) = bit4;
+		int bit6 = (flags >> 6) & 1;
+		*(int*)((byte*)result + 12) = bit6;
+		bbw kind = (bbw)((flags >> 7) & 1);
+		*(int*)((byte*)result + 16) = (int)kind;
+		int bit8 = (flags >> 8) & 1;
+		*(int*)((byte*)result + 20) = bit8;
+		int bit9 = (flags >> 9) & 1;
+		*(int*)((byte*)result + 24) = bit9;
+		return true;
+	}
+	/// <summary>
+	/// Reads an element made of an id byte, a length byte and that many payload bytes. It returns
+	/// the next element and lowers *remaining. For example, 10 remaining with length 3 returns
+	/// data+5 and leaves 5.
+	/// </summary>
+	internal static unsafe byte* ReadLengthPrefixed(byte* data, uint* remaining)
+	{
+		int available = *(int*)remaining;
+		byte* next = null;
+		// With fewer than 2 bytes, it returns null and *remaining is unchanged.
+		if (available >= 2)
+		{
+			int length = (byte)data[1];
+			available -= 2;
+			// A payload longer than what remains returns null, but 2 has already been taken off.
+			// For example, 4 remaining with length 5 leaves 2.
+			if (available >= length)
+			{
+				next = data + length + 2;
+				available -= length;
+			}
+		}
+		*(int*)remaining = available;
+		return next;
+	}
+}
