@@ -12,6 +12,6 @@ internal struct AssignableBlock
 	[SpecialName]
 	public unsafe static void AssignFrom(AssignableBlock* target, AssignableBlock* source)
 	{
-		Module1.a(target, source);
+		Module1.AssignIterator((d3h*)target, (d3h*)source);
 	}
 }

@@ -12,6 +12,6 @@ internal struct AssignableRecord
 	[SpecialName]
 	public unsafe static void AssignFrom(AssignableRecord* target, AssignableRecord* source)
 	{
-		Module1.a(target, source);
+		Module1.AssignIterator((d3h*)target, (d3h*)source);
 	}
 }

@@ -14,7 +14,7 @@ internal partial class Module1
 		*(int*)result = 0;
 		if (!((uint)*(int*)((byte*)table + 12) <= (uint)last))
 		{
-			ak();
+			ThrowInvalidState();
 		}
 		*(int*)result = *(int*)table;
 		*(int*)((byte*)result + 4) = (int)last;
@@ -45,20 +45,20 @@ internal partial class Module1
 		}
 		if ((byte)hasOwner == 0 || (int)owner != *(int*)right)
 		{
-			ak();
+			ThrowInvalidState();
 		}
 		return *(int*)((byte*)left + 4) != *(int*)((byte*)right + 4);
 	}
 
 	internal static unsafe void ReleaseHandle(gg7* node)
 	{
-		v(*(int*)node);
+		FreeMemory((void*)*(int*)node);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IsSameIterator(RefCountedHandle* left, RefCountedHandle* right)
 	{
-		return khy(left, c((StringStorage*)right)) != 0;
+		return CompareText(left, GetStorageText((StringStorage*)right)) != 0;
 	}
 
 	/// <summary>
@@ -93,11 +93,11 @@ internal partial class Module1
 		// would wrap the byte size to 0.
 		if (1073741823u < count)
 		{
-			bm0();
+			ThrowLengthError();
 		}
 		// Begin and end both start at the new storage, so the table is empty but has room for
 		// count slots; the limit sits at begin + count * 4.
-		NativeGcHandleHolder** storage = a((d3h*)((byte*)table + 8), count);
+		NativeGcHandleHolder** storage = (NativeGcHandleHolder**)AllocateSlots((AllocatorBase*)((byte*)table + 8), count);
 		*(int*)((byte*)table + 12) = (int)storage;
 		*(int*)((byte*)table + 16) = (int)storage;
 		*(int*)((byte*)table + 20) = (int)((byte*)storage + count * 4u);
@@ -115,7 +115,7 @@ internal partial class Module1
 		uint first = (uint)*(int*)((byte*)table + 12);
 		if (first != 0u)
 		{
-			v(first);
+			FreeMemory((void*)first);
 		}
 		*(int*)((byte*)table + 12) = 0;
 		*(int*)((byte*)table + 16) = 0;
@@ -145,7 +145,7 @@ internal partial class Module1
 
 	internal static unsafe gg7* AllocateNode(gg7* node, d3h* allocator)
 	{
-		void* block = e(4u);
+		void* block = AllocateMemory(4u);
 		SlotPointer* created;
 		SlotPointer* pending = (SlotPointer*)block;
 		bool done = false;
@@ -166,7 +166,7 @@ internal partial class Module1
 		{
 			if (!done)
 			{
-				f((void*)pending, block);
+				PlacementDelete((void*)pending, block);
 			}
 		}
 		*(int*)node = (int)created;
@@ -175,7 +175,7 @@ internal partial class Module1
 
 	internal static unsafe void ReleaseNodeHandle(esk* node)
 	{
-		v(*(int*)node);
+		FreeMemory((void*)*(int*)node);
 	}
 
 	internal static unsafe d3h* PassThroughIterator(d3h* iterator)
@@ -196,7 +196,7 @@ internal partial class Module1
 		// out-of-range position reaches ak.
 		if (state == null || (uint)*(int*)((byte*)state + 12) > (uint)position || !((uint)position <= (uint)*(int*)((byte*)state + 16)))
 		{
-			ak();
+			ThrowInvalidState();
 		}
 		*(int*)result = *(int*)state;
 		*(int*)((byte*)result + 4) = (int)position;
@@ -218,7 +218,7 @@ internal partial class Module1
 		}
 		if ((byte)hasOwner == 0 || (int)owner != *(int*)right)
 		{
-			ak();
+			ThrowInvalidState();
 		}
 		return *(int*)((byte*)left + 4) == *(int*)((byte*)right + 4);
 	}
@@ -231,7 +231,7 @@ internal partial class Module1
 
 	internal static unsafe esk* AllocateNodeHandle(esk* node, d3h* allocator)
 	{
-		void* block = e(4u);
+		void* block = AllocateMemory(4u);
 		SlotPointer* created;
 		SlotPointer* pending = (SlotPointer*)block;
 		bool done = false;
@@ -252,7 +252,7 @@ internal partial class Module1
 		{
 			if (!done)
 			{
-				f((void*)pending, block);
+				PlacementDelete((void*)pending, block);
 			}
 		}
 		*(int*)node = (int)created;
@@ -261,12 +261,12 @@ internal partial class Module1
 
 	internal static unsafe void DeallocateBlock(d3h* allocator, NativeGcHandleHolder** block, uint count)
 	{
-		v((void*)block);
+		FreeMemory((void*)block);
 	}
 
 	internal static unsafe void DeallocateRaw(ChunkRef* chunk, SlotPointer* block, uint count)
 	{
-		v((void*)block);
+		FreeMemory((void*)block);
 	}
 
 	internal static unsafe guk* InitSpan(guk* result, NativeGcHandleHolder** position, AllocatorState* state)
@@ -276,7 +276,7 @@ internal partial class Module1
 		// and end, inclusive.
 		if (state == null || (uint)*(int*)((byte*)state + 12) > (uint)position || !((uint)position <= (uint)*(int*)((byte*)state + 16)))
 		{
-			ak();
+			ThrowInvalidState();
 		}
 		*(int*)result = *(int*)state;
 		*(int*)((byte*)result + 4) = (int)position;
@@ -301,7 +301,7 @@ internal partial class Module1
 		}
 		if ((byte)hasOwner == 0 || (int)owner != *(int*)right)
 		{
-			ak();
+			ThrowInvalidState();
 		}
 		return *(int*)((byte*)left + 4) - *(int*)((byte*)right + 4) >> 2;
 	}
@@ -326,7 +326,7 @@ internal partial class Module1
 
 	internal static unsafe NativeRegionRef* InitFromInt(NativeRegionRef* range, int value)
 	{
-		a((guk*)range, value);
+		AdvanceRange((VectorRange*)range, value);
 		return range;
 	}
 
@@ -341,7 +341,7 @@ internal partial class Module1
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0)
 		{
-			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return end;
 	}
@@ -373,7 +373,7 @@ internal partial class Module1
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return end;
 	}
@@ -407,7 +407,7 @@ internal partial class Module1
 		NativeGcHandleHolder** start = (NativeGcHandleHolder**)((byte*)destinationEnd - bytes);
 		if (count > 0)
 		{
-			b((void*)start, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)start, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return start;
 	}
@@ -439,7 +439,7 @@ internal partial class Module1
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0)
 		{
-			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return end;
 	}
@@ -471,7 +471,7 @@ internal partial class Module1
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return end;
 	}
@@ -501,7 +501,7 @@ internal partial class Module1
 		NativeGcHandleHolder** start = (NativeGcHandleHolder**)((byte*)destinationEnd - bytes);
 		if (count > 0)
 		{
-			b((void*)start, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)start, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return start;
 	}
@@ -535,7 +535,7 @@ internal partial class Module1
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return end;
 	}
@@ -547,7 +547,7 @@ internal partial class Module1
 		NativeGcHandleHolder** start = (NativeGcHandleHolder**)((byte*)destinationEnd - bytes);
 		if (count > 0)
 		{
-			b((void*)start, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)start, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return start;
 	}
@@ -581,7 +581,7 @@ internal partial class Module1
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return end;
 	}
@@ -607,19 +607,19 @@ internal partial class Module1
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			b((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
 		}
 		return end;
 	}
 
 	internal static unsafe ac0* GetDefaultAc0()
 	{
-		return bp6();
+		return GetDefaultAc0Instance();
 	}
 
 	internal static unsafe b73* GetB73FromCrm(crm* value)
 	{
-		return blz();
+		return GetCrmB73Instance();
 	}
 
 	internal static unsafe void NoOpCrm(crm* value)
@@ -632,12 +632,12 @@ internal partial class Module1
 
 	internal static unsafe ac0* GetAc0Fallback()
 	{
-		return bl0();
+		return GetFallbackAc0Instance();
 	}
 
 	internal static unsafe b73* GetB73FromB18(b18* value)
 	{
-		return blw();
+		return GetB18B73Instance();
 	}
 
 	internal static unsafe int ReturnOne(b18* value)
@@ -647,12 +647,12 @@ internal partial class Module1
 
 	internal static unsafe ac0* GetAc0Secondary()
 	{
-		return bl0();
+		return GetFallbackAc0Instance();
 	}
 
 	internal static unsafe b73* GetB73FromDxo(dxo* value)
 	{
-		return blt();
+		return GetDxoB73Instance();
 	}
 
 	internal static unsafe int GetCy0Field204(NativeContextBlock* block)
@@ -728,10 +728,10 @@ internal partial class Module1
 			{
 				size = -1;
 			}
-			char* copy = (char*)d((uint)size);
+			char* copy = (char*)AllocateMemory((uint)size);
 			if (copy != null)
 			{
-				a(copy, (uint)capacity, *(int*)((byte*)source + 4), (uint)length);
+				CopyCharsChecked(copy, (uint)capacity, (char*)*(int*)((byte*)source + 4), (uint)length);
 				// The terminator is written only when the allocation succeeded; a null copy is
 				// returned as is.
 				copy[length] = '\0';
@@ -747,7 +747,7 @@ internal partial class Module1
 		char* buffer;
 		// The first call passes no buffer, and its result sizes the allocation in chars; zero or a
 		// negative value gives null.
-		int length = a(1024u, 0u, 0, 0, 0, 0);
+		int length = FormatCurrentDate(1024u, 0u, 0, 0, null, 0);
 		if (length <= 0)
 		{
 			return null;
@@ -761,9 +761,9 @@ internal partial class Module1
 		{
 			size = -1;
 		}
-		buffer = (char*)d((uint)size);
+		buffer = (char*)AllocateMemory((uint)size);
 		// When the second call reports more than 64 chars, the text is cut at index 64.
-		if (buffer != null && a(1024u, 0u, 0, 0, buffer, length) > 64)
+		if (buffer != null && FormatCurrentDate(1024u, 0u, 0, 0, buffer, length) > 64)
 		{
 			buffer[64] = '\0';
 		}
@@ -773,7 +773,7 @@ internal partial class Module1
 	internal static unsafe char* GetOrAllocateCharBuffer()
 	{
 		// AllocateCharBuffer runs only when bkr returns null.
-		char* buffer = bkr();
+		char* buffer = GetSharedCharBuffer();
 		if (buffer != null)
 		{
 			return buffer;
@@ -783,12 +783,12 @@ internal partial class Module1
 
 	internal static unsafe int CallEnumHelper(e6k* value)
 	{
-		return a(value);
+		return GetE6kValue(value);
 	}
 
 	internal static unsafe ha8* GetHa8Instance()
 	{
-		return (ha8*)*(int*)((byte*)an() + 64);
+		return (ha8*)*(int*)((byte*)GetThreadData() + 64);
 	}
 
 	internal static unsafe void SetHa8Field40(ha8* target, int value)
@@ -823,12 +823,12 @@ internal partial class Module1
 
 	internal static unsafe b73* GetB73FromCy0(NativeContextBlock* block)
 	{
-		return bjp();
+		return GetCy0B73Instance();
 	}
 
 	internal static unsafe ac0* GetAc0Ad()
 	{
-		return ad();
+		return GetAdAc0Instance();
 	}
 
 	internal static unsafe void UpdateCy0Limits(NativeContextBlock* block)
@@ -836,10 +836,10 @@ internal partial class Module1
 		// The int at +192 serves both as the argument to bd and as a NativeFlagsA pointer. Its
 		// field at +168 is stored at +204, which GetCy0Field204 reads.
 		int flags = *(int*)((byte*)block + 192);
-		if (bd(flags) != 0)
+		if (HasLimitFlags(flags) != 0)
 		{
-			dxu = (int)n(flags, 250u);
-			dxa = (int)m(flags, 1000u);
+			dxu = (int)GetShortLimit(flags, 250u);
+			dxa = (int)GetLongLimit(flags, 1000u);
 			*(int*)((byte*)block + 204) = GetEaxField168((NativeFlagsA*)flags);
 		}
 	}
@@ -891,7 +891,7 @@ internal partial class Module1
 		{
 			return (ushort*)(index * 2 + *(int*)((byte*)array + 4));
 		}
-		at();
+		ThrowInvalidState();
 		return null;
 	}
 
@@ -899,7 +899,7 @@ internal partial class Module1
 	{
 		// The returned index is the count before the append.
 		int index = *(int*)((byte*)array + 8);
-		a(array, index, value);
+		SetF56ElementAtGrow(array, index, value);
 		return index;
 	}
 
@@ -909,7 +909,7 @@ internal partial class Module1
 		{
 			return (ushort*)(index * 2 + *(int*)((byte*)array + 4));
 		}
-		at();
+		ThrowInvalidState();
 		return null;
 	}
 
@@ -921,7 +921,7 @@ internal partial class Module1
 
 	internal static unsafe char* GetEmbChars(emb* value)
 	{
-		return c((StringStorage*)((byte*)value + 8));
+		return GetStorageText((StringStorage*)((byte*)value + 8));
 	}
 
 	internal static unsafe void SetAlyValue(NativeContext* context, ulong value)
@@ -947,33 +947,33 @@ internal partial class Module1
 
 	internal static unsafe ac0* GetDefaultAc0Alt()
 	{
-		return bp6();
+		return GetDefaultAc0Instance();
 	}
 
 	internal static unsafe b73* GetB73FromEax(NativeFlagsA* flags)
 	{
-		return bgn();
+		return GetEaxB73Instance();
 	}
 
 	internal static unsafe NativeFlagsA.a* InitEaxA(NativeFlagsA.a* value)
 	{
-		koz((RefCountedHandle*)value);
+		InitHandle((RefCountedHandle*)value);
 		return value;
 	}
 
 	internal static unsafe void ReleaseEaxA(NativeFlagsA.a* value)
 	{
-		kpj((RefCountedHandle*)value);
+		DestroyHandle((RefCountedHandle*)value);
 	}
 
 	internal static unsafe void* ReleaseDikWithFlag(dik* value, uint flags)
 	{
-		c(value);
+		DestroyHandle((RefCountedHandle*)value);
 		// Bit 0 of flags decides whether v also receives the object itself; the pointer is
 		// returned either way.
 		if ((flags & 1u) != 0u)
 		{
-			v((void*)value);
+			FreeMemory((void*)value);
 		}
 		return (void*)value;
 	}
@@ -982,10 +982,10 @@ internal partial class Module1
 	{
 		int count = 0;
 		// ac is called only on the path where l(0) returned nonzero; otherwise the count stays 0.
-		if (l(0) != 0)
+		if (TryEnterModuleLock(0) != 0)
 		{
-			count = d(*(int*)((byte*)flags + 112));
-			ac();
+			count = GetItemCount(*(int*)((byte*)flags + 112));
+			LeaveModuleLock();
 		}
 		return count;
 	}
@@ -996,17 +996,17 @@ internal partial class Module1
 		// to large values.
 		if ((uint)(*(ushort*)((byte*)error + 6) - 28) <= 1u)
 		{
-			NativeFlagsB* target = a2(flags);
+			NativeFlagsB* target = GetFlagsOwner(flags);
 			if (target != null)
 			{
-				b(*(int*)((byte*)target + 32), 33830u, 0u, (int)*(ushort*)((byte*)error + 6));
+				SendMessage((ActiveWindow*)*(int*)((byte*)target + 32), 33830u, 0u, (int)*(ushort*)((byte*)error + 6));
 			}
 		}
 	}
 
 	internal static unsafe NativeFlagsA.a* CopyEaxA(NativeFlagsA.a* target, NativeFlagsA.a* source)
 	{
-		kir((RefCountedHandle*)target, (RefCountedHandle*)source);
+		AssignHandle((RefCountedHandle*)target, (RefCountedHandle*)source);
 		*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
 		*(int*)((byte*)target + 8) = *(int*)((byte*)source + 8);
 		return target;
@@ -1015,77 +1015,77 @@ internal partial class Module1
 	internal static unsafe void UnlockEax(NativeFlagsA* flags)
 	{
 		// au and ac run only when l(0) returns nonzero.
-		if (l(0) != 0)
+		if (TryEnterModuleLock(0) != 0)
 		{
-			au(flags);
-			ac();
+			ClearHeldItems(flags);
+			LeaveModuleLock();
 		}
 	}
 
 	internal static unsafe int GetEaxSize(NativeFlagsA* flags)
 	{
-		return a5(*(int*)((byte*)flags + 108) + 8);
+		return ReadItemSize(*(int*)((byte*)flags + 108) + 8);
 	}
 
 	internal static unsafe int GetEaxIndex(NativeFlagsA* flags)
 	{
-		return i(*(int*)((byte*)flags + 108));
+		return GetLastItemIndex(*(int*)((byte*)flags + 108));
 	}
 
 	internal static unsafe void* ReleaseGchWithFlag(gch* value, uint flags)
 	{
-		kpj((RefCountedHandle*)value);
+		DestroyHandle((RefCountedHandle*)value);
 		// Same flag rule as ReleaseDikWithFlag: bit 0 adds the call to v after kpj.
 		if ((flags & 1u) != 0u)
 		{
-			v((void*)value);
+			FreeMemory((void*)value);
 		}
 		return (void*)value;
 	}
 
 	internal static unsafe void ReleaseGch(gch* value)
 	{
-		kpj((RefCountedHandle*)value);
+		DestroyHandle((RefCountedHandle*)value);
 	}
 
 	internal static unsafe gch* InitGch(gch* value)
 	{
-		koz((RefCountedHandle*)value);
+		InitHandle((RefCountedHandle*)value);
 		return value;
 	}
 
 	internal static unsafe int IsEaxEmpty(NativeFlagsA* flags)
 	{
-		return e(*(int*)((byte*)flags + 108)) == 0u ? 1 : 0;
+		return GetItemCount(*(int*)((byte*)flags + 108)) == 0u ? 1 : 0;
 	}
 
 	internal static unsafe uint GetEaxLookup(NativeFlagsA* flags, int index, int value)
 	{
-		return (uint)b(*(int*)((byte*)flags + 32), 33804u, (uint)index, value);
+		return (uint)SendMessage((ActiveWindow*)*(int*)((byte*)flags + 32), 33804u, (uint)index, value);
 	}
 
 	internal static unsafe int SetEaxValue(NativeFlagsA* flags, int value)
 	{
-		b(*(int*)((byte*)flags + 32), 33833u, 0u, value);
+		SendMessage((ActiveWindow*)*(int*)((byte*)flags + 32), 33833u, 0u, value);
 		// The result is always 1, whatever b returns.
 		return 1;
 	}
 
 	internal static unsafe int GetEaxFirstIndex(NativeFlagsA* flags)
 	{
-		return a(*(int*)((byte*)flags + 108));
+		return GetFirstItemIndex(*(int*)((byte*)flags + 108));
 	}
 
 	internal static unsafe b73* GetB73FromBpm(bpm* value)
 	{
-		return bfp();
+		return GetBpmB73Instance();
 	}
 
 	internal static unsafe int ComputeBpmResult(bpm* value, NativeSeekOrigin* origin)
 	{
 		// The value is -1 when kpk returns -1; otherwise ~(-1) gives 0.
 		int result = -1;
-		if (kpk((NativeWriterHandle*)value) != -1)
+		if (QueryWriterState((NativeWriterHandle*)value) != -1)
 		{
 			result = ~result;
 		}
@@ -1106,20 +1106,20 @@ internal partial class Module1
 	internal static unsafe void CopyDnkFields(dnk* target, dnk* source)
 	{
 		// Only the four handles at +4 to +16 are copied; the word at +0 is left as it was.
-		kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
-		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
-		kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
-		kir((RefCountedHandle*)((byte*)target + 16), (RefCountedHandle*)((byte*)source + 16));
+		AssignHandle((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+		AssignHandle((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		AssignHandle((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+		AssignHandle((RefCountedHandle*)((byte*)target + 16), (RefCountedHandle*)((byte*)source + 16));
 	}
 
 	internal static unsafe int AreDnkFieldsEqual(dnk* left, dnk* right)
 	{
 		// The result is 1 only when khy returns 0 for all four handle pairs, and the checks stop
 		// at the first mismatch.
-		if (khy((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) == 0
-			&& khy((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0
-			&& khy((RefCountedHandle*)((byte*)left + 12), c((StringStorage*)((byte*)right + 12))) == 0
-			&& khy((RefCountedHandle*)((byte*)left + 16), c((StringStorage*)((byte*)right + 16))) == 0)
+		if (CompareText((RefCountedHandle*)((byte*)left + 4), GetStorageText((StringStorage*)((byte*)right + 4))) == 0
+			&& CompareText((RefCountedHandle*)((byte*)left + 8), GetStorageText((StringStorage*)((byte*)right + 8))) == 0
+			&& CompareText((RefCountedHandle*)((byte*)left + 12), GetStorageText((StringStorage*)((byte*)right + 12))) == 0
+			&& CompareText((RefCountedHandle*)((byte*)left + 16), GetStorageText((StringStorage*)((byte*)right + 16))) == 0)
 		{
 			return 1;
 		}
@@ -1135,18 +1135,18 @@ internal partial class Module1
 	{
 		// The field at +24 is written only between c and b on the object at +28.
 		NativeLock* guard = (NativeLock*)((byte*)target + 28);
-		c(guard);
+		AcquireLock(guard);
 		*(int*)((byte*)target + 24) = (int)value;
-		b(guard);
+		ReleaseLock(guard);
 	}
 
 	internal static unsafe void AssignCckValue(cck* target, dnk* value)
 	{
 		*(int*)((byte*)target + 72) = 1;
-		k(target);
+		LockCck(target);
 		AssignDnk((dnk*)((byte*)target + 4), value);
 		*(int*)((byte*)target + 72) = 0;
-		j(target);
+		UnlockCck(target);
 	}
 
 	internal static void CheckNegativeThrow(int result)
@@ -1154,7 +1154,7 @@ internal partial class Module1
 		// Only negative results reach a; zero and positive values are ignored.
 		if (result < 0)
 		{
-			a(result);
+			ThrowHResult(result);
 		}
 	}
 
@@ -1167,7 +1167,7 @@ internal partial class Module1
 		// the target as zero.
 		if (handle != 0)
 		{
-			b(handle + 8);
+			InterlockedIncrement((int*)(handle + 8));
 		}
 		return target;
 	}
@@ -1177,27 +1177,27 @@ internal partial class Module1
 		uint handle = (uint)*(int*)value;
 		if (handle != 0u)
 		{
-			b(handle + 8u);
+			InterlockedDecrement((int*)(handle + 8u));
 		}
 	}
 
 	internal static unsafe uint GetFmjAField(fmj.a* value)
 	{
 		fmj.a* field = (fmj.a*)((byte*)value + 8);
-		b((int*)field);
+		InterlockedIncrement((int*)field);
 		return (uint)*(int*)field;
 	}
 
 	[SpecialName]
 	internal static unsafe fze* AssignFze(fze* target, fze* source)
 	{
-		b((NativeStatusCode*)target);
+		ClearStatus((NativeStatusCode*)target);
 		// A negative result from the copy is passed to a; the target is returned on every other
 		// result.
-		int result = a((NativeStatusCode*)target, (NativeStatusCode*)source);
+		int result = CopyStatus((NativeStatusCode*)target, (NativeStatusCode*)source);
 		if (result < 0)
 		{
-			a(result);
+			ThrowHResult(result);
 		}
 		return target;
 	}
@@ -1207,7 +1207,7 @@ internal partial class Module1
 		*(int*)handle = 0;
 		if (value != 0)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return handle;
 	}
@@ -1218,7 +1218,7 @@ internal partial class Module1
 		// A zero handle is passed to a with the same code that the Init methods use.
 		if (pointer == 0u)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return (g9z*)pointer;
 	}
@@ -1234,7 +1234,7 @@ internal partial class Module1
 		*(int*)handle = 0;
 		if (value != 0)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return handle;
 	}
@@ -1244,7 +1244,7 @@ internal partial class Module1
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return (dp0*)pointer;
 	}
@@ -1260,7 +1260,7 @@ internal partial class Module1
 		*(int*)handle = 0;
 		if (value != 0)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return handle;
 	}
@@ -1270,7 +1270,7 @@ internal partial class Module1
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return (f83*)pointer;
 	}
@@ -1286,7 +1286,7 @@ internal partial class Module1
 		*(int*)handle = 0;
 		if (value != 0)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return handle;
 	}
@@ -1296,7 +1296,7 @@ internal partial class Module1
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return (hrw*)pointer;
 	}
@@ -1312,7 +1312,7 @@ internal partial class Module1
 		*(int*)handle = 0;
 		if (value != 0)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return handle;
 	}
@@ -1327,7 +1327,7 @@ internal partial class Module1
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
 		{
-			a(-2147467261);
+			ThrowHResult(-2147467261);
 		}
 		return (b8w*)pointer;
 	}

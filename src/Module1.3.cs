@@ -311,7 +311,7 @@ internal unsafe partial class Module1
         *(int*)iterator = 0;
         if (!((nuint)(nint)first <= (uint)(*(int*)((nint)buffer + 16))))
         {
-            ReportInvalidIterator();
+            ThrowInvalidState();
         }
 
         *(int*)iterator = *(int*)buffer;
@@ -325,7 +325,7 @@ internal unsafe partial class Module1
         *(int*)iterator = 0;
         if (!((uint)(*(int*)((nint)buffer + 12)) <= (nuint)(nint)last))
         {
-            ReportInvalidIterator();
+            ThrowInvalidState();
         }
 
         *(int*)iterator = *(int*)buffer;
@@ -359,13 +359,13 @@ internal unsafe partial class Module1
 
         if ((byte)hasOwner == 0 || (byte)((int)owner == *(int*)right ? 1 : 0) == 0)
         {
-            ReportInvalidIterator();
+            ThrowInvalidState();
         }
 
         return (byte)((byte)(*(int*)((nint)left + 4) == *(int*)((nint)right + 4) ? 1 : 0) == 0 ? 1 : 0) != 0;
     }
 
-    internal static void ReleaseObjectRef(ObjectRef* reference) => DeleteMemory((void*)(*(int*)reference));
+    internal static void ReleaseObjectRef(ObjectRef* reference) => FreeMemory((void*)(*(int*)reference));
 
     /// <summary>
     /// Capacity in slots, measured up to end of storage rather than to last; it is 0 when no
@@ -430,7 +430,7 @@ internal unsafe partial class Module1
         uint first = (uint)(*(int*)((nint)buffer + 12));
         if (first != 0)
         {
-            DeleteMemory((void*)first);
+            FreeMemory((void*)first);
         }
 
         *(int*)((nint)buffer + 12) = 0;
@@ -489,7 +489,7 @@ internal unsafe partial class Module1
         {
             if (!constructed)
             {
-                ReleasePlacement(allocation, memory);
+                PlacementDelete(allocation, memory);
             }
         }
 
@@ -497,7 +497,7 @@ internal unsafe partial class Module1
         return reference;
     }
 
-    internal static void ReleaseObjectHandle(ObjectHandle* handle) => DeleteMemory((void*)(*(int*)handle));
+    internal static void ReleaseObjectHandle(ObjectHandle* handle) => FreeMemory((void*)(*(int*)handle));
 
     internal static AllocatorBase* GetAllocatorSelf(AllocatorBase* allocator) => allocator;
 
@@ -513,7 +513,7 @@ internal unsafe partial class Module1
         *(int*)iterator = 0;
         if (state == null || (uint)(*(int*)((nint)state + 12)) > (nuint)(nint)position || (nuint)(nint)position > (uint)(*(int*)((nint)state + 16)))
         {
-            ReportInvalidIterator();
+            ThrowInvalidState();
         }
 
         *(int*)iterator = *(int*)state;
@@ -541,7 +541,7 @@ internal unsafe partial class Module1
 
         if ((byte)hasOwner == 0 || (byte)((int)owner == *(int*)right ? 1 : 0) == 0)
         {
-            ReportInvalidIterator();
+            ThrowInvalidState();
         }
 
         return (byte)(*(int*)((nint)left + 4) == *(int*)((nint)right + 4) ? 1 : 0) != 0;
@@ -573,7 +573,7 @@ internal unsafe partial class Module1
         {
             if (!constructed)
             {
-                ReleasePlacement(allocation, memory);
+                PlacementDelete(allocation, memory);
             }
         }
 
@@ -581,14 +581,14 @@ internal unsafe partial class Module1
         return handle;
     }
 
-    internal static void ReleaseSlots(AllocatorBase* allocator, NativeVector.VectorSlot** slots, uint count) => DeleteMemory((void*)slots);
+    internal static void ReleaseSlots(AllocatorBase* allocator, NativeVector.VectorSlot** slots, uint count) => FreeMemory((void*)slots);
 
     internal static VectorRange* InitRangeFromState(VectorRange* range, NativeVector.VectorSlot** position, AllocatorState* state)
     {
         *(int*)range = 0;
         if (state == null || (uint)(*(int*)((nint)state + 12)) > (nuint)(nint)position || (nuint)(nint)position > (uint)(*(int*)((nint)state + 16)))
         {
-            ReportInvalidIterator();
+            ThrowInvalidState();
         }
 
         *(int*)range = *(int*)state;
@@ -614,7 +614,7 @@ internal unsafe partial class Module1
 
         if ((byte)hasOwner == 0 || (byte)((int)owner == *(int*)right ? 1 : 0) == 0)
         {
-            ReportInvalidIterator();
+            ThrowInvalidState();
         }
 
         return *(int*)((nint)left + 4) - *(int*)((nint)right + 4) >> 2;
@@ -1122,13 +1122,13 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void AppendStringView(StringBuilderNative* builder, CharBuffer* key, char* name, RefCountedHandle* value)
     {
-        int length = GetStringLength((StringStorage*)value);
-        *(int*)((nint)builder + 4) = SetRegistryValue(key, name, 0, 1, (byte*)GetStringBuffer((StringStorage*)value), (uint)(length * 2 + 2));
+        int length = GetStorageLength((StringStorage*)value);
+        *(int*)((nint)builder + 4) = SetRegistryValue(key, name, 0, 1, (byte*)GetStorageText((StringStorage*)value), (uint)(length * 2 + 2));
     }
 
     internal static void AppendStringViewPair(StringBuilderNative* builder, RefCountedHandle* name, RefCountedHandle* value)
     {
-        int length = GetStringLength((StringStorage*)value);
+        int length = GetStorageLength((StringStorage*)value);
         char* buffer = LockStringBuffer((StringStorage*)value, length);
         SetBinaryValue(builder, name, (byte*)buffer, (uint)(length * 2 + 2));
         ReleaseStringBuffer((StringStorage*)value, length);
@@ -1251,7 +1251,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void AppendBytesToString(byte* bytes, int length, RefCountedHandle* target)
     {
-        ClearString((StringStorage*)target);
+        EmptyStorage((StringStorage*)target);
         if (length > 0)
         {
             char* buffer = PrepareStringBuffer((StringStorage*)target, length + 1);

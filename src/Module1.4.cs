@@ -293,7 +293,7 @@ internal partial class Module1
 	BucketContains(Bucket* bucket, RefCountedHandle* handle)
 	{
         int result;
-		if (!IsStorageEmpty((StringStorage*)bucket) && (byte)(CompareHandleText((RefCountedHandle*)bucket, GetStorageText((StringStorage*)handle)) == 0 ? 1 : 0) != 0)
+		if (!IsStorageEmpty((StringStorage*)bucket) && (byte)(CompareText((RefCountedHandle*)bucket, GetStorageText((StringStorage*)handle)) == 0 ? 1 : 0) != 0)
 		{
 			result = 1;
 		}
@@ -373,7 +373,7 @@ internal partial class Module1
     internal static unsafe void
 	ClearBucket(Bucket* bucket)
 	{
-		ReleaseRefHandle((RefCountedHandle*)bucket);
+		DestroyHandle((RefCountedHandle*)bucket);
 	}
 
     internal static unsafe int
@@ -502,7 +502,7 @@ internal partial class Module1
     internal static unsafe void*
 	AllocateBytes(uint size)
 	{
-		return AllocateRaw(size);
+		return Allocate(size);
 	}
 
     internal static unsafe void
@@ -530,7 +530,7 @@ internal partial class Module1
 	CreateResult()
 	{
         Entry* memory;
-		memory = (Entry*)AllocateObject(112u);
+		memory = (Entry*)AllocateMemory(112u);
 		bool constructed = false;
         Entry* created;
 		try
@@ -580,7 +580,7 @@ internal partial class Module1
 		}
 		if (fresh != 0)
 		{
-			Entry* memory = (Entry*)AllocateObject(112u);
+			Entry* memory = (Entry*)AllocateMemory(112u);
 			bool constructed = false;
 			Entry* created;
 			try
@@ -637,7 +637,7 @@ internal partial class Module1
 		}
 		if (fresh != 0)
 		{
-			Entry* memory = (Entry*)AllocateObject(112u);
+			Entry* memory = (Entry*)AllocateMemory(112u);
 			bool constructed = false;
 			Entry* created;
 			try
@@ -796,7 +796,7 @@ internal partial class Module1
 		items = (uint)(*(int*)((nint)list + 4));
 		if (items != 0u)
 		{
-			FreeListBuffer(items);
+			FreeMemory((void*)items);
 			*(int*)((nint)list + 4) = 0;
 		}
 		*(int*)((nint)list + 12) = 0;
@@ -1050,7 +1050,7 @@ internal partial class Module1
 		uint size)
 	{
 		sbyte* memory;
-		memory = (sbyte*)AllocateRaw(size);
+		memory = (sbyte*)AllocateMemory(size);
 		if (memory == null)
 		{
 			ThrowOnError(-2147024882);
@@ -1064,7 +1064,7 @@ internal partial class Module1
 		uint size)
 	{
         char* memory;
-		memory = (char*)AllocateRaw(size);
+		memory = (char*)AllocateMemory(size);
 		if (memory == null)
 		{
 			ThrowOnError(-2147024882);
@@ -1342,7 +1342,7 @@ internal partial class Module1
 		DestroyBlock(block);
 		if ((flags & 1u) != 0u)
 		{
-			DeleteMemory((void*)block);
+			FreeMemory((void*)block);
 		}
 		return (void*)block;
 	}
@@ -1355,7 +1355,7 @@ internal partial class Module1
 		DestroyBlock((Block*)chunk);
 		if ((flags & 1u) != 0u)
 		{
-			DeleteMemory((void*)chunk);
+			FreeMemory((void*)chunk);
 		}
 		return (void*)chunk;
 	}
@@ -1530,7 +1530,7 @@ internal partial class Module1
 					break;
 				}
 				leftCursor = (NativeCursor*)*(int*)leftCursor;
-				if (CompareHandleText((RefCountedHandle*)((nint)leftNode + 8), GetStorageText((StringStorage*)((nint)rightNode + 8))) != 0)
+				if (CompareText((RefCountedHandle*)((nint)leftNode + 8), GetStorageText((StringStorage*)((nint)rightNode + 8))) != 0)
 				{
 					firstEqual = 0;
 					break;
@@ -1553,7 +1553,7 @@ internal partial class Module1
 					break;
 				}
 				leftCursor = (NativeCursor*)*(int*)leftCursor;
-				if (CompareHandleText((RefCountedHandle*)((nint)leftNode + 8), GetStorageText((StringStorage*)((nint)rightNode + 8))) != 0)
+				if (CompareText((RefCountedHandle*)((nint)leftNode + 8), GetStorageText((StringStorage*)((nint)rightNode + 8))) != 0)
 				{
 					secondEqual = 0;
 					break;

@@ -12,32 +12,32 @@ internal static partial class Module1
 		NativeAllocator.a* node = (NativeAllocator.a*)(*(int*)cursor);
 		if (node == null)
 		{
-			at();
+			ThrowInvalidState();
 		}
 		*(int*)cursor = *(int*)node;
 		return (n9**)((byte*)node + 8);
 	}
 	internal static unsafe NativeCursor* DetachNode(a16* list, hne* node)
 	{
-		return a((NativeAllocator*)list, (void*)node);
+		return FindAllocatorNode((NativeAllocator*)list, (void*)node);
 	}
 	internal static unsafe hne** DetachNodeAt(iz* list, NativeCursor** cursor)
 	{
 		NativeAllocator.a* node = (NativeAllocator.a*)(*(int*)cursor);
 		if (node == null)
 		{
-			at();
+			ThrowInvalidState();
 		}
 		*(int*)cursor = *(int*)node;
 		return (hne**)((byte*)node + 8);
 	}
 	internal static unsafe void ReleaseHandle(iz* list)
 	{
-		klj((NativeAllocator*)list);
+		ReleaseAllNodes((NativeAllocator*)list);
 	}
 	internal static unsafe void ReleaseBuffer(a16* list)
 	{
-		klj((NativeAllocator*)list);
+		ReleaseAllNodes((NativeAllocator*)list);
 	}
 	/// <summary>
 	/// Writes count records of 20 bytes each. A nonzero count with null records goes to at(); a
@@ -47,7 +47,7 @@ internal static partial class Module1
 	{
 		if (count != 0 && records == null)
 		{
-			at();
+			ThrowInvalidState();
 		}
 		uint remaining;
 		acg* current;
@@ -75,7 +75,7 @@ internal static partial class Module1
 						chunk = 107374182u;
 					}
 					byteCount = chunk * 20;
-					kua(stream, (void*)current, byteCount);
+					WriteBytes(stream, (void*)current, byteCount);
 					remaining -= chunk;
 					current = (acg*)((byte*)current + byteCount);
 				}
@@ -99,9 +99,9 @@ internal static partial class Module1
 				}
 				byteCount = chunk * 20;
 				// On a short write, kjw(3, 0) runs and the remaining chunks are skipped.
-				if (a(stream, (void*)current, byteCount) != byteCount)
+				if (ReadBytes(stream, (void*)current, byteCount) != byteCount)
 				{
-					kjw(3, 0);
+					ThrowArchiveException(3, 0);
 					return;
 				}
 				remaining -= chunk;
@@ -127,15 +127,15 @@ internal static partial class Module1
 	internal static unsafe void CopyRecordFields(ciw* target, ciw* source)
 	{
 		*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
-		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		AssignHandle((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
 		*(int*)((byte*)target + 12) = *(int*)((byte*)source + 12);
 		*(int*)((byte*)target + 16) = *(int*)((byte*)source + 16);
-		kir((RefCountedHandle*)((byte*)target + 20), (RefCountedHandle*)((byte*)source + 20));
-		kir((RefCountedHandle*)((byte*)target + 24), (RefCountedHandle*)((byte*)source + 24));
-		kir((RefCountedHandle*)((byte*)target + 36), (RefCountedHandle*)((byte*)source + 36));
-		kir((RefCountedHandle*)((byte*)target + 40), (RefCountedHandle*)((byte*)source + 40));
-		kir((RefCountedHandle*)((byte*)target + 28), (RefCountedHandle*)((byte*)source + 28));
-		kir((RefCountedHandle*)((byte*)target + 32), (RefCountedHandle*)((byte*)source + 32));
+		AssignHandle((RefCountedHandle*)((byte*)target + 20), (RefCountedHandle*)((byte*)source + 20));
+		AssignHandle((RefCountedHandle*)((byte*)target + 24), (RefCountedHandle*)((byte*)source + 24));
+		AssignHandle((RefCountedHandle*)((byte*)target + 36), (RefCountedHandle*)((byte*)source + 36));
+		AssignHandle((RefCountedHandle*)((byte*)target + 40), (RefCountedHandle*)((byte*)source + 40));
+		AssignHandle((RefCountedHandle*)((byte*)target + 28), (RefCountedHandle*)((byte*)source + 28));
+		AssignHandle((RefCountedHandle*)((byte*)target + 32), (RefCountedHandle*)((byte*)source + 32));
 	}
 	/// <summary>
 	/// Fields at offsets 36 and 40 are copied by CopyRecordFields but take no part in this
@@ -143,7 +143,7 @@ internal static partial class Module1
 	/// </summary>
 	internal static unsafe int RecordsEqual(ciw* left, ciw* right)
 	{
-		if (*(int*)((byte*)left + 4) == *(int*)((byte*)right + 4) && knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0 && *(int*)((byte*)left + 16) == *(int*)((byte*)right + 16) && khy((RefCountedHandle*)((byte*)left + 20), c((StringStorage*)((byte*)right + 20))) == 0 && b((RefCountedHandle*)((byte*)left + 24), (RefCountedHandle*)((byte*)right + 24)) && b((RefCountedHandle*)((byte*)left + 28), (RefCountedHandle*)((byte*)right + 28)) && b((RefCountedHandle*)((byte*)left + 32), (RefCountedHandle*)((byte*)right + 32)) && *(int*)((byte*)left + 12) == *(int*)((byte*)right + 12))
+		if (*(int*)((byte*)left + 4) == *(int*)((byte*)right + 4) && CompareText((RefCountedHandle*)((byte*)left + 8), GetStorageText((StringStorage*)((byte*)right + 8))) == 0 && *(int*)((byte*)left + 16) == *(int*)((byte*)right + 16) && CompareText((RefCountedHandle*)((byte*)left + 20), GetStorageText((StringStorage*)((byte*)right + 20))) == 0 && HandlesEqual((RefCountedHandle*)((byte*)left + 24), (RefCountedHandle*)((byte*)right + 24)) && HandlesEqual((RefCountedHandle*)((byte*)left + 28), (RefCountedHandle*)((byte*)right + 28)) && HandlesEqual((RefCountedHandle*)((byte*)left + 32), (RefCountedHandle*)((byte*)right + 32)) && *(int*)((byte*)left + 12) == *(int*)((byte*)right + 12))
 		{
 			return 1;
 		}
@@ -165,8 +165,8 @@ internal static partial class Module1
 		if (target != source)
 		{
 			*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
-			kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
-			kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+			AssignHandle((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+			AssignHandle((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
 			*(int*)((byte*)target + 16) = *(int*)((byte*)source + 16);
 		}
 		return target;
@@ -174,13 +174,13 @@ internal static partial class Module1
 	internal static unsafe void CopyPair(f1b* target, f1b* source)
 	{
 		*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
-		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
-		kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+		AssignHandle((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		AssignHandle((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
 		*(int*)((byte*)target + 16) = *(int*)((byte*)source + 16);
 	}
 	internal static unsafe int PairsEqual(f1b* left, f1b* right)
 	{
-		if (*(int*)((byte*)left + 4) == *(int*)((byte*)right + 4) && knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0 && knt((RefCountedHandle*)((byte*)left + 12), c((StringStorage*)((byte*)right + 12))) == 0 && *(int*)((byte*)left + 16) == *(int*)((byte*)right + 16))
+		if (*(int*)((byte*)left + 4) == *(int*)((byte*)right + 4) && CompareText((RefCountedHandle*)((byte*)left + 8), GetStorageText((StringStorage*)((byte*)right + 8))) == 0 && CompareText((RefCountedHandle*)((byte*)left + 12), GetStorageText((StringStorage*)((byte*)right + 12))) == 0 && *(int*)((byte*)left + 16) == *(int*)((byte*)right + 16))
 		{
 			return 1;
 		}
@@ -198,20 +198,20 @@ internal static partial class Module1
 	{
 		if (target != source)
 		{
-			kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+			AssignHandle((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
 		}
 		return target;
 	}
 	internal static unsafe void CopySingle(ah8* target, ah8* source)
 	{
-		kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+		AssignHandle((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
 	}
 	/// <summary>
 	/// A zero result from knt means the strings match.
 	/// </summary>
 	internal static unsafe int SingleEquals(ah8* left, ah8* right)
 	{
-		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) != 0)
+		if (CompareText((RefCountedHandle*)((byte*)left + 4), GetStorageText((StringStorage*)((byte*)right + 4))) != 0)
 		{
 			return 0;
 		}
@@ -220,7 +220,7 @@ internal static partial class Module1
 	internal static unsafe int SingleDiffers(ah8* left, ah8* right)
 	{
 		int result;
-		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) == 0)
+		if (CompareText((RefCountedHandle*)((byte*)left + 4), GetStorageText((StringStorage*)((byte*)right + 4))) == 0)
 		{
 			result = 0;
 		}
@@ -234,23 +234,23 @@ internal static partial class Module1
 	{
 		if (target != source)
 		{
-			kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
-			kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
-			kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
-			kir((RefCountedHandle*)((byte*)target + 16), (RefCountedHandle*)((byte*)source + 16));
+			AssignHandle((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+			AssignHandle((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+			AssignHandle((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+			AssignHandle((RefCountedHandle*)((byte*)target + 16), (RefCountedHandle*)((byte*)source + 16));
 		}
 		return target;
 	}
 	internal static unsafe void CopyQuad(acg* target, acg* source)
 	{
-		kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
-		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
-		kir((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
-		kir((RefCountedHandle*)((byte*)target + 16), (RefCountedHandle*)((byte*)source + 16));
+		AssignHandle((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+		AssignHandle((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		AssignHandle((RefCountedHandle*)((byte*)target + 12), (RefCountedHandle*)((byte*)source + 12));
+		AssignHandle((RefCountedHandle*)((byte*)target + 16), (RefCountedHandle*)((byte*)source + 16));
 	}
 	internal static unsafe int QuadEquals(acg* left, acg* right)
 	{
-		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) == 0 && knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0 && knt((RefCountedHandle*)((byte*)left + 12), c((StringStorage*)((byte*)right + 12))) == 0 && knt((RefCountedHandle*)((byte*)left + 16), c((StringStorage*)((byte*)right + 16))) == 0)
+		if (CompareText((RefCountedHandle*)((byte*)left + 4), GetStorageText((StringStorage*)((byte*)right + 4))) == 0 && CompareText((RefCountedHandle*)((byte*)left + 8), GetStorageText((StringStorage*)((byte*)right + 8))) == 0 && CompareText((RefCountedHandle*)((byte*)left + 12), GetStorageText((StringStorage*)((byte*)right + 12))) == 0 && CompareText((RefCountedHandle*)((byte*)left + 16), GetStorageText((StringStorage*)((byte*)right + 16))) == 0)
 		{
 			return 1;
 		}
@@ -268,13 +268,13 @@ internal static partial class Module1
 	{
 		if (target != source)
 		{
-			c(target, source);
+			CopyTriple(target, source);
 		}
 		return target;
 	}
 	internal static unsafe int TripleDiffers(fje* left, fje* right)
 	{
-		if (b(left, right) != 0)
+		if (TriplesEqual(left, right) != 0)
 		{
 			return 0;
 		}
@@ -310,19 +310,19 @@ internal static partial class Module1
 	{
 		if (target != source)
 		{
-			kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
-			kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+			AssignHandle((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+			AssignHandle((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
 		}
 		return target;
 	}
 	internal static unsafe void CopyTwoFields(b2o* target, b2o* source)
 	{
-		kir((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
-		kir((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
+		AssignHandle((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
+		AssignHandle((RefCountedHandle*)((byte*)target + 8), (RefCountedHandle*)((byte*)source + 8));
 	}
 	internal static unsafe int TwoFieldsEqual(b2o* left, b2o* right)
 	{
-		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) == 0 && knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) == 0)
+		if (CompareText((RefCountedHandle*)((byte*)left + 4), GetStorageText((StringStorage*)((byte*)right + 4))) == 0 && CompareText((RefCountedHandle*)((byte*)left + 8), GetStorageText((StringStorage*)((byte*)right + 8))) == 0)
 		{
 			return 1;
 		}
@@ -331,7 +331,7 @@ internal static partial class Module1
 	internal static unsafe int TwoFieldsDiffer(b2o* left, b2o* right)
 	{
 		int result;
-		if (knt((RefCountedHandle*)((byte*)left + 4), c((StringStorage*)((byte*)right + 4))) != 0 || knt((RefCountedHandle*)((byte*)left + 8), c((StringStorage*)((byte*)right + 8))) != 0)
+		if (CompareText((RefCountedHandle*)((byte*)left + 4), GetStorageText((StringStorage*)((byte*)right + 4))) != 0 || CompareText((RefCountedHandle*)((byte*)left + 8), GetStorageText((StringStorage*)((byte*)right + 8))) != 0)
 		{
 			result = 1;
 		}
@@ -380,11 +380,11 @@ internal static partial class Module1
 	{
 		if (0 != (nint)device)
 		{
-			b(device);
+			ReleaseDeviceEntry(device);
 		}
 		else
 		{
-			b();
+			ReportMissingDevice();
 		}
 	}
 	/// <summary>
@@ -445,17 +445,17 @@ internal static partial class Module1
 		// A null buffer goes to b(device) instead of being stored.
 		if (0 == (nint)buffer)
 		{
-			b(device);
+			ReleaseDeviceEntry(device);
 		}
 		else
 		{
-			cj** entry = b(device, buffer);
+			cj** entry = CreateDeviceEntry(device, buffer);
 			// When no entry is produced, this returns 2 and the field at 1408 is left as it was.
 			if (0 == (nint)entry)
 			{
 				return (cdm)2;
 			}
-			a(entry, (cj**)((byte*)device + 1408));
+			StoreDeviceEntry(entry, (cj**)((byte*)device + 1408));
 		}
 		return (cdm)0;
 	}
@@ -474,7 +474,7 @@ internal static partial class Module1
 			level = 2;
 		}
 		NativeInstance instance = (NativeInstance)level;
-		a(instance, 1, message);
+		WriteLogMessage(instance, 1, message);
 	}
 	internal static cdm GetSuccessCode()
 	{

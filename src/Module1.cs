@@ -147,7 +147,7 @@ internal partial class Module1
 		NativeListHeader.Node* node = *(NativeListHeader.Node**)cursor;
 		if (node == null)
 		{
-			ThrowIteratorError();
+			ThrowInvalidState();
 		}
 		*(NativeListHeader.Node**)cursor = *(NativeListHeader.Node**)node;
 		return (RefCountedHandle*)((byte*)node + 8);
@@ -208,7 +208,7 @@ internal partial class Module1
 		// A short write is treated as a failure, even when some bytes were written.
 		if (WriteBytes(stream, data, length) != length)
 		{
-			RaiseIoError(3, 0);
+			ThrowArchiveException(3, 0);
 		}
 	}
 
@@ -359,7 +359,7 @@ internal partial class Module1
 		}
 		else
 		{
-			void* buffer = *(void**)((byte*)holder + 96);
+			void* buffer = (void*)*(int*)((byte*)holder + 96);
 			if (buffer != null)
 			{
 				FreeMemory(buffer);
@@ -368,7 +368,7 @@ internal partial class Module1
 			kind = ContextChangeKind.Released;
 		}
 		// Both branches log under the name stored at offset 84. Only the change kind differs.
-		ContextEventLog.Record(new string(GetStorageChars((StringStorage*)((byte*)holder + 84))), kind);
+		ContextEventLog.Record(new string(GetStorageText((StringStorage*)((byte*)holder + 84))), kind);
 		return 1;
 	}
 
@@ -400,7 +400,7 @@ internal partial class Module1
 
 	internal unsafe static int RaiseHolderEvent(NativeGcHandleHolder* holder, uint flags, int code)
 	{
-		ContextEventLog.Record(new string(GetStorageChars((StringStorage*)((byte*)holder + 84))), (ContextEventCode)code);
+		ContextEventLog.Record(new string(GetStorageText((StringStorage*)((byte*)holder + 84))), (ContextEventCode)code);
 		return 1;
 	}
 
@@ -480,7 +480,7 @@ internal partial class Module1
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)holder + 100)));
 		handle.Target = new string[values.GetLength(0)];
 		values.CopyTo((string[])handle.Target, 0);
-		ContextEventLog.Record(new string(GetStorageChars((StringStorage*)((byte*)holder + 84))), ContextEventCode.ListUpdated);
+		ContextEventLog.Record(new string(GetStorageText((StringStorage*)((byte*)holder + 84))), ContextEventCode.ListUpdated);
 	}
 
 	[DebuggerStepThrough]
@@ -571,7 +571,7 @@ internal partial class Module1
 		// A zero count with a null pointer is allowed and writes nothing.
 		if (count != 0 && entries == null)
 		{
-			ThrowIteratorError();
+			ThrowInvalidState();
 		}
 		uint remaining = (uint)count;
 		NativeEntry* current = entries;
@@ -583,7 +583,7 @@ internal partial class Module1
 				// 2,147,483,640, which is below int.MaxValue (2,147,483,647).
 				uint chunk = remaining < 89478485u ? remaining : 89478485u;
 				uint bytes = chunk * 24u;
-				WriteRaw(stream, current, bytes);
+				WriteBytes(stream, current, bytes);
 				remaining -= chunk;
 				current = (NativeEntry*)((byte*)current + bytes);
 			}
@@ -596,9 +596,9 @@ internal partial class Module1
 				uint bytes = chunk * 24u;
 				// In this path a short write raises I/O error 3 and stops, and the remaining
 				// entries are not written.
-				if (WriteBytes(stream, current, bytes) != bytes)
+				if (ReadBytes(stream, current, bytes) != bytes)
 				{
-					RaiseIoError(3, 0);
+					ThrowArchiveException(3, 0);
 					return;
 				}
 				remaining -= chunk;
@@ -902,7 +902,7 @@ internal partial class Module1
 	internal unsafe static void SplitIntoBuffers(RefCountedHandle* source, char* delimiters, RefCountedHandle* first, RefCountedHandle* second, RefCountedHandle* third)
 	{
 		int index = 0;
-		char* token = TokenizeWide(GetStorageChars((StringStorage*)source), delimiters);
+		char* token = TokenizeWide(GetStorageText((StringStorage*)source), delimiters);
 		// Only the first three tokens are stored. Later tokens are read and dropped, and if there
 		// are fewer than three tokens the remaining outputs are left unchanged.
 		while (token != null)
@@ -1168,13 +1168,13 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool EqualsHandle(RefCountedHandle* first, RefCountedHandle* second)
 	{
-		return CompareChars(first, GetStorageChars((StringStorage*)second)) == 0;
+		return CompareText(first, GetStorageText((StringStorage*)second)) == 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool EqualsChars(RefCountedHandle* handle, char* text)
 	{
-		return CompareChars(handle, text) == 0;
+		return CompareText(handle, text) == 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1182,7 +1182,7 @@ internal partial class Module1
 	{
 		// This is the negation of EqualsChars.
 		int result;
-		if (CompareChars(handle, text) == 0)
+		if (CompareText(handle, text) == 0)
 		{
 			result = 0;
 		}

@@ -26,7 +26,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			Module1.a(holder, snapshot);
+			Module1.FillHolderSnapshot(holder, snapshot);
 		}
 		return snapshot;
 	}
@@ -36,7 +36,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			return Module1.n(holder);
+			return Module1.GetHolderKind(holder);
 		}
 		// -1 separates "no holder" from the kinds Untrack switches on.
 		return -1;
@@ -52,7 +52,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			return Module1.m(holder);
+			return Module1.GetHolderCount(holder);
 		}
 		return 0;
 	}
@@ -62,7 +62,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			return Module1.l(holder);
+			return Module1.GetHolderIndex(holder);
 		}
 		return 0;
 	}
@@ -72,7 +72,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			Module1.c(holder, value);
+			Module1.SetHolderIndex(holder, value);
 		}
 	}
 
@@ -81,7 +81,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			Module1.b(holder, value);
+			Module1.SetHolderFlag(holder, value);
 		}
 	}
 
@@ -113,7 +113,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			Module1.i(holder);
+			Module1.BeginHolderUpdate(holder);
 		}
 	}
 
@@ -122,7 +122,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			Module1.h(holder);
+			Module1.FlushHolderUpdate(holder);
 		}
 	}
 
@@ -131,7 +131,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			Module1.g(holder);
+			Module1.ResetHolder(holder);
 		}
 	}
 
@@ -140,7 +140,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			Module1.a(holder, mode);
+			Module1.SetHolderMode(holder, mode);
 		}
 	}
 
@@ -149,7 +149,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			Module1.a(holder, start, end);
+			Module1.SetHolderRange(holder, start, end);
 		}
 	}
 
@@ -158,7 +158,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			return Module1.f(holder);
+			return Module1.GetHolderSize(holder);
 		}
 		return 0uL;
 	}
@@ -196,7 +196,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			return Module1.e(holder);
+			return Module1.GetHolderLength(holder);
 		}
 		return 0;
 	}
@@ -206,7 +206,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			return Module1.a(holder, first, second);
+			return Module1.MergeHolderItems(holder, first, second);
 		}
 		return 0;
 	}
@@ -216,7 +216,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		NativeGcHandleHolder* holder = this.NativePointer;
 		if (holder != null)
 		{
-			return Module1.d(holder);
+			return Module1.ValidateHolder(holder);
 		}
 		return 0;
 	}

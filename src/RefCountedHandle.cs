@@ -14,12 +14,12 @@ internal struct RefCountedHandle
 	[SpecialName]
 	public unsafe static void AssignFrom(RefCountedHandle* target, RefCountedHandle* source)
 	{
-		Module1.khu(target, source);
+		Module1.AssignHandle(target, source);
 	}
 
 	[SpecialName]
 	public unsafe static void Dispose(RefCountedHandle* handle)
 	{
-		Module1.kpj(handle);
+		Module1.DestroyHandle(handle);
 	}
 }

@@ -21,7 +21,7 @@ internal class SessionHost : MarshalByRefObject, ISessionHost
 
 	public virtual void Open()
 	{
-		Module1.aga();
+		Module1.OpenSession();
 	}
 
 	/// <summary>
@@ -44,27 +44,27 @@ internal class SessionHost : MarshalByRefObject, ISessionHost
 
 	public virtual unsafe void SetOptionValue(int value)
 	{
-		Module1.b(*(int*)((byte*)NativeSession + 32), 33805u, 0u, value);
+		Module1.SendMessage((ActiveWindow*)*(int*)((byte*)NativeSession + 32), 33805u, 0u, value);
 	}
 
 	public virtual unsafe int GetStatus()
 	{
-		return Module1.h(NativeSession);
+		return Module1.GetSessionStatus(NativeSession);
 	}
 
 	public virtual unsafe int QueryByIndex(int index)
 	{
-		return Module1.d(NativeSession, index);
+		return Module1.GetObjectKindAt(NativeSession, index);
 	}
 
 	public virtual unsafe SettingsBlock GetSettings()
 	{
-		return Module1.f(NativeSession);
+		return Module1.GetSessionSettings(NativeSession);
 	}
 
 	public virtual unsafe void ApplySettings(SettingsBlock settings)
 	{
-		Module1.a(NativeSession, settings);
+		Module1.ApplySessionSettings(NativeSession, settings);
 	}
 
 	public virtual unsafe int Query(string name, ArrayList results)
@@ -73,14 +73,14 @@ internal class SessionHost : MarshalByRefObject, ISessionHost
 		{
 			// Four bytes, the size of RefCountedHandle. If a() throws, the finally block hands the
 			// block to v. A failed allocation passes a null name handle on.
-			RefCountedHandle* handle = (RefCountedHandle*)Module1.e(4u);
+			RefCountedHandle* handle = (RefCountedHandle*)Module1.AllocateMemory(4u);
 			bool constructed = false;
 			RefCountedHandle* nameHandle;
 			try
 			{
 				if (handle != null)
 				{
-					nameHandle = Module1.a((RefCountedHandle*)handle, name);
+					nameHandle = Module1.InitHandleFromString(handle, name);
 					constructed = true;
 				}
 				else
@@ -93,10 +93,10 @@ internal class SessionHost : MarshalByRefObject, ISessionHost
 			{
 				if (!constructed)
 				{
-					Module1.v(handle);
+					Module1.FreeMemory(handle);
 				}
 			}
-			return Module1.a(NativeSession, nameHandle, results);
+			return Module1.QuerySessionObjects(NativeSession, nameHandle, results);
 		}
 		return 0;
 	}
@@ -105,7 +105,7 @@ internal class SessionHost : MarshalByRefObject, ISessionHost
 	{
 		if (NativeSession != null)
 		{
-			Module1.a(NativeSession, level);
+			Module1.SetSessionLevel(NativeSession, level);
 		}
 	}
 
@@ -140,7 +140,7 @@ internal class SessionHost : MarshalByRefObject, ISessionHost
 			// After this, the proxy's members take their fallback paths.
 			proxy.NativePointer = null;
 			// Kinds other than 2, 4, 5 and 8 clear only NativePointer.
-			switch (Module1.n(holder))
+			switch (Module1.GetHolderKind(holder))
 			{
 			case 2:
 				((object)proxy as fka).a = null;

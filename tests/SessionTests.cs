@@ -106,7 +106,7 @@ public sealed class SessionTests : IDisposable
 	[InlineData(5, typeof(b4a))]
 	[InlineData(8, typeof(e4l))]
 	[InlineData(3, typeof(NativeProxy))]
-	public void TheProxyClassFollowsTheKind(int level, Type expected)
+	public unsafe void TheProxyClassFollowsTheKind(int level, Type expected)
 	{
 		host.SetLevel(level);
 		NativeProxy proxy = QueryOne("alpha");

@@ -1,0 +1,11 @@
+// Stands in for MFC's CWnd::Default (the MFC DLL): the window's default processing of the message it is
+// handling.
+
+internal unsafe partial class Module1
+{
+	/// <summary>The stand-in windows (stubs/Windows.cs) have no default processing: every message gives 0.</summary>
+	internal static int QueryWriterState(NativeWriterHandle* window)
+	{
+		return 0;
+	}
+}
