@@ -401,7 +401,7 @@ internal partial class Module1
 		BitSet* bits,
 		BitSet.BitByte* bitByte)
 	{
-		return TestBitInStorageAlt(bits, bitByte, (RefCountedHandle*)((nint)bits + 8));
+		return TestBitInStorage(bits, bitByte, (RefCountedHandle*)((nint)bits + 8));
 	}
 
     internal static unsafe int
@@ -680,7 +680,7 @@ internal partial class Module1
     internal static unsafe Entry*
 	CreateTextEntry(ushort* text)
 	{
-		return CreateEntryFromChars(text);
+		return CreateEntryFromText((char*)text);
 	}
 
     /// <summary>

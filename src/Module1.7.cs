@@ -281,8 +281,6 @@ internal partial class Module1
 		return entry;
 	}
 
-	internal unsafe static Entry* CreateEntryFromChars(ushort* text) => CreateEntryFromText((char*)text);
-
 	/// <summary>
 	/// The index is a list of maps; the first map whose name (+4) is key, or null.
 	/// </summary>
@@ -454,8 +452,6 @@ internal partial class Module1
 		byte* start = (byte*)GetStorageText((StringStorage*)storage);
 		return (byte*)bitByte >= start && (byte*)bitByte < start + GetStorageLength((StringStorage*)storage) * 2 ? 1 : 0;
 	}
-
-	internal unsafe static int TestBitInStorageAlt(BitSet* bits, BitSet.BitByte* bitByte, RefCountedHandle* storage) => TestBitInStorage(bits, bitByte, storage);
 
 	/// <summary>
 	/// A new default handle: a 4-byte block holding its reference count, 1.

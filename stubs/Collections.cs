@@ -24,17 +24,6 @@ internal unsafe partial class Module1
 	/// <summary>CPtrList::AddTail; returns the new node.</summary>
 	internal static void* AddTailNode(NativeAllocator* list, void* data) => InsertNodeAfter(list, null, data);
 
-	/// <summary>CPtrList::RemoveAt: unlinks the node and frees it.</summary>
-	internal static void RemoveNode(NativeAllocator* list, void* node)
-	{
-		int next = *(int*)node;
-		int previous = *(int*)((byte*)node + 4);
-		*(int*)(previous != 0 ? (byte*)previous : (byte*)list + 4) = next;
-		*(int*)(next != 0 ? (byte*)next + 4 : (byte*)list + 8) = previous;
-		*(int*)((byte*)list + 12) -= 1;
-		FreeRaw(node);
-	}
-
 	/// <summary>CPtrList::Find: the first node holding data, or null.</summary>
 	internal static NativeCursor* FindAllocatorNode(NativeAllocator* list, void* data)
 	{
