@@ -268,6 +268,20 @@ public sealed class SessionTests : IDisposable
 	}
 
 	[Fact]
+	public void TargetAndNamesRefuseIncompleteInputAndNullClearsTheTarget()
+	{
+		NativeProxy proxy = QueryOne("alpha");
+		proxy.SetTarget(Context("key"));
+		proxy.SetTarget(null);
+		Assert.Null(proxy.GetTarget());
+		ManagedContext partial = Context("key");
+		partial.SecondaryBounds = null;
+		Assert.Throws<NullReferenceException>(() => proxy.SetTarget(partial));
+		Assert.Throws<NullReferenceException>(() => proxy.SetNames(null));
+		Assert.DoesNotContain("alpha: ListUpdated", log.Lines);
+	}
+
+	[Fact]
 	public void NamesAreCopiedAndLogged()
 	{
 		NativeProxy proxy = QueryOne("alpha");
