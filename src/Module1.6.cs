@@ -19,7 +19,6 @@ internal partial class Module1
 	private static int cy0B73;
 	private static int eaxB73;
 	private static int bpmB73;
-	private static int sharedCharBuffer;
 
 	internal static unsafe ac0* GetDefaultAc0Instance()
 	{
@@ -67,11 +66,11 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The module's shared character buffer; null while none is set, so GetOrAllocateCharBuffer makes one.
+	/// The module keeps no shared character buffer, so this is null and GetOrAllocateCharBuffer makes one.
 	/// </summary>
 	internal static unsafe char* GetSharedCharBuffer()
 	{
-		return (char*)sharedCharBuffer;
+		return null;
 	}
 
 	internal static unsafe int GetE6kValue(e6k* value)
