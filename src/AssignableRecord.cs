@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using Microsoft.VisualC;
 
 /// <summary>
-/// Assignment forwards to Module1.a with the target first.
+/// Assignment forwards to Module1.AssignIterator with the target first.
 /// </summary>
 [MiscellaneousBits(64)]
 [NativeCppClass]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 internal partial class Module1
 {
 	/// <summary>
-	/// The result takes the table's owner word and its end position; when begin lies past end, ak
+	/// The result takes the table's owner word and its end position; when begin lies past end, ThrowInvalidState
 	/// is called before the result is filled.
 	/// </summary>
 	internal static unsafe NativeRegionRef* MakeRangeView(NativeRegionTable* table, NativeRegionRef* result)
@@ -110,8 +110,8 @@ internal partial class Module1
 
 	internal static unsafe void ClearAndFree(NativeRegionTable* table)
 	{
-		// Storage is handed to v only when begin is set, and all three slots are then zeroed, so a
-		// second call skips v.
+		// Storage is handed to FreeMemory only when begin is set, and all three slots are then zeroed, so a
+		// second call skips FreeMemory.
 		uint first = (uint)*(int*)((byte*)table + 12);
 		if (first != 0u)
 		{
@@ -193,7 +193,7 @@ internal partial class Module1
 	{
 		*(int*)result = 0;
 		// The position must lie between the owner's begin and end, inclusive; a null owner or an
-		// out-of-range position reaches ak.
+		// out-of-range position reaches ThrowInvalidState.
 		if (state == null || (uint)*(int*)((byte*)state + 12) > (uint)position || !((uint)position <= (uint)*(int*)((byte*)state + 16)))
 		{
 			ThrowInvalidState();
@@ -284,7 +284,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Both sides must share the same nonzero owner or ak is called. The result is in slots, so
+	/// Both sides must share the same nonzero owner or ThrowInvalidState is called. The result is in slots, so
 	/// positions 8 bytes apart give 2.
 	/// </summary>
 	internal static unsafe int GetDistance(guk* left, guk* right)
@@ -772,7 +772,7 @@ internal partial class Module1
 
 	internal static unsafe char* GetOrAllocateCharBuffer()
 	{
-		// AllocateCharBuffer runs only when bkr returns null.
+		// AllocateCharBuffer runs only when GetSharedCharBuffer returns null.
 		char* buffer = GetSharedCharBuffer();
 		if (buffer != null)
 		{
@@ -886,7 +886,7 @@ internal partial class Module1
 	internal static unsafe ushort* GetF56ElementAt(f56* array, int index)
 	{
 		// Elements are 2 bytes from the base at +4, and the count is at +8, so index 3 reads base
-		// + 6. An out-of-range index calls at and returns null.
+		// + 6. An out-of-range index calls ThrowInvalidState and returns null.
 		if (index >= 0 && index < *(int*)((byte*)array + 8))
 		{
 			return (ushort*)(index * 2 + *(int*)((byte*)array + 4));
@@ -969,7 +969,7 @@ internal partial class Module1
 	internal static unsafe void* ReleaseDikWithFlag(dik* value, uint flags)
 	{
 		DestroyHandle((RefCountedHandle*)value);
-		// Bit 0 of flags decides whether v also receives the object itself; the pointer is
+		// Bit 0 of flags decides whether FreeMemory also receives the object itself; the pointer is
 		// returned either way.
 		if ((flags & 1u) != 0u)
 		{
@@ -981,7 +981,7 @@ internal partial class Module1
 	internal static unsafe int GetEaxCountIfLocked(NativeFlagsA* flags)
 	{
 		int count = 0;
-		// ac is called only on the path where l(0) returned nonzero; otherwise the count stays 0.
+		// LeaveModuleLock is called only on the path where TryEnterModuleLock(0) returned nonzero; otherwise the count stays 0.
 		if (TryEnterModuleLock(0) != 0)
 		{
 			count = GetItemCount(*(int*)((byte*)flags + 112));
@@ -1014,7 +1014,7 @@ internal partial class Module1
 
 	internal static unsafe void UnlockEax(NativeFlagsA* flags)
 	{
-		// au and ac run only when l(0) returns nonzero.
+		// ClearHeldItems and LeaveModuleLock run only when TryEnterModuleLock(0) returns nonzero.
 		if (TryEnterModuleLock(0) != 0)
 		{
 			ClearHeldItems(flags);
@@ -1035,7 +1035,7 @@ internal partial class Module1
 	internal static unsafe void* ReleaseGchWithFlag(gch* value, uint flags)
 	{
 		DestroyHandle((RefCountedHandle*)value);
-		// Same flag rule as ReleaseDikWithFlag: bit 0 adds the call to v after kpj.
+		// Same flag rule as ReleaseDikWithFlag: bit 0 adds the call to FreeMemory after DestroyHandle.
 		if ((flags & 1u) != 0u)
 		{
 			FreeMemory((void*)value);
@@ -1067,7 +1067,7 @@ internal partial class Module1
 	internal static unsafe int SetEaxValue(NativeFlagsA* flags, int value)
 	{
 		SendMessage((ActiveWindow*)*(int*)((byte*)flags + 32), 33833u, 0u, value);
-		// The result is always 1, whatever b returns.
+		// The result is always 1, whatever SendMessage returns.
 		return 1;
 	}
 
@@ -1083,7 +1083,7 @@ internal partial class Module1
 
 	internal static unsafe int ComputeBpmResult(bpm* value, NativeSeekOrigin* origin)
 	{
-		// The value is -1 when kpk returns -1; otherwise ~(-1) gives 0.
+		// The value is -1 when QueryWriterState returns -1; otherwise ~(-1) gives 0.
 		int result = -1;
 		if (QueryWriterState((NativeWriterHandle*)value) != -1)
 		{
@@ -1094,7 +1094,7 @@ internal partial class Module1
 
 	internal static unsafe dnk* AssignDnk(dnk* target, dnk* source)
 	{
-		// Self-assignment returns at once, without passing the fields through kir.
+		// Self-assignment returns at once, without passing the fields through AssignHandle.
 		if (target == source)
 		{
 			return target;
@@ -1114,7 +1114,7 @@ internal partial class Module1
 
 	internal static unsafe int AreDnkFieldsEqual(dnk* left, dnk* right)
 	{
-		// The result is 1 only when khy returns 0 for all four handle pairs, and the checks stop
+		// The result is 1 only when CompareText returns 0 for all four handle pairs, and the checks stop
 		// at the first mismatch.
 		if (CompareText((RefCountedHandle*)((byte*)left + 4), GetStorageText((StringStorage*)((byte*)right + 4))) == 0
 			&& CompareText((RefCountedHandle*)((byte*)left + 8), GetStorageText((StringStorage*)((byte*)right + 8))) == 0
@@ -1133,7 +1133,7 @@ internal partial class Module1
 
 	internal static unsafe void SetCckField24(cck* target, hes value)
 	{
-		// The field at +24 is written only between c and b on the object at +28.
+		// The field at +24 is written only between AcquireLock and ReleaseLock on the object at +28.
 		NativeLock* guard = (NativeLock*)((byte*)target + 28);
 		AcquireLock(guard);
 		*(int*)((byte*)target + 24) = (int)value;
@@ -1151,7 +1151,7 @@ internal partial class Module1
 
 	internal static void CheckNegativeThrow(int result)
 	{
-		// Only negative results reach a; zero and positive values are ignored.
+		// Only negative results reach ThrowHResult; zero and positive values are ignored.
 		if (result < 0)
 		{
 			ThrowHResult(result);
@@ -1163,7 +1163,7 @@ internal partial class Module1
 	{
 		int handle = *(int*)source;
 		*(int*)target = handle;
-		// b is called on handle + 8 only for a nonzero handle, so copying an empty handle leaves
+		// InterlockedIncrement is called on handle + 8 only for a nonzero handle, so copying an empty handle leaves
 		// the target as zero.
 		if (handle != 0)
 		{
@@ -1192,7 +1192,7 @@ internal partial class Module1
 	internal static unsafe fze* AssignFze(fze* target, fze* source)
 	{
 		ClearStatus((NativeStatusCode*)target);
-		// A negative result from the copy is passed to a; the target is returned on every other
+		// A negative result from the copy is passed to ThrowHResult; the target is returned on every other
 		// result.
 		int result = CopyStatus((NativeStatusCode*)target, (NativeStatusCode*)source);
 		if (result < 0)

@@ -4,7 +4,7 @@ internal static partial class Module1
 {
 	/// <summary>
 	/// Takes the node the cursor points at, moves the cursor to that node's first word (the next
-	/// link) and returns the payload 8 bytes in. An empty cursor goes to at() before anything is
+	/// link) and returns the payload 8 bytes in. An empty cursor goes to ThrowInvalidState() before anything is
 	/// read.
 	/// </summary>
 	internal static unsafe n9** DetachFirstNode(g5u* list, NativeCursor** cursor)
@@ -40,7 +40,7 @@ internal static partial class Module1
 		ReleaseAllNodes((NativeAllocator*)list);
 	}
 	/// <summary>
-	/// Writes count records of 20 bytes each. A nonzero count with null records goes to at(); a
+	/// Writes count records of 20 bytes each. A nonzero count with null records goes to ThrowInvalidState(); a
 	/// zero count writes nothing.
 	/// </summary>
 	internal static unsafe void CopyRecords(NativeStreamState* stream, acg* records, int count)
@@ -53,7 +53,7 @@ internal static partial class Module1
 		acg* current;
 		uint chunk;
 		uint byteCount;
-		// Bit 0 of the word at stream+24 picks the path. The first path ignores what kua returns;
+		// Bit 0 of the word at stream+24 picks the path. The first path ignores what WriteBytes returns;
 		// the second checks every chunk.
 		if ((*(int*)((byte*)stream + 24) & 1) == 0)
 		{
@@ -98,7 +98,7 @@ internal static partial class Module1
 					chunk = 107374182u;
 				}
 				byteCount = chunk * 20;
-				// On a short write, kjw(3, 0) runs and the remaining chunks are skipped.
+				// On a short write, ThrowArchiveException(3, 0) runs and the remaining chunks are skipped.
 				if (ReadBytes(stream, (void*)current, byteCount) != byteCount)
 				{
 					ThrowArchiveException(3, 0);
@@ -122,7 +122,7 @@ internal static partial class Module1
 		return target;
 	}
 	/// <summary>
-	/// Ints are copied directly. Handle fields go through kir.
+	/// Ints are copied directly. Handle fields go through AssignHandle.
 	/// </summary>
 	internal static unsafe void CopyRecordFields(ciw* target, ciw* source)
 	{
@@ -207,7 +207,7 @@ internal static partial class Module1
 		AssignHandle((RefCountedHandle*)((byte*)target + 4), (RefCountedHandle*)((byte*)source + 4));
 	}
 	/// <summary>
-	/// A zero result from knt means the strings match.
+	/// A zero result from CompareText means the strings match.
 	/// </summary>
 	internal static unsafe int SingleEquals(ah8* left, ah8* right)
 	{
@@ -374,7 +374,7 @@ internal static partial class Module1
 		return 0;
 	}
 	/// <summary>
-	/// A null device still calls b(), with no argument.
+	/// A null device still calls ReportMissingDevice(), with no argument.
 	/// </summary>
 	internal static unsafe void ReleaseDevice(fdf* device)
 	{
@@ -442,7 +442,7 @@ internal static partial class Module1
 		{
 			return (cdm)2;
 		}
-		// A null buffer goes to b(device) instead of being stored.
+		// A null buffer goes to ReleaseDeviceEntry(device) instead of being stored.
 		if (0 == (nint)buffer)
 		{
 			ReleaseDeviceEntry(device);

@@ -594,8 +594,8 @@ internal partial class Module1
 			{
 				uint chunk = remaining < 89478485u ? remaining : 89478485u;
 				uint bytes = chunk * 24u;
-				// In this path a short write raises I/O error 3 and stops, and the remaining
-				// entries are not written.
+				// In this path a short read raises I/O error 3 and stops, and the remaining
+				// entries are not read.
 				if (ReadBytes(stream, current, bytes) != bytes)
 				{
 					ThrowArchiveException(3, 0);

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using Microsoft.VisualC;
 
 /// <summary>
-/// A four-byte native wrapper that forwards assignment to khu and disposal to kpj.
+/// A four-byte native wrapper that forwards assignment to AssignHandle and disposal to DestroyHandle.
 /// </summary>
 [NativeCppClass]
 [StructLayout(LayoutKind.Sequential, Size = 4)]

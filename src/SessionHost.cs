@@ -71,8 +71,8 @@ internal class SessionHost : MarshalByRefObject, ISessionHost
 	{
 		if (NativeSession != null)
 		{
-			// Four bytes, the size of RefCountedHandle. If a() throws, the finally block hands the
-			// block to v. A failed allocation passes a null name handle on.
+			// Four bytes, the size of RefCountedHandle. If InitHandleFromString() throws, the finally block hands the
+			// block to FreeMemory. A failed allocation passes a null name handle on.
 			RefCountedHandle* handle = (RefCountedHandle*)Module1.AllocateMemory(4u);
 			bool constructed = false;
 			RefCountedHandle* nameHandle;
