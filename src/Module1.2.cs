@@ -47,7 +47,7 @@ internal partial class Module1
 		{
 			ThrowInvalidState();
 		}
-		return *(int*)((byte*)left + 4) != *(int*)((byte*)right + 4);
+		return *(int*)((byte*)left + 4) == *(int*)((byte*)right + 4);
 	}
 
 	internal static unsafe void ReleaseHandle(gg7* node)
@@ -58,7 +58,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IsSameIterator(RefCountedHandle* left, RefCountedHandle* right)
 	{
-		return CompareText(left, GetStorageText((StringStorage*)right)) != 0;
+		return CompareText(left, GetStorageText((StringStorage*)right)) == 0;
 	}
 
 	/// <summary>

@@ -999,9 +999,10 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// Assigning a builder to itself does nothing. Otherwise the source's key is opened again into
-    /// this builder, using the configured access or DefaultAccess when it is 0. A failed open
-    /// releases this builder, so its key and event fields are cleared.
+    /// Assigning a builder to itself does nothing. Otherwise this builder's own key and event are
+    /// released, then the source's key is opened again into it, using the configured access or
+    /// DefaultAccess when it is 0. A failed open releases this builder, so its key and event fields
+    /// are cleared.
     /// </summary>
     internal static StringBuilderNative* AssignBuilder(StringBuilderNative* builder, StringBuilderNative* source)
     {
@@ -1019,6 +1020,7 @@ internal unsafe partial class Module1
                 access = DefaultAccess;
             }
 
+            ReleaseBuilder(builder);
             result = OpenRegistryKey((CharBuffer*)(*(int*)((nint)source + 8)), null, 0, access | 983103, (CharBuffer**)((nint)builder + 8));
             *(int*)((nint)builder + 4) = result;
             if (result != 0)

@@ -283,7 +283,7 @@ internal partial class Module1
     internal static unsafe int
 	IsBucketEmpty(Bucket* bucket)
 	{
-		return !IsStorageEmpty((StringStorage*)bucket) ? 1 : 0;
+		return IsStorageEmpty((StringStorage*)bucket) ? 1 : 0;
 	}
 
     /// <summary>
