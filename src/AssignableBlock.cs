@@ -12,6 +12,6 @@ internal struct AssignableBlock
 	[SpecialName]
 	public unsafe static void AssignFrom(AssignableBlock* target, AssignableBlock* source)
 	{
-		Module1.AssignIterator((d3h*)target, (d3h*)source);
+		Module1.AssignIterator((HolderSlotAllocator*)target, (HolderSlotAllocator*)source);
 	}
 }

@@ -12,6 +12,6 @@ internal struct AssignableRecord
 	[SpecialName]
 	public unsafe static void AssignFrom(AssignableRecord* target, AssignableRecord* source)
 	{
-		Module1.AssignIterator((d3h*)target, (d3h*)source);
+		Module1.AssignIterator((HolderSlotAllocator*)target, (HolderSlotAllocator*)source);
 	}
 }

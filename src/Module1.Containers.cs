@@ -102,11 +102,11 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void*
 	PopNode(
-		NativeAllocator* allocator,
+		NativePtrList* allocator,
 		NativeCursor** position)
 	{
-        NativeAllocator.ListNode* node;
-		node = (NativeAllocator.ListNode*)*(int*)position;
+        NativePtrList.ListNode* node;
+		node = (NativePtrList.ListNode*)*(int*)position;
 		if (node == null)
 		{
 			ThrowInvalidState();
@@ -117,7 +117,7 @@ internal partial class Module1
 
     internal static unsafe void**
 	NodeNextSlot(
-		NativeAllocator* allocator,
+		NativePtrList* allocator,
 		NativeCursor* position)
 	{
 		if (position == null)
@@ -130,13 +130,13 @@ internal partial class Module1
     internal static unsafe void
 	ClearListHead(ListHead* head)
 	{
-		ReleaseAllNodes((NativeAllocator*)head);
+		ReleaseAllNodes((NativePtrList*)head);
 	}
 
     internal static unsafe void
 	ClearSetHead(SetHead* head)
 	{
-		ReleaseAllNodes((NativeAllocator*)head);
+		ReleaseAllNodes((NativePtrList*)head);
 	}
 
     internal static unsafe Table*
@@ -225,13 +225,13 @@ internal partial class Module1
 	{
         NativeCursor* cursor;
         int found;
-        NativeAllocator.ListNode* node;
+        NativePtrList.ListNode* node;
         found = 0;
 		PrepareContainer(container);
 		cursor = (NativeCursor*)*(int*)((nint)container + 8);
 		while (cursor != null)
 		{
-			node = (NativeAllocator.ListNode*)((nint)cursor);
+			node = (NativePtrList.ListNode*)((nint)cursor);
 			cursor = (NativeCursor*)*(int*)cursor;
 			if (TableKeyEquals((Table*)*(int*)((nint)node + 8), table) != 0)
 			{
@@ -247,8 +247,8 @@ internal partial class Module1
 		SetHead* head,
 		NativeCursor** position)
 	{
-        NativeAllocator.ListNode* node;
-		node = (NativeAllocator.ListNode*)*(int*)position;
+        NativePtrList.ListNode* node;
+		node = (NativePtrList.ListNode*)*(int*)position;
 		if (node == null)
 		{
 			ThrowInvalidState();
@@ -270,7 +270,7 @@ internal partial class Module1
     internal static unsafe NativeCursor*
 	InsertSetNode(SetHead* head, NativeCursor* position, Table* table)
 	{
-		return InsertNodeAfter((NativeAllocator*)head, position, (void*)table);
+		return InsertNodeAfter((NativePtrList*)head, position, (void*)table);
 	}
 
     internal static unsafe TimeSpan*
@@ -367,7 +367,7 @@ internal partial class Module1
     internal static unsafe void
 	ResetCache(Cache* cache)
 	{
-		ResetNativeList((NativeList*)cache);
+		ResetNativeList((NativeStringMap*)cache);
 	}
 
     internal static unsafe void
@@ -410,7 +410,7 @@ internal partial class Module1
 		char* key,
 		Bucket** bucket)
 	{
-		return LookupNativeList((NativeList*)cache, key, (void**)bucket);
+		return LookupNativeList((NativeStringMap*)cache, key, (void**)bucket);
 	}
 
     internal static unsafe void
@@ -899,9 +899,9 @@ internal partial class Module1
     /// 0x80000000 gives 2^32, which is too large and goes to ThrowOnError. Sizes up to 128 bytes
     /// (64 characters) use the inline storage at offset 4; anything larger is heap-allocated.
     /// </summary>
-    internal static unsafe CharBuffer2*
+    internal static unsafe WideBuffer*
 	InitWideBuffer(
-		CharBuffer2* buffer,
+		WideBuffer* buffer,
 		uint count)
 	{
 		*(int*)buffer = 0;
@@ -928,7 +928,7 @@ internal partial class Module1
 	}
 
     internal static unsafe void
-	DisposeWideBuffer(CharBuffer2* buffer)
+	DisposeWideBuffer(WideBuffer* buffer)
 	{
 		if (!(*(int*)buffer == (nint)buffer + 4))
 		{
@@ -937,7 +937,7 @@ internal partial class Module1
 	}
 
     internal static unsafe char*
-	GetWideBufferData(CharBuffer2* buffer)
+	GetWideBufferData(WideBuffer* buffer)
 	{
 		return (char*)*(int*)buffer;
 	}
@@ -977,7 +977,7 @@ internal partial class Module1
 
     internal static unsafe char*
 	ReserveWideBuffer(
-		CharBuffer2* buffer,
+		WideBuffer* buffer,
 		uint count)
 	{
         uint size = default;
@@ -1003,7 +1003,7 @@ internal partial class Module1
 	}
 
     internal static unsafe void
-	FreeWideBufferData(CharBuffer2* buffer)
+	FreeWideBufferData(WideBuffer* buffer)
 	{
 		FreeRaw((void*)*(int*)buffer);
 	}
@@ -1026,7 +1026,7 @@ internal partial class Module1
 
     internal static unsafe char*
 	EnsureWideBuffer(
-		CharBuffer2* buffer,
+		WideBuffer* buffer,
 		uint size)
 	{
 		if (size > 128u)
@@ -1060,7 +1060,7 @@ internal partial class Module1
 
     internal static unsafe void
 	AllocateWideBuffer(
-		CharBuffer2* buffer,
+		WideBuffer* buffer,
 		uint size)
 	{
         char* memory;
@@ -1307,13 +1307,13 @@ internal partial class Module1
     internal static unsafe void
 	ReleaseWrapper(Wrapper* wrapper)
 	{
-		ReleaseAllNodes((NativeAllocator*)wrapper);
+		ReleaseAllNodes((NativePtrList*)wrapper);
 	}
 
     internal static unsafe void
 	ReleaseHandle(Handle* handle)
 	{
-		ReleaseAllNodes((NativeAllocator*)handle);
+		ReleaseAllNodes((NativePtrList*)handle);
 	}
 
     /// <summary>
@@ -1580,7 +1580,7 @@ internal partial class Module1
 		Chunk* chunk)
 	{
 		NativeCursor* position;
-		position = FindAllocatorNode((NativeAllocator*)wrapper, (void*)chunk);
+		position = FindAllocatorNode((NativePtrList*)wrapper, (void*)chunk);
 		return position;
 	}
 }

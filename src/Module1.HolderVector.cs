@@ -31,7 +31,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsSameHandle(guk* left, guk* right)
+	internal static unsafe bool IsSameHandle(RegionIterator* left, RegionIterator* right)
 	{
 		uint owner = (uint)*(int*)left;
 		int hasOwner;
@@ -50,7 +50,7 @@ internal partial class Module1
 		return *(int*)((byte*)left + 4) == *(int*)((byte*)right + 4);
 	}
 
-	internal static unsafe void ReleaseHandle(gg7* node)
+	internal static unsafe void ReleaseHandle(HolderObjectRef* node)
 	{
 		FreeMemory((void*)*(int*)node);
 	}
@@ -143,7 +143,7 @@ internal partial class Module1
 		return (NativeGcHandleHolder**)((byte*)destination + count * 4u);
 	}
 
-	internal static unsafe gg7* AllocateNode(gg7* node, d3h* allocator)
+	internal static unsafe HolderObjectRef* AllocateNode(HolderObjectRef* node, HolderSlotAllocator* allocator)
 	{
 		void* block = AllocateMemory(4u);
 		SlotPointer* created;
@@ -173,18 +173,18 @@ internal partial class Module1
 		return node;
 	}
 
-	internal static unsafe void ReleaseNodeHandle(esk* node)
+	internal static unsafe void ReleaseNodeHandle(HolderObjectHandle* node)
 	{
 		FreeMemory((void*)*(int*)node);
 	}
 
-	internal static unsafe d3h* PassThroughIterator(d3h* iterator)
+	internal static unsafe HolderSlotAllocator* PassThroughIterator(HolderSlotAllocator* iterator)
 	{
 		return iterator;
 	}
 
 	[SpecialName]
-	internal static unsafe d3h* AssignIterator(d3h* target, d3h* source)
+	internal static unsafe HolderSlotAllocator* AssignIterator(HolderSlotAllocator* target, HolderSlotAllocator* source)
 	{
 		return target;
 	}
@@ -204,7 +204,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsSameHandleChecked(guk* left, guk* right)
+	internal static unsafe bool IsSameHandleChecked(RegionIterator* left, RegionIterator* right)
 	{
 		uint owner = (uint)*(int*)left;
 		int hasOwner;
@@ -229,7 +229,7 @@ internal partial class Module1
 		return 1073741823u;
 	}
 
-	internal static unsafe esk* AllocateNodeHandle(esk* node, d3h* allocator)
+	internal static unsafe HolderObjectHandle* AllocateNodeHandle(HolderObjectHandle* node, HolderSlotAllocator* allocator)
 	{
 		void* block = AllocateMemory(4u);
 		SlotPointer* created;
@@ -259,7 +259,7 @@ internal partial class Module1
 		return node;
 	}
 
-	internal static unsafe void DeallocateBlock(d3h* allocator, NativeGcHandleHolder** block, uint count)
+	internal static unsafe void DeallocateBlock(HolderSlotAllocator* allocator, NativeGcHandleHolder** block, uint count)
 	{
 		FreeMemory((void*)block);
 	}
@@ -269,7 +269,7 @@ internal partial class Module1
 		FreeMemory((void*)block);
 	}
 
-	internal static unsafe guk* InitSpan(guk* result, NativeGcHandleHolder** position, AllocatorState* state)
+	internal static unsafe RegionIterator* InitSpan(RegionIterator* result, NativeGcHandleHolder** position, AllocatorState* state)
 	{
 		*(int*)result = 0;
 		// The same bounds rule as InitIteratorRange applies: the position must lie within begin
@@ -287,7 +287,7 @@ internal partial class Module1
 	/// Both sides must share the same nonzero owner or ThrowInvalidState is called. The result is in slots, so
 	/// positions 8 bytes apart give 2.
 	/// </summary>
-	internal static unsafe int GetDistance(guk* left, guk* right)
+	internal static unsafe int GetDistance(RegionIterator* left, RegionIterator* right)
 	{
 		uint owner = (uint)*(int*)left;
 		int hasOwner;
@@ -318,7 +318,7 @@ internal partial class Module1
 		return value;
 	}
 
-	internal static unsafe uint GetMaxAllocation(d3h* allocator)
+	internal static unsafe uint GetMaxAllocation(HolderSlotAllocator* allocator)
 	{
 		// This is the same limit as GetMaxSize.
 		return 1073741823u;
@@ -346,11 +346,11 @@ internal partial class Module1
 		return end;
 	}
 
-	internal static unsafe void NoOpDestroyRange(NativeGcHandleHolder** first, NativeGcHandleHolder** last, d3h* allocator)
+	internal static unsafe void NoOpDestroyRange(NativeGcHandleHolder** first, NativeGcHandleHolder** last, HolderSlotAllocator* allocator)
 	{
 	}
 
-	internal static unsafe void FillNTimes(NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value, d3h* allocator)
+	internal static unsafe void FillNTimes(NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value, HolderSlotAllocator* allocator)
 	{
 		uint remaining = count;
 		NativeGcHandleHolder** cursor = destination;
@@ -412,7 +412,7 @@ internal partial class Module1
 		return start;
 	}
 
-	internal static unsafe ChunkRef* PassThroughDx8(ChunkRef* chunk, d3h* allocator)
+	internal static unsafe ChunkRef* PassThroughDx8(ChunkRef* chunk, HolderSlotAllocator* allocator)
 	{
 		return chunk;
 	}
@@ -444,11 +444,11 @@ internal partial class Module1
 		return end;
 	}
 
-	internal static unsafe void NoOpDestroyPolicy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, d3h* allocator, SlotCursor cursor)
+	internal static unsafe void NoOpDestroyPolicy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, HolderSlotAllocator* allocator, SlotCursor cursor)
 	{
 	}
 
-	internal static unsafe void FillNTimesPolicy(NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value, d3h* allocator, SlotCursor cursor, AllocatorTag tag)
+	internal static unsafe void FillNTimesPolicy(NativeGcHandleHolder** destination, uint count, NativeGcHandleHolder** value, HolderSlotAllocator* allocator, SlotCursor cursor, AllocatorTag tag)
 	{
 		uint remaining = count;
 		NativeGcHandleHolder** position = destination;
@@ -464,7 +464,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe NativeGcHandleHolder** UninitCopyBackwardAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, d3h* allocator)
+	internal static unsafe NativeGcHandleHolder** UninitCopyBackwardAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator)
 	{
 		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
@@ -528,7 +528,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe NativeGcHandleHolder** UninitCopyForwardGcy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, d3h* allocator, SlotCopy copy, AllocatorTag tag)
+	internal static unsafe NativeGcHandleHolder** UninitCopyForwardGcy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator, SlotCopy copy, AllocatorTag tag)
 	{
 		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
@@ -574,7 +574,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe NativeGcHandleHolder** UninitCopyForwardAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, d3h* allocator)
+	internal static unsafe NativeGcHandleHolder** UninitCopyForwardAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator)
 	{
 		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
@@ -600,7 +600,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe NativeGcHandleHolder** UninitCopyForwardHqj(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, d3h* allocator, SlotCursor cursor, AllocatorTag tag)
+	internal static unsafe NativeGcHandleHolder** UninitCopyForwardHqj(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator, SlotCursor cursor, AllocatorTag tag)
 	{
 		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
@@ -612,12 +612,12 @@ internal partial class Module1
 		return end;
 	}
 
-	internal static unsafe ac0* GetDefaultAc0()
+	internal static unsafe NativeTypeTag* GetDefaultAc0()
 	{
 		return GetDefaultAc0Instance();
 	}
 
-	internal static unsafe b73* GetB73FromCrm(crm* value)
+	internal static unsafe NativeTypeDescriptor* GetB73FromCrm(crm* value)
 	{
 		return GetCrmB73Instance();
 	}
@@ -630,12 +630,12 @@ internal partial class Module1
 	{
 	}
 
-	internal static unsafe ac0* GetAc0Fallback()
+	internal static unsafe NativeTypeTag* GetAc0Fallback()
 	{
 		return GetFallbackAc0Instance();
 	}
 
-	internal static unsafe b73* GetB73FromB18(b18* value)
+	internal static unsafe NativeTypeDescriptor* GetB73FromB18(b18* value)
 	{
 		return GetB18B73Instance();
 	}
@@ -645,12 +645,12 @@ internal partial class Module1
 		return 1;
 	}
 
-	internal static unsafe ac0* GetAc0Secondary()
+	internal static unsafe NativeTypeTag* GetAc0Secondary()
 	{
 		return GetFallbackAc0Instance();
 	}
 
-	internal static unsafe b73* GetB73FromDxo(dxo* value)
+	internal static unsafe NativeTypeDescriptor* GetB73FromDxo(dxo* value)
 	{
 		return GetDxoB73Instance();
 	}
@@ -712,7 +712,7 @@ internal partial class Module1
 	/// length of 10 gives 5 chars, a capacity of 6, a 12-byte allocation and a terminator at index
 	/// 5.
 	/// </summary>
-	internal static unsafe char* CreateCharBufferCopy(c5y* source)
+	internal static unsafe char* CreateCharBufferCopy(ByteCountedString* source)
 	{
 		uint byteLength = (uint)*(int*)source;
 		if (byteLength != 0u && *(int*)((byte*)source + 4) != 0)
@@ -786,17 +786,17 @@ internal partial class Module1
 		return GetE6kValue(value);
 	}
 
-	internal static unsafe ha8* GetHa8Instance()
+	internal static unsafe ThreadInfo* GetHa8Instance()
 	{
-		return (ha8*)*(int*)((byte*)GetThreadData() + 64);
+		return (ThreadInfo*)*(int*)((byte*)GetThreadData() + 64);
 	}
 
-	internal static unsafe void SetHa8Field40(ha8* target, int value)
+	internal static unsafe void SetHa8Field40(ThreadInfo* target, int value)
 	{
 		*(int*)((byte*)target + 40) = value;
 	}
 
-	internal static unsafe void SetHa8Field44(ha8* target, int value)
+	internal static unsafe void SetHa8Field44(ThreadInfo* target, int value)
 	{
 		*(int*)((byte*)target + 44) = value;
 	}
@@ -821,12 +821,12 @@ internal partial class Module1
 		dxa = value;
 	}
 
-	internal static unsafe b73* GetB73FromCy0(NativeContextBlock* block)
+	internal static unsafe NativeTypeDescriptor* GetB73FromCy0(NativeContextBlock* block)
 	{
 		return GetCy0B73Instance();
 	}
 
-	internal static unsafe ac0* GetAc0Ad()
+	internal static unsafe NativeTypeTag* GetAc0Ad()
 	{
 		return GetAdAc0Instance();
 	}
@@ -868,22 +868,22 @@ internal partial class Module1
 		return 3u;
 	}
 
-	internal static unsafe int GetBwiField8(NativeQueue* queue)
+	internal static unsafe int GetBwiField8(NativeByteArray* queue)
 	{
 		return *(int*)((byte*)queue + 8);
 	}
 
-	internal static unsafe byte* GetBwiBytePointer(NativeQueue* queue)
+	internal static unsafe byte* GetBwiBytePointer(NativeByteArray* queue)
 	{
 		return (byte*)*(int*)((byte*)queue + 4);
 	}
 
-	internal static unsafe int GetF56Count(f56* array)
+	internal static unsafe int GetF56Count(NativeWordArray* array)
 	{
 		return *(int*)((byte*)array + 8);
 	}
 
-	internal static unsafe ushort* GetF56ElementAt(f56* array, int index)
+	internal static unsafe ushort* GetF56ElementAt(NativeWordArray* array, int index)
 	{
 		// Elements are 2 bytes from the base at +4, and the count is at +8, so index 3 reads base
 		// + 6. An out-of-range index calls ThrowInvalidState and returns null.
@@ -895,7 +895,7 @@ internal partial class Module1
 		return null;
 	}
 
-	internal static unsafe int AppendF56Element(f56* array, ushort value)
+	internal static unsafe int AppendF56Element(NativeWordArray* array, ushort value)
 	{
 		// The returned index is the count before the append.
 		int index = *(int*)((byte*)array + 8);
@@ -903,7 +903,7 @@ internal partial class Module1
 		return index;
 	}
 
-	internal static unsafe ushort* GetF56ElementPointer(f56* array, int index)
+	internal static unsafe ushort* GetF56ElementPointer(NativeWordArray* array, int index)
 	{
 		if (index >= 0 && index < *(int*)((byte*)array + 8))
 		{
@@ -945,12 +945,12 @@ internal partial class Module1
 		return (char*)((byte*)buffer + 8);
 	}
 
-	internal static unsafe ac0* GetDefaultAc0Alt()
+	internal static unsafe NativeTypeTag* GetDefaultAc0Alt()
 	{
 		return GetDefaultAc0Instance();
 	}
 
-	internal static unsafe b73* GetB73FromEax(NativeFlagsA* flags)
+	internal static unsafe NativeTypeDescriptor* GetB73FromEax(NativeFlagsA* flags)
 	{
 		return GetEaxB73Instance();
 	}
@@ -1076,16 +1076,16 @@ internal partial class Module1
 		return GetFirstItemIndex(*(int*)((byte*)flags + 108));
 	}
 
-	internal static unsafe b73* GetB73FromBpm(bpm* value)
+	internal static unsafe NativeTypeDescriptor* GetB73FromBpm(bpm* value)
 	{
 		return GetBpmB73Instance();
 	}
 
-	internal static unsafe int ComputeBpmResult(bpm* value, NativeSeekOrigin* origin)
+	internal static unsafe int ComputeBpmResult(bpm* value, NativeCreateStruct* origin)
 	{
 		// The value is -1 when QueryWriterState returns -1; otherwise ~(-1) gives 0.
 		int result = -1;
-		if (QueryWriterState((NativeWriterHandle*)value) != -1)
+		if (QueryWriterState((NativeWindowObject*)value) != -1)
 		{
 			result = ~result;
 		}
@@ -1159,7 +1159,7 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	internal static unsafe fmj* AssignFmj(fmj* target, fmj* source)
+	internal static unsafe CountedReference* AssignFmj(CountedReference* target, CountedReference* source)
 	{
 		int handle = *(int*)source;
 		*(int*)target = handle;
@@ -1172,7 +1172,7 @@ internal partial class Module1
 		return target;
 	}
 
-	internal static unsafe void ReleaseFmj(fmj* value)
+	internal static unsafe void ReleaseFmj(CountedReference* value)
 	{
 		uint handle = (uint)*(int*)value;
 		if (handle != 0u)
@@ -1181,20 +1181,20 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe uint GetFmjAField(fmj.a* value)
+	internal static unsafe uint GetFmjAField(CountedReference.CountedData* value)
 	{
-		fmj.a* field = (fmj.a*)((byte*)value + 8);
+		CountedReference.CountedData* field = (CountedReference.CountedData*)((byte*)value + 8);
 		InterlockedIncrement((int*)field);
 		return (uint)*(int*)field;
 	}
 
 	[SpecialName]
-	internal static unsafe fze* AssignFze(fze* target, fze* source)
+	internal static unsafe NativeVariantWrapper* AssignFze(NativeVariantWrapper* target, NativeVariantWrapper* source)
 	{
-		ClearStatus((NativeStatusCode*)target);
+		ClearStatus((NativeVariant*)target);
 		// A negative result from the copy is passed to ThrowHResult; the target is returned on every other
 		// result.
-		int result = CopyStatus((NativeStatusCode*)target, (NativeStatusCode*)source);
+		int result = CopyStatus((NativeVariant*)target, (NativeVariant*)source);
 		if (result < 0)
 		{
 			ThrowHResult(result);
@@ -1202,7 +1202,7 @@ internal partial class Module1
 		return target;
 	}
 
-	internal static unsafe b9p* InitB9pWithCheck(b9p* handle, int value)
+	internal static unsafe NativeComPtrA* InitB9pWithCheck(NativeComPtrA* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1212,7 +1212,7 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe g9z* GetB9pChecked(b9p* handle)
+	internal static unsafe g9z* GetB9pChecked(NativeComPtrA* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
 		// A zero handle is passed to a with the same code that the Init methods use.
@@ -1224,12 +1224,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsB9pNonZero(b9p* handle)
+	internal static unsafe bool IsB9pNonZero(NativeComPtrA* handle)
 	{
 		return *(int*)handle != 0;
 	}
 
-	internal static unsafe fq1* InitFq1WithCheck(fq1* handle, int value)
+	internal static unsafe NativeComPtrB* InitFq1WithCheck(NativeComPtrB* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1239,7 +1239,7 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe dp0* GetFq1Checked(fq1* handle)
+	internal static unsafe dp0* GetFq1Checked(NativeComPtrB* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
@@ -1250,12 +1250,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsFq1NonZero(fq1* handle)
+	internal static unsafe bool IsFq1NonZero(NativeComPtrB* handle)
 	{
 		return *(int*)handle != 0;
 	}
 
-	internal static unsafe fb5* InitFb5WithCheck(fb5* handle, int value)
+	internal static unsafe NativeComPtrC* InitFb5WithCheck(NativeComPtrC* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1265,7 +1265,7 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe f83* GetFb5Checked(fb5* handle)
+	internal static unsafe f83* GetFb5Checked(NativeComPtrC* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
@@ -1276,12 +1276,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsFb5NonZero(fb5* handle)
+	internal static unsafe bool IsFb5NonZero(NativeComPtrC* handle)
 	{
 		return *(int*)handle != 0;
 	}
 
-	internal static unsafe dee* InitDeeWithCheck(dee* handle, int value)
+	internal static unsafe NativeComPtrD* InitDeeWithCheck(NativeComPtrD* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1291,7 +1291,7 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe hrw* GetDeeChecked(dee* handle)
+	internal static unsafe hrw* GetDeeChecked(NativeComPtrD* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
@@ -1302,12 +1302,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsDeeNonZero(dee* handle)
+	internal static unsafe bool IsDeeNonZero(NativeComPtrD* handle)
 	{
 		return *(int*)handle != 0;
 	}
 
-	internal static unsafe NativeBoolHandle* InitCogWithCheck(NativeBoolHandle* handle, int value)
+	internal static unsafe NativeComPtrE* InitCogWithCheck(NativeComPtrE* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1317,12 +1317,12 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe b8w* GetCogPointer(NativeBoolHandle* handle)
+	internal static unsafe b8w* GetCogPointer(NativeComPtrE* handle)
 	{
 		return (b8w*)*(int*)handle;
 	}
 
-	internal static unsafe b8w* GetCogChecked(NativeBoolHandle* handle)
+	internal static unsafe b8w* GetCogChecked(NativeComPtrE* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)

@@ -20,49 +20,49 @@ internal partial class Module1
 	private static int eaxB73;
 	private static int bpmB73;
 
-	internal static unsafe ac0* GetDefaultAc0Instance()
+	internal static unsafe NativeTypeTag* GetDefaultAc0Instance()
 	{
-		return (ac0*)GetStaticBlock(ref defaultAc0, (uint)sizeof(ac0));
+		return (NativeTypeTag*)GetStaticBlock(ref defaultAc0, (uint)sizeof(NativeTypeTag));
 	}
 
-	internal static unsafe ac0* GetFallbackAc0Instance()
+	internal static unsafe NativeTypeTag* GetFallbackAc0Instance()
 	{
-		return (ac0*)GetStaticBlock(ref fallbackAc0, (uint)sizeof(ac0));
+		return (NativeTypeTag*)GetStaticBlock(ref fallbackAc0, (uint)sizeof(NativeTypeTag));
 	}
 
-	internal static unsafe ac0* GetAdAc0Instance()
+	internal static unsafe NativeTypeTag* GetAdAc0Instance()
 	{
-		return (ac0*)GetStaticBlock(ref adAc0, (uint)sizeof(ac0));
+		return (NativeTypeTag*)GetStaticBlock(ref adAc0, (uint)sizeof(NativeTypeTag));
 	}
 
-	internal static unsafe b73* GetCrmB73Instance()
+	internal static unsafe NativeTypeDescriptor* GetCrmB73Instance()
 	{
-		return (b73*)GetStaticBlock(ref crmB73, (uint)sizeof(b73));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref crmB73, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe b73* GetB18B73Instance()
+	internal static unsafe NativeTypeDescriptor* GetB18B73Instance()
 	{
-		return (b73*)GetStaticBlock(ref b18B73, (uint)sizeof(b73));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref b18B73, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe b73* GetDxoB73Instance()
+	internal static unsafe NativeTypeDescriptor* GetDxoB73Instance()
 	{
-		return (b73*)GetStaticBlock(ref dxoB73, (uint)sizeof(b73));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref dxoB73, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe b73* GetCy0B73Instance()
+	internal static unsafe NativeTypeDescriptor* GetCy0B73Instance()
 	{
-		return (b73*)GetStaticBlock(ref cy0B73, (uint)sizeof(b73));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref cy0B73, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe b73* GetEaxB73Instance()
+	internal static unsafe NativeTypeDescriptor* GetEaxB73Instance()
 	{
-		return (b73*)GetStaticBlock(ref eaxB73, (uint)sizeof(b73));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref eaxB73, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe b73* GetBpmB73Instance()
+	internal static unsafe NativeTypeDescriptor* GetBpmB73Instance()
 	{
-		return (b73*)GetStaticBlock(ref bpmB73, (uint)sizeof(b73));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref bpmB73, (uint)sizeof(NativeTypeDescriptor));
 	}
 
 	/// <summary>
@@ -82,7 +82,7 @@ internal partial class Module1
 	/// Stores value at index, growing the array (base at +4, count at +8, capacity at +12) to index + 1
 	/// elements when index is past the end; elements added in between are zero.
 	/// </summary>
-	internal static unsafe void SetF56ElementAtGrow(f56* array, int index, ushort value)
+	internal static unsafe void SetF56ElementAtGrow(NativeWordArray* array, int index, ushort value)
 	{
 		int count = *(int*)((byte*)array + 8);
 		if (index >= count)
@@ -121,7 +121,7 @@ internal partial class Module1
 		Monitor.Exit(moduleLock);
 	}
 
-	// The flags object keeps two item arrays, pointed at by the words at +108 and +112; like f56, an array
+	// The flags object keeps two item arrays, pointed at by the words at +108 and +112; like NativeWordArray, an array
 	// has its base at +4 and its count at +8.
 
 	internal static unsafe int GetItemCount(int items)
@@ -205,7 +205,7 @@ internal partial class Module1
 	/// <summary>
 	/// Empties the status: its type word at +0 becomes 0.
 	/// </summary>
-	internal static unsafe void ClearStatus(NativeStatusCode* status)
+	internal static unsafe void ClearStatus(NativeVariant* status)
 	{
 		*(short*)status = 0;
 	}
@@ -268,7 +268,7 @@ internal partial class Module1
 	/// <summary>
 	/// Writes the message as one trace line, with the level as its category.
 	/// </summary>
-	internal static unsafe void WriteLogMessage(NativeInstance level, int category, sbyte* message)
+	internal static unsafe void WriteLogMessage(LogLevel level, int category, sbyte* message)
 	{
 		Trace.WriteLine(new string(message), level.ToString());
 	}

@@ -9,7 +9,7 @@ internal static partial class Module1
 	/// </summary>
 	internal static unsafe n9** DetachFirstNode(g5u* list, NativeCursor** cursor)
 	{
-		NativeAllocator.a* node = (NativeAllocator.a*)(*(int*)cursor);
+		NativePtrList.a* node = (NativePtrList.a*)(*(int*)cursor);
 		if (node == null)
 		{
 			ThrowInvalidState();
@@ -19,11 +19,11 @@ internal static partial class Module1
 	}
 	internal static unsafe NativeCursor* DetachNode(a16* list, hne* node)
 	{
-		return FindAllocatorNode((NativeAllocator*)list, (void*)node);
+		return FindAllocatorNode((NativePtrList*)list, (void*)node);
 	}
 	internal static unsafe hne** DetachNodeAt(iz* list, NativeCursor** cursor)
 	{
-		NativeAllocator.a* node = (NativeAllocator.a*)(*(int*)cursor);
+		NativePtrList.a* node = (NativePtrList.a*)(*(int*)cursor);
 		if (node == null)
 		{
 			ThrowInvalidState();
@@ -33,11 +33,11 @@ internal static partial class Module1
 	}
 	internal static unsafe void ReleaseHandle(iz* list)
 	{
-		ReleaseAllNodes((NativeAllocator*)list);
+		ReleaseAllNodes((NativePtrList*)list);
 	}
 	internal static unsafe void ReleaseBuffer(a16* list)
 	{
-		ReleaseAllNodes((NativeAllocator*)list);
+		ReleaseAllNodes((NativePtrList*)list);
 	}
 	/// <summary>
 	/// Writes count records of 20 bytes each. A nonzero count with null records goes to ThrowInvalidState(); a
@@ -390,11 +390,11 @@ internal static partial class Module1
 	/// <summary>
 	/// Any nonzero value is stored as 1. A null device returns 2 and writes nothing.
 	/// </summary>
-	internal static unsafe cdm SetDeviceFlag(fdf* device, int value)
+	internal static unsafe ResultCode SetDeviceFlag(fdf* device, int value)
 	{
 		if (0 == (nint)device)
 		{
-			return (cdm)2;
+			return (ResultCode)2;
 		}
 		int flag;
 		if (value == 0)
@@ -407,40 +407,40 @@ internal static partial class Module1
 		}
 		int enabled = flag;
 		*(int*)((byte*)device + 1420) = enabled;
-		return (cdm)0;
+		return (ResultCode)0;
 	}
-	internal static unsafe cdm SetDeviceValue(fdf* device, int value)
+	internal static unsafe ResultCode SetDeviceValue(fdf* device, int value)
 	{
 		if (0 == (nint)device)
 		{
-			return (cdm)2;
+			return (ResultCode)2;
 		}
 		*(int*)((byte*)device + 1424) = value;
-		return (cdm)0;
+		return (ResultCode)0;
 	}
-	internal static unsafe cdm SetDeviceKind(fdf* device, bbw kind)
+	internal static unsafe ResultCode SetDeviceKind(fdf* device, bbw kind)
 	{
 		if (0 == (nint)device)
 		{
-			return (cdm)2;
+			return (ResultCode)2;
 		}
 		*(int*)((byte*)device + 1440) = (int)kind;
-		return (cdm)0;
+		return (ResultCode)0;
 	}
-	internal static unsafe cdm SetDeviceMode(fdf* device, a5p mode)
+	internal static unsafe ResultCode SetDeviceMode(fdf* device, a5p mode)
 	{
 		if (0 == (nint)device)
 		{
-			return (cdm)2;
+			return (ResultCode)2;
 		}
 		*(int*)((byte*)device + 1416) = (int)mode;
-		return (cdm)0;
+		return (ResultCode)0;
 	}
-	internal static unsafe cdm SetDeviceBuffer(fdf* device, byte* buffer)
+	internal static unsafe ResultCode SetDeviceBuffer(fdf* device, byte* buffer)
 	{
 		if (0 == (nint)device)
 		{
-			return (cdm)2;
+			return (ResultCode)2;
 		}
 		// A null buffer goes to ReleaseDeviceEntry(device) instead of being stored.
 		if (0 == (nint)buffer)
@@ -453,11 +453,11 @@ internal static partial class Module1
 			// When no entry is produced, this returns 2 and the field at 1408 is left as it was.
 			if (0 == (nint)entry)
 			{
-				return (cdm)2;
+				return (ResultCode)2;
 			}
 			StoreDeviceEntry(entry, (cj**)((byte*)device + 1408));
 		}
-		return (cdm)0;
+		return (ResultCode)0;
 	}
 	/// <summary>
 	/// false logs at level 4 and true at level 2, both with 1 as the second argument.
@@ -473,12 +473,12 @@ internal static partial class Module1
 		{
 			level = 2;
 		}
-		NativeInstance instance = (NativeInstance)level;
+		LogLevel instance = (LogLevel)level;
 		WriteLogMessage(instance, 1, message);
 	}
-	internal static cdm GetSuccessCode()
+	internal static ResultCode GetSuccessCode()
 	{
-		return (cdm)0;
+		return (ResultCode)0;
 	}
 	/// <summary>
 	/// Swaps the two bytes, for example 0x1234 becomes 0x3412.

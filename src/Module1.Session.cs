@@ -32,7 +32,7 @@ internal partial class Module1
 		NativeCursor* cursor = (NativeCursor*)*(int*)((byte*)session + 48);
 		while (cursor != null)
 		{
-			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)PopNode((NativeAllocator*)((byte*)session + 44), &cursor);
+			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)PopNode((NativePtrList*)((byte*)session + 44), &cursor);
 			global::SessionHost.Untrack(holder);
 			ReleaseHolder(holder);
 		}
@@ -65,7 +65,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ReleaseSessionResources(NativeSessionContext* session)
 	{
-		ReleaseAllNodes((NativeAllocator*)((byte*)session + 44));
+		ReleaseAllNodes((NativePtrList*)((byte*)session + 44));
 		ActiveWindow* window = (ActiveWindow*)*(int*)((byte*)session + 32);
 		if (window != null)
 		{
@@ -118,7 +118,7 @@ internal partial class Module1
 		NativeCursor* cursor = (NativeCursor*)*(int*)((byte*)session + 48);
 		for (int position = 0; cursor != null; position++)
 		{
-			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)PopNode((NativeAllocator*)((byte*)session + 44), &cursor);
+			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)PopNode((NativePtrList*)((byte*)session + 44), &cursor);
 			if (position == index)
 			{
 				return GetHolderKind(holder);
@@ -138,7 +138,7 @@ internal partial class Module1
 		NativeCursor* cursor = (NativeCursor*)*(int*)((byte*)session + 48);
 		while (cursor != null)
 		{
-			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)PopNode((NativeAllocator*)((byte*)session + 44), &cursor);
+			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)PopNode((NativePtrList*)((byte*)session + 44), &cursor);
 			if (EqualsHandle((RefCountedHandle*)((byte*)holder + 84), name))
 			{
 				results.Add(GetHolderProxy(holder));
@@ -148,7 +148,7 @@ internal partial class Module1
 		if (added == 0)
 		{
 			NativeGcHandleHolder* holder = CreateHolder(name, *(int*)((byte*)session + 36));
-			AddTailNode((NativeAllocator*)((byte*)session + 44), holder);
+			AddTailNode((NativePtrList*)((byte*)session + 44), holder);
 			*(int*)((byte*)session + 272) += 1;
 			results.Add(GetHolderProxy(holder));
 			added = 1;

@@ -27,7 +27,7 @@ internal unsafe partial class Module1
     /// A null block means DefaultBlock. Its inner pointer at offset 4 is freed before the block
     /// itself.
     /// </summary>
-    internal static int FreeBlock(NativeBlock2* block)
+    internal static int FreeBlock(NativeTreeNodeList* block)
     {
         if (block == null)
         {
@@ -47,15 +47,15 @@ internal unsafe partial class Module1
     /// front of the first equal entry. For example, inserting (1,5) into [(1,5),(2,0)] gives [new
     /// (1,5), old (1,5), (2,0)].
     /// </summary>
-    internal static void InsertTreeNode(NativeWriter* node, uint key, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool flag)
+    internal static void InsertTreeNode(NativeTreeNode* node, uint key, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool flag)
     {
-        NativeBlock2* list = (NativeBlock2*)(*(int*)((nint)node + 28));
+        NativeTreeNodeList* list = (NativeTreeNodeList*)(*(int*)((nint)node + 28));
         RemoveFreeNode(list, node);
         *(int*)((nint)node + 12) = (int)key;
         *(bool*)((nint)node + 16) = flag;
-        NativeWriter* keyField = (NativeWriter*)((nint)node + 20);
+        NativeTreeNode* keyField = (NativeTreeNode*)((nint)node + 20);
         BuildTreeKey(key, (TreeKey*)keyField);
-        NativeWriter* current = (NativeWriter*)(*(int*)list);
+        NativeTreeNode* current = (NativeTreeNode*)(*(int*)list);
         if (current == null)
         {
             *(int*)node = 0;
@@ -63,7 +63,7 @@ internal unsafe partial class Module1
         }
         else
         {
-            NativeWriter* previous = null;
+            NativeTreeNode* previous = null;
             TreeKey* nodeKey = (TreeKey*)keyField;
             int keyHigh = *(int*)nodeKey;
             while (true)
@@ -87,7 +87,7 @@ internal unsafe partial class Module1
                 }
 
                 previous = current;
-                current = (NativeWriter*)(*(int*)current);
+                current = (NativeTreeNode*)(*(int*)current);
                 // The end of the list was reached without finding a larger key, so the node
                 // becomes the new tail and its next pointer must be cleared.
                 if (current == null)
@@ -104,18 +104,18 @@ internal unsafe partial class Module1
     /// Returns true only when the node was found and unlinked from the list at offset 28.
     /// </summary>
     [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static bool IsTreeNodeEmpty(NativeWriter* node) => RemoveFreeNode((void*)(*(int*)((nint)node + 28)), node) == 0;
+    internal static bool IsTreeNodeEmpty(NativeTreeNode* node) => RemoveFreeNode((void*)(*(int*)((nint)node + 28)), node) == 0;
 
     /// <summary>
     /// Unlinks the node from its list and then pushes it onto the free chain kept at offset 8 of
     /// the same list block. The unlink must come first because the node's first field is reused as
     /// the free-chain link.
     /// </summary>
-    internal static void RemoveTreeNode(NativeWriter* node)
+    internal static void RemoveTreeNode(NativeTreeNode* node)
     {
         if (node != null)
         {
-            NativeBlock2* list = (NativeBlock2*)(*(int*)((nint)node + 28));
+            NativeTreeNodeList* list = (NativeTreeNodeList*)(*(int*)((nint)node + 28));
             RemoveFreeNode(list, node);
             *(int*)node = *(int*)((nint)list + 8);
             *(int*)((nint)list + 8) = (int)node;
@@ -969,12 +969,12 @@ internal unsafe partial class Module1
         return 0;
     }
 
-    internal static byte* GetSegmentPointer(NativeQueue* queue)
+    internal static byte* GetSegmentPointer(NativeByteArray* queue)
     {
         return (byte*)(*(int*)((nint)queue + 4));
     }
 
-    internal static void SetBuilderCapacity(StringBuilderNative* builder, uint access)
+    internal static void SetBuilderCapacity(NativeRegistryKey* builder, uint access)
     {
         *(int*)((nint)builder + 20) = (int)access;
     }
@@ -982,7 +982,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// A stored value of 0 means DefaultAccess.
     /// </summary>
-    internal static uint GetBuilderCapacity(StringBuilderNative* builder)
+    internal static uint GetBuilderCapacity(NativeRegistryKey* builder)
     {
         uint configured = (uint)(*(int*)((nint)builder + 20));
         uint access;
@@ -1004,7 +1004,7 @@ internal unsafe partial class Module1
     /// DefaultAccess when it is 0. A failed open releases this builder, so its key and event fields
     /// are cleared.
     /// </summary>
-    internal static StringBuilderNative* AssignBuilder(StringBuilderNative* builder, StringBuilderNative* source)
+    internal static NativeRegistryKey* AssignBuilder(NativeRegistryKey* builder, NativeRegistryKey* source)
     {
         if ((nint)builder != (nint)source)
         {
@@ -1021,7 +1021,7 @@ internal unsafe partial class Module1
             }
 
             ReleaseBuilder(builder);
-            result = OpenRegistryKey((CharBuffer*)(*(int*)((nint)source + 8)), null, 0, access | 983103, (CharBuffer**)((nint)builder + 8));
+            result = OpenRegistryKey((RegistryKeyHandle*)(*(int*)((nint)source + 8)), null, 0, access | 983103, (RegistryKeyHandle**)((nint)builder + 8));
             *(int*)((nint)builder + 4) = result;
             if (result != 0)
             {
@@ -1100,7 +1100,7 @@ internal unsafe partial class Module1
     /// Closes the event before the key, and keeps the key's close result as the status. The key
     /// field is cleared even when it was already zero, so a second call closes nothing.
     /// </summary>
-    internal static void ReleaseBuilder(StringBuilderNative* builder)
+    internal static void ReleaseBuilder(NativeRegistryKey* builder)
     {
         uint key;
         uint eventHandle = (uint)(*(int*)((nint)builder + 12));
@@ -1122,13 +1122,13 @@ internal unsafe partial class Module1
     /// The size covers the characters plus the terminator in 2-byte units; a length of 5 writes 12
     /// bytes.
     /// </summary>
-    internal static void AppendStringView(StringBuilderNative* builder, CharBuffer* key, char* name, RefCountedHandle* value)
+    internal static void AppendStringView(NativeRegistryKey* builder, RegistryKeyHandle* key, char* name, RefCountedHandle* value)
     {
         int length = GetStorageLength((StringStorage*)value);
         *(int*)((nint)builder + 4) = SetRegistryValue(key, name, 0, 1, (byte*)GetStorageText((StringStorage*)value), (uint)(length * 2 + 2));
     }
 
-    internal static void AppendStringViewPair(StringBuilderNative* builder, RefCountedHandle* name, RefCountedHandle* value)
+    internal static void AppendStringViewPair(NativeRegistryKey* builder, RefCountedHandle* name, RefCountedHandle* value)
     {
         int length = GetStorageLength((StringStorage*)value);
         char* buffer = LockStringBuffer((StringStorage*)value, length);
@@ -1136,12 +1136,12 @@ internal unsafe partial class Module1
         ReleaseStringBuffer((StringStorage*)value, length);
     }
 
-    internal static void AppendSegment(StringBuilderNative* builder, RefCountedHandle* name, NativeQueue* queue)
+    internal static void AppendSegment(NativeRegistryKey* builder, RefCountedHandle* name, NativeByteArray* queue)
     {
         SetBinaryValue(builder, name, (byte*)(*(int*)((nint)queue + 4)), (uint)(*(int*)((nint)queue + 8)));
     }
 
-    internal static void AppendRawBytes(StringBuilderNative* builder, CharBuffer* key, char* name, byte* data, uint size)
+    internal static void AppendRawBytes(NativeRegistryKey* builder, RegistryKeyHandle* key, char* name, byte* data, uint size)
     {
         *(int*)((nint)builder + 4) = SetRegistryValue(key, name, 0, 3, data, size);
     }
@@ -1150,7 +1150,7 @@ internal unsafe partial class Module1
     /// Tries to delete a value with that name first. Only when that fails does it try a key with
     /// the same name, and the status keeps the later result.
     /// </summary>
-    internal static void AppendCharBuffer(StringBuilderNative* builder, CharBuffer* key, char* name)
+    internal static void AppendCharBuffer(NativeRegistryKey* builder, RegistryKeyHandle* key, char* name)
     {
         int result = DeleteRegistryValue(key, name);
         *(int*)((nint)builder + 4) = result;
@@ -1165,13 +1165,13 @@ internal unsafe partial class Module1
     /// cleared again. The status at offset 4 holds the watch result or, when the event could not be
     /// created, the last native error.
     /// </summary>
-    internal static void InitBuilderBuffer(StringBuilderNative* builder)
+    internal static void InitBuilderBuffer(NativeRegistryKey* builder)
     {
         void* eventHandle = CreateNativeEvent(null, 0, 1, null);
         *(int*)((nint)builder + 12) = (int)eventHandle;
         if (eventHandle != null)
         {
-            int result = WatchRegistryKey((CharBuffer*)(*(int*)((nint)builder + 8)), 1, 5, eventHandle, 1);
+            int result = WatchRegistryKey((RegistryKeyHandle*)(*(int*)((nint)builder + 8)), 1, 5, eventHandle, 1);
             *(int*)((nint)builder + 4) = result;
             if (result != 0)
             {
@@ -1190,7 +1190,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void* GetBuilderBuffer(StringBuilderNative* builder)
+    internal static void* GetBuilderBuffer(NativeRegistryKey* builder)
     {
         return (void*)(*(int*)((nint)builder + 12));
     }
@@ -1200,7 +1200,7 @@ internal unsafe partial class Module1
     /// next change with the same arguments so later changes are also seen. The result of that call
     /// is kept only at offset 4.
     /// </summary>
-    internal static int TryUseBuilderBuffer(StringBuilderNative* builder)
+    internal static int TryUseBuilderBuffer(NativeRegistryKey* builder)
     {
         uint eventHandle;
         int signaled = 0;
@@ -1208,15 +1208,15 @@ internal unsafe partial class Module1
         if (eventHandle != 0 && WaitForObject(eventHandle, 0) == 0)
         {
             signaled = 1;
-            *(int*)((nint)builder + 4) = WatchRegistryKey((CharBuffer*)(*(int*)((nint)builder + 8)), 1, 5, (void*)(*(int*)((nint)builder + 12)), 1);
+            *(int*)((nint)builder + 4) = WatchRegistryKey((RegistryKeyHandle*)(*(int*)((nint)builder + 8)), 1, 5, (void*)(*(int*)((nint)builder + 12)), 1);
         }
 
         return signaled;
     }
 
-    internal static uint ParseBuilderOptions(StringBuilderNative* builder, char* className, uint* classLength, uint* subKeyCount, uint* maxSubKeyLength, uint* maxClassLength, uint* valueCount, uint* maxValueNameLength, uint* maxValueLength, uint* securityDescriptorLength, ParseOptions* lastWriteTime)
+    internal static uint ParseBuilderOptions(NativeRegistryKey* builder, char* className, uint* classLength, uint* subKeyCount, uint* maxSubKeyLength, uint* maxClassLength, uint* valueCount, uint* maxValueNameLength, uint* maxValueLength, uint* securityDescriptorLength, NativeFileTime* lastWriteTime)
     {
-        return (uint)QueryRegistryKeyInfo((CharBuffer*)(*(int*)((nint)builder + 8)), className, classLength, null, subKeyCount, maxSubKeyLength, maxClassLength, valueCount, maxValueNameLength, maxValueLength, securityDescriptorLength, lastWriteTime);
+        return (uint)QueryRegistryKeyInfo((RegistryKeyHandle*)(*(int*)((nint)builder + 8)), className, classLength, null, subKeyCount, maxSubKeyLength, maxClassLength, valueCount, maxValueNameLength, maxValueLength, securityDescriptorLength, lastWriteTime);
     }
 
     internal static char* GetCharStart(char* text)

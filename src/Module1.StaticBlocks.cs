@@ -13,7 +13,7 @@ internal partial class Module1
 	/// <summary>
 	/// The block FreeBlock releases when it is given none; RunInitialization makes it.
 	/// </summary>
-	internal unsafe static NativeBlock2* DefaultBlock;
+	internal unsafe static NativeTreeNodeList* DefaultBlock;
 
 	/// <summary>
 	/// 0 until EnsureInitialized starts RunInitialization, then 1.
@@ -54,7 +54,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int RunInitialization()
 	{
-		DefaultBlock = (NativeBlock2*)AllocateMemory(12u);
+		DefaultBlock = (NativeTreeNodeList*)AllocateMemory(12u);
 		return 0;
 	}
 
@@ -79,7 +79,7 @@ internal partial class Module1
 	/// <summary>
 	/// Copies the 16-byte status block (type tag at +0, value from +8) and returns 0.
 	/// </summary>
-	internal unsafe static int CopyStatus(NativeStatusCode* target, NativeStatusCode* source)
+	internal unsafe static int CopyStatus(NativeVariant* target, NativeVariant* source)
 	{
 		*(long*)target = *(long*)source;
 		*(long*)((byte*)target + 8) = *(long*)((byte*)source + 8);
@@ -94,7 +94,7 @@ internal partial class Module1
 	/// <summary>
 	/// A counter pair keeps at +4 the handle of an event made from the four arguments; +0 stays 0.
 	/// </summary>
-	internal unsafe static NativeCounterPair* InitCounterPair(NativeCounterPair* pair, int initialState, int manualReset, int name, int attributes)
+	internal unsafe static NativeSyncEvent* InitCounterPair(NativeSyncEvent* pair, int initialState, int manualReset, int name, int attributes)
 	{
 		*(int*)pair = 0;
 		*(int*)((byte*)pair + 4) = (int)CreateNativeEvent((void*)attributes, manualReset, initialState, (char*)name);
@@ -109,7 +109,7 @@ internal partial class Module1
 	/// <summary>
 	/// The window's default processing of the create message; -1 means failure.
 	/// </summary>
-	internal unsafe static int CheckDeviceSession(NativeDeviceSession* session, NativeSeekOrigin* origin) => QueryWriterState((NativeWriterHandle*)session);
+	internal unsafe static int CheckDeviceSession(NativeDeviceSession* session, NativeCreateStruct* origin) => QueryWriterState((NativeWindowObject*)session);
 
 	internal unsafe static int GetDeviceSessionState(NativeDeviceSession* session) => IsDeviceReady(session);
 
@@ -217,9 +217,9 @@ internal partial class Module1
 	/// Writes the bytes as a binary value (type 3) named name under the builder's key (+8); the result is the
 	/// builder's status (+4).
 	/// </summary>
-	internal unsafe static void SetBinaryValue(StringBuilderNative* builder, RefCountedHandle* name, byte* data, uint size)
+	internal unsafe static void SetBinaryValue(NativeRegistryKey* builder, RefCountedHandle* name, byte* data, uint size)
 	{
-		*(int*)((byte*)builder + 4) = SetRegistryValue((CharBuffer*)*(int*)((byte*)builder + 8), GetStorageText((StringStorage*)name), 0u, 3u, data, size);
+		*(int*)((byte*)builder + 4) = SetRegistryValue((RegistryKeyHandle*)*(int*)((byte*)builder + 8), GetStorageText((StringStorage*)name), 0u, 3u, data, size);
 	}
 
 	/// <summary>
@@ -405,7 +405,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void DestroyBlock(Block* block)
 	{
-		ReleaseAllNodes((NativeAllocator*)block);
+		ReleaseAllNodes((NativePtrList*)block);
 	}
 
 	/// <summary>

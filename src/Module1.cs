@@ -75,7 +75,7 @@ internal partial class Module1
 	internal unsafe static NativeResultBlock* CopyResultBlock(NativeResultBlock* target, NativeResultBlock* source)
 	{
 		*(short*)target = 0;
-		int status = CopyStatus((NativeStatusCode*)target, (NativeStatusCode*)source);
+		int status = CopyStatus((NativeVariant*)target, (NativeVariant*)source);
 		// On failure the block is tagged 10 and keeps the failing status at offset 8 before the
 		// throw, so the target still records why it is invalid.
 		if (status < 0)
@@ -87,16 +87,16 @@ internal partial class Module1
 		return target;
 	}
 
-	internal unsafe static int TryAssignStatus(NativeResultBlock* target, NativeStatusCode* source)
+	internal unsafe static int TryAssignStatus(NativeResultBlock* target, NativeVariant* source)
 	{
 		// Unlike AssignStatus, a negative status is returned to the caller and the block is not
 		// tagged.
-		return CopyStatus((NativeStatusCode*)target, source);
+		return CopyStatus((NativeVariant*)target, source);
 	}
 
-	internal unsafe static void AssignStatus(NativeResultBlock* target, NativeStatusCode* source)
+	internal unsafe static void AssignStatus(NativeResultBlock* target, NativeVariant* source)
 	{
-		int status = CopyStatus((NativeStatusCode*)target, source);
+		int status = CopyStatus((NativeVariant*)target, source);
 		if (status < 0)
 		{
 			*(short*)target = 10;
@@ -223,7 +223,7 @@ internal partial class Module1
 		return *(NativeTaskInfo**)((byte*)GetThreadData() + 4);
 	}
 
-	internal unsafe static ActiveWindow* GetWriterWindow(NativeWriterHandle* writer)
+	internal unsafe static ActiveWindow* GetWriterWindow(NativeWindowObject* writer)
 	{
 		// Only this accessor accepts a null writer. The send, post and enable helpers below read
 		// offset 32 without a check.
@@ -234,36 +234,36 @@ internal partial class Module1
 		return *(ActiveWindow**)((byte*)writer + 32);
 	}
 
-	internal unsafe static int SendWriterMessage(NativeWriterHandle* writer, uint message, uint wParam, int lParam)
+	internal unsafe static int SendWriterMessage(NativeWindowObject* writer, uint message, uint wParam, int lParam)
 	{
 		return SendMessage(*(ActiveWindow**)((byte*)writer + 32), message, wParam, lParam);
 	}
 
-	internal unsafe static int SendWriterMessageDirect(NativeWriterHandle* writer, uint message, uint wParam, int lParam)
+	internal unsafe static int SendWriterMessageDirect(NativeWindowObject* writer, uint message, uint wParam, int lParam)
 	{
 		return SendMessage(*(ActiveWindow**)((byte*)writer + 32), message, wParam, lParam);
 	}
 
-	internal unsafe static int PostWriterMessage(NativeWriterHandle* writer, uint message, uint wParam, int lParam)
+	internal unsafe static int PostWriterMessage(NativeWindowObject* writer, uint message, uint wParam, int lParam)
 	{
 		return PostMessage(*(ActiveWindow**)((byte*)writer + 32), message, wParam, lParam);
 	}
 
-	internal unsafe static int GetWriterState(NativeWriterHandle* writer, NativeSeekOrigin* origin)
+	internal unsafe static int GetWriterState(NativeWindowObject* writer, NativeCreateStruct* origin)
 	{
 		return QueryWriterState(writer);
 	}
 
-	internal unsafe static void ApplyWriterState(NativeWriterHandle* writer, NativeWriterState* state)
+	internal unsafe static void ApplyWriterState(NativeWindowObject* writer, NativeWriterState* state)
 	{
 	}
 
-	internal unsafe static void DisableWriterWindow(NativeWriterHandle* writer)
+	internal unsafe static void DisableWriterWindow(NativeWindowObject* writer)
 	{
 		EnableWindow(*(ActiveWindow**)((byte*)writer + 32), 0);
 	}
 
-	internal unsafe static void EnableWriterWindow(NativeWriterHandle* writer)
+	internal unsafe static void EnableWriterWindow(NativeWindowObject* writer)
 	{
 		EnableWindow(*(ActiveWindow**)((byte*)writer + 32), 1);
 	}
@@ -324,11 +324,11 @@ internal partial class Module1
 		return GetHolderDescriptorCore();
 	}
 
-	internal unsafe static int CheckHolderState(NativeGcHandleHolder* holder, NativeSeekOrigin* origin)
+	internal unsafe static int CheckHolderState(NativeGcHandleHolder* holder, NativeCreateStruct* origin)
 	{
 		int result;
 		// The result is 1 whenever the state is anything other than -1.
-		if (QueryWriterState((NativeWriterHandle*)holder) != -1)
+		if (QueryWriterState((NativeWindowObject*)holder) != -1)
 		{
 			result = 1;
 		}
@@ -616,7 +616,7 @@ internal partial class Module1
 		return quad;
 	}
 
-	internal unsafe static int GetCounterValue(NativeCounterPair* pair)
+	internal unsafe static int GetCounterValue(NativeSyncEvent* pair)
 	{
 		return TranslateValue(*(int*)((byte*)pair + 4));
 	}
@@ -638,8 +638,8 @@ internal partial class Module1
 		// when this call created them.
 		if (*(int*)((byte*)session + 164) == 0)
 		{
-			NativeCounterPair* firstBlock = (NativeCounterPair*)Allocate(8u);
-			NativeCounterPair* first;
+			NativeSyncEvent* firstBlock = (NativeSyncEvent*)Allocate(8u);
+			NativeSyncEvent* first;
 			try
 			{
 				// A null allocation stores a null pointer. If initialisation throws, the block is
@@ -651,9 +651,9 @@ internal partial class Module1
 				DeleteObject(firstBlock);
 				throw;
 			}
-			*(NativeCounterPair**)((byte*)session + 164) = first;
-			NativeCounterPair* secondBlock = (NativeCounterPair*)Allocate(8u);
-			NativeCounterPair* second;
+			*(NativeSyncEvent**)((byte*)session + 164) = first;
+			NativeSyncEvent* secondBlock = (NativeSyncEvent*)Allocate(8u);
+			NativeSyncEvent* second;
 			try
 			{
 				second = secondBlock != null ? InitCounterPair(secondBlock, 0, 1, 0, 0) : null;
@@ -663,7 +663,7 @@ internal partial class Module1
 				DeleteObject(secondBlock);
 				throw;
 			}
-			*(NativeCounterPair**)((byte*)session + 168) = second;
+			*(NativeSyncEvent**)((byte*)session + 168) = second;
 			created = 1;
 		}
 		return created;
@@ -689,7 +689,7 @@ internal partial class Module1
 		return GetSessionExDescriptorCore();
 	}
 
-	internal unsafe static int CheckSessionEx(NativeDeviceSessionEx* session, NativeSeekOrigin* origin)
+	internal unsafe static int CheckSessionEx(NativeDeviceSessionEx* session, NativeCreateStruct* origin)
 	{
 		// Returns 0 when the inner check gives anything other than -1, because ~(-1) = 0, and
 		// returns -1 otherwise.
@@ -930,17 +930,17 @@ internal partial class Module1
 		return *(NativeCultureInfo**)((byte*)GetThreadData() + 8);
 	}
 
-	internal unsafe static void RefreshWriterWindow(NativeWriterHandle* writer)
+	internal unsafe static void RefreshWriterWindow(NativeWindowObject* writer)
 	{
 		RefreshWindow(*(ActiveWindow**)((byte*)writer + 32));
 	}
 
-	internal unsafe static int ShowWriterWindow(NativeWriterHandle* writer, uint command)
+	internal unsafe static int ShowWriterWindow(NativeWindowObject* writer, uint command)
 	{
 		return ShowWindow(*(ActiveWindow**)((byte*)writer + 32), command);
 	}
 
-	internal unsafe static void UpdateWriterState(NativeWriterHandle* writer, uint flags)
+	internal unsafe static void UpdateWriterState(NativeWindowObject* writer, uint flags)
 	{
 		QueryWriterState(writer);
 	}

@@ -4,8 +4,6 @@ using System.Runtime.CompilerServices;
 [NativeCppClass]
 internal struct a16 { }
 [NativeCppClass]
-internal struct ac0 { }
-[NativeCppClass]
 internal struct acg { }
 [NativeCppClass]
 internal struct ActiveWindow { }
@@ -20,11 +18,9 @@ internal struct b18 { }
 [NativeCppClass]
 internal struct b2o { }
 [NativeCppClass]
-internal struct b73 { }
-[NativeCppClass]
 internal struct b8w { }
 [NativeCppClass]
-internal struct b9p { }
+internal struct NativeComPtrA { }
 
 [NativeCppClass]
 internal struct BitSet
@@ -42,7 +38,7 @@ internal struct Bucket { }
 [NativeCppClass]
 internal struct ByteBuffer { }
 [NativeCppClass]
-internal struct c5y { }
+internal struct ByteCountedString { }
 [NativeCppClass]
 internal struct Cache { }
 [NativeCppClass]
@@ -52,9 +48,9 @@ internal struct CallFrameRef { }
 [NativeCppClass]
 internal struct cck { }
 [NativeCppClass]
-internal struct CharBuffer { }
+internal struct RegistryKeyHandle { }
 [NativeCppClass]
-internal struct CharBuffer2 { }
+internal struct WideBuffer { }
 [NativeCppClass]
 internal struct CharSink { }
 [NativeCppClass]
@@ -76,9 +72,9 @@ internal struct csy { }
 [NativeCppClass]
 internal struct d05 { }
 [NativeCppClass]
-internal struct d3h { }
+internal struct HolderSlotAllocator { }
 [NativeCppClass]
-internal struct dee { }
+internal struct NativeComPtrD { }
 [NativeCppClass]
 internal struct DefaultHandle { }
 [NativeCppClass]
@@ -114,33 +110,33 @@ internal struct Entry
 }
 
 [NativeCppClass]
-internal struct esk { }
+internal struct HolderObjectHandle { }
 [NativeCppClass]
 internal struct f1b { }
 [NativeCppClass]
-internal struct f56 { }
+internal struct NativeWordArray { }
 [NativeCppClass]
 internal struct f83 { }
 [NativeCppClass]
-internal struct fb5 { }
+internal struct NativeComPtrC { }
 [NativeCppClass]
 internal struct fdf { }
 [NativeCppClass]
 internal struct fje { }
 
 [NativeCppClass]
-internal struct fmj
+internal struct CountedReference
 {
 	[NativeCppClass]
-	internal struct a { }
+	internal struct CountedData { }
 }
 
 [NativeCppClass]
-internal struct fq1 { }
+internal struct NativeComPtrB { }
 [NativeCppClass]
 internal struct Frame { }
 [NativeCppClass]
-internal struct fze { }
+internal struct NativeVariantWrapper { }
 [NativeCppClass]
 internal struct g5u { }
 [NativeCppClass]
@@ -148,13 +144,11 @@ internal struct g9z { }
 [NativeCppClass]
 internal struct gch { }
 [NativeCppClass]
-internal struct gg7 { }
+internal struct HolderObjectRef { }
 [NativeCppClass]
-internal struct guk { }
+internal struct RegionIterator { }
 [NativeCppClass]
 internal struct gze { }
-[NativeCppClass]
-internal struct ha8 { }
 [NativeCppClass]
 internal struct Handle { }
 
@@ -197,7 +191,7 @@ internal struct Map { }
 internal struct n9 { }
 
 [NativeCppClass]
-internal struct NativeAllocator
+internal struct NativePtrList
 {
 	[NativeCppClass]
 	internal struct ListNode { }
@@ -207,11 +201,11 @@ internal struct NativeAllocator
 }
 
 [NativeCppClass]
-internal struct NativeBlock2 { }
+internal struct NativeTreeNodeList { }
 [NativeCppClass]
 internal struct NativeBlockHandle { }
 [NativeCppClass]
-internal struct NativeBoolHandle { }
+internal struct NativeComPtrE { }
 [NativeCppClass]
 internal struct NativeBuffer { }
 [NativeCppClass]
@@ -231,7 +225,7 @@ internal struct NativeContextLink { }
 [NativeCppClass]
 internal struct NativeCounter2 { }
 [NativeCppClass]
-internal struct NativeCounterPair { }
+internal struct NativeSyncEvent { }
 [NativeCppClass]
 internal struct NativeCultureInfo { }
 [NativeCppClass]
@@ -291,7 +285,7 @@ internal struct NativeIdHandle { }
 [NativeCppClass]
 internal struct NativeIntPtrBox { }
 [NativeCppClass]
-internal struct NativeList { }
+internal struct NativeStringMap { }
 
 [NativeCppClass]
 internal struct NativeListHeader
@@ -322,7 +316,7 @@ internal struct NativeNode { }
 [NativeCppClass]
 internal struct NativeQuad { }
 [NativeCppClass]
-internal struct NativeQueue { }
+internal struct NativeByteArray { }
 [NativeCppClass]
 internal struct NativeRegionRef { }
 [NativeCppClass]
@@ -332,11 +326,11 @@ internal struct NativeResourceHolder { }
 [NativeCppClass]
 internal struct NativeResultBlock { }
 [NativeCppClass]
-internal struct NativeSeekOrigin { }
+internal struct NativeCreateStruct { }
 [NativeCppClass]
 internal struct NativeSessionContext { }
 [NativeCppClass]
-internal struct NativeStatusCode { }
+internal struct NativeVariant { }
 [NativeCppClass]
 internal struct NativeStreamState { }
 [NativeCppClass]
@@ -358,9 +352,9 @@ internal struct NativeVector
 [NativeCppClass]
 internal struct NativeWrapperHandle { }
 [NativeCppClass]
-internal struct NativeWriter { }
+internal struct NativeTreeNode { }
 [NativeCppClass]
-internal struct NativeWriterHandle { }
+internal struct NativeWindowObject { }
 [NativeCppClass]
 internal struct NativeWriterState { }
 [NativeCppClass]
@@ -368,7 +362,7 @@ internal struct ObjectHandle { }
 [NativeCppClass]
 internal struct ObjectRef { }
 [NativeCppClass]
-internal struct ParseOptions { }
+internal struct NativeFileTime { }
 [NativeCppClass]
 internal struct ParseResult { }
 [NativeCppClass]
@@ -390,7 +384,7 @@ internal struct SetHead { }
 [NativeCppClass]
 internal struct SlotPointer { }
 [NativeCppClass]
-internal struct StringBuilderNative { }
+internal struct NativeRegistryKey { }
 [NativeCppClass]
 internal struct StringHandle { }
 [NativeCppClass]
@@ -423,11 +417,11 @@ internal struct TimeSpan { }
 // Native enums; the code casts ints to them and stores them back as ints.
 internal enum a5p { }
 internal enum bbw { }
-internal enum cdm { }
+internal enum ResultCode { }
 internal enum ConfigMode { }
 internal enum hes { }
 internal enum LocaleKind { }
-internal enum NativeInstance { }
+internal enum LogLevel { }
 
 // Empty tag values passed by value to the copy and fill helpers.
 internal struct AllocatorTag { }

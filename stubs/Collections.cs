@@ -7,7 +7,7 @@
 internal unsafe partial class Module1
 {
 	/// <summary>CPtrList::InsertAfter: a new node holding data after position (null: after the tail).</summary>
-	internal static NativeCursor* InsertNodeAfter(NativeAllocator* list, NativeCursor* position, void* data)
+	internal static NativeCursor* InsertNodeAfter(NativePtrList* list, NativeCursor* position, void* data)
 	{
 		int previous = position != null ? (int)position : *(int*)((byte*)list + 8);
 		int next = previous != 0 ? *(int*)previous : *(int*)((byte*)list + 4);
@@ -22,10 +22,10 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>CPtrList::AddTail; returns the new node.</summary>
-	internal static void* AddTailNode(NativeAllocator* list, void* data) => InsertNodeAfter(list, null, data);
+	internal static void* AddTailNode(NativePtrList* list, void* data) => InsertNodeAfter(list, null, data);
 
 	/// <summary>CPtrList::Find: the first node holding data, or null.</summary>
-	internal static NativeCursor* FindAllocatorNode(NativeAllocator* list, void* data)
+	internal static NativeCursor* FindAllocatorNode(NativePtrList* list, void* data)
 	{
 		int node = *(int*)((byte*)list + 4);
 		while (node != 0 && *(int*)(node + 8) != (int)data)
@@ -36,7 +36,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>CPtrList::RemoveAll: frees every node; the items are not touched.</summary>
-	internal static void ReleaseAllNodes(NativeAllocator* list)
+	internal static void ReleaseAllNodes(NativePtrList* list)
 	{
 		int node = *(int*)((byte*)list + 4);
 		while (node != 0)
@@ -54,7 +54,7 @@ internal unsafe partial class Module1
 	internal static NativeCursor* AddToListHeader(NativeListHeader* list, RefCountedHandle* value)
 	{
 		// The new node's item is 0, the empty string, before the copy.
-		NativeCursor* node = InsertNodeAfter((NativeAllocator*)list, null, null);
+		NativeCursor* node = InsertNodeAfter((NativePtrList*)list, null, null);
 		AssignHandle((RefCountedHandle*)((byte*)node + 8), value);
 		return node;
 	}
@@ -66,11 +66,11 @@ internal unsafe partial class Module1
 		{
 			DestroyHandle((RefCountedHandle*)(node + 8));
 		}
-		ReleaseAllNodes((NativeAllocator*)list);
+		ReleaseAllNodes((NativePtrList*)list);
 	}
 
 	/// <summary>CMapStringToPtr::Lookup: 1 and the key's value in *value, or 0 with *value untouched.</summary>
-	internal static int LookupNativeList(NativeList* map, char* key, void** value)
+	internal static int LookupNativeList(NativeStringMap* map, char* key, void** value)
 	{
 		for (int association = *(int*)((byte*)map + 4); association != 0; association = *(int*)association)
 		{
@@ -84,7 +84,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>CMapStringToPtr::RemoveAll: destroys every key and frees every association.</summary>
-	internal static void ResetNativeList(NativeList* map)
+	internal static void ResetNativeList(NativeStringMap* map)
 	{
 		int association = *(int*)((byte*)map + 4);
 		while (association != 0)

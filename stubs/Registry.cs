@@ -54,7 +54,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>The open key behind an HKEY (a predefined root or a handle from OpenRegistryKey), or null.</summary>
-	private static OpenRegistryKeyEntry FindRegistryKey(CharBuffer* key)
+	private static OpenRegistryKeyEntry FindRegistryKey(RegistryKeyHandle* key)
 	{
 		uint handle = (uint)(nint)key;
 		if (IsRegistryRoot(handle))
@@ -77,7 +77,7 @@ internal unsafe partial class Module1
 	/// RegOpenKeyEx: opens subKey (the key itself again when null or empty; a root stays the root) and stores
 	/// the HKEY as 32 bits.
 	/// </summary>
-	internal static int OpenRegistryKey(CharBuffer* key, char* subKey, uint options, uint access, CharBuffer** result)
+	internal static int OpenRegistryKey(RegistryKeyHandle* key, char* subKey, uint options, uint access, RegistryKeyHandle** result)
 	{
 		OpenRegistryKeyEntry parent = FindRegistryKey(key);
 		if (parent == null)
@@ -137,7 +137,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>RegSetValueEx for REG_SZ (1; data is UTF-16 with its terminator) and REG_BINARY (3).</summary>
-	internal static int SetRegistryValue(CharBuffer* key, char* name, uint reserved, uint type, byte* data, uint size)
+	internal static int SetRegistryValue(RegistryKeyHandle* key, char* name, uint reserved, uint type, byte* data, uint size)
 	{
 		OpenRegistryKeyEntry found = FindRegistryKey(key);
 		if (found == null)
@@ -160,7 +160,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>RegDeleteValue: 2 when there is no value of that name.</summary>
-	internal static int DeleteRegistryValue(CharBuffer* key, char* name)
+	internal static int DeleteRegistryValue(RegistryKeyHandle* key, char* name)
 	{
 		OpenRegistryKeyEntry found = FindRegistryKey(key);
 		if (found == null)
@@ -176,7 +176,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>RegDeleteKey: deletes the subkey name, which must have no subkeys of its own (else 5); 2 when it does not exist.</summary>
-	internal static int DeleteRegistryKey(CharBuffer* key, char* name)
+	internal static int DeleteRegistryKey(RegistryKeyHandle* key, char* name)
 	{
 		OpenRegistryKeyEntry found = FindRegistryKey(key);
 		if (found == null)
@@ -231,7 +231,7 @@ internal unsafe partial class Module1
 	/// RegNotifyChangeKeyValue (asynchronous): the event is set at the next change of the key, or of any key
 	/// under it when subtree is nonzero, that the filter asks for (1 name, 4 value).
 	/// </summary>
-	internal static int WatchRegistryKey(CharBuffer* key, int subtree, uint filter, void* eventHandle, int asynchronous)
+	internal static int WatchRegistryKey(RegistryKeyHandle* key, int subtree, uint filter, void* eventHandle, int asynchronous)
 	{
 		OpenRegistryKeyEntry found = FindRegistryKey(key);
 		if (found == null)
@@ -253,7 +253,7 @@ internal unsafe partial class Module1
 	/// RegQueryInfoKey: counts and longest lengths (in characters for names, bytes for data) of the subkeys and
 	/// values. Keys have no class (an empty string) and no security descriptor; the last write time is 0.
 	/// </summary>
-	internal static int QueryRegistryKeyInfo(CharBuffer* key, char* className, uint* classLength, uint* reserved, uint* subKeyCount, uint* maxSubKeyLength, uint* maxClassLength, uint* valueCount, uint* maxValueNameLength, uint* maxValueLength, uint* securityDescriptorLength, ParseOptions* lastWriteTime)
+	internal static int QueryRegistryKeyInfo(RegistryKeyHandle* key, char* className, uint* classLength, uint* reserved, uint* subKeyCount, uint* maxSubKeyLength, uint* maxClassLength, uint* valueCount, uint* maxValueNameLength, uint* maxValueLength, uint* securityDescriptorLength, NativeFileTime* lastWriteTime)
 	{
 		OpenRegistryKeyEntry found = FindRegistryKey(key);
 		if (found == null)

@@ -10,9 +10,9 @@ public sealed class CompareTests
 	{
 		int* left = stackalloc int[] { 1, 5 };
 		int* right = stackalloc int[] { 1, 5 };
-		Assert.True(Module1.IsSameHandle((guk*)left, (guk*)right));
+		Assert.True(Module1.IsSameHandle((RegionIterator*)left, (RegionIterator*)right));
 		right[1] = 6;
-		Assert.False(Module1.IsSameHandle((guk*)left, (guk*)right));
+		Assert.False(Module1.IsSameHandle((RegionIterator*)left, (RegionIterator*)right));
 	}
 
 	[Fact]
