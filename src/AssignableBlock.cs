@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using Microsoft.VisualC;
 
 /// <summary>
-/// Assignment forwards to Module1.AssignIterator with the target first.
+/// Assignment forwards to Module1.AssignAllocator with the target first.
 /// </summary>
 [NativeCppClass]
 [MiscellaneousBits(64)]
@@ -12,6 +12,6 @@ internal struct AssignableBlock
 	[SpecialName]
 	public unsafe static void AssignFrom(AssignableBlock* target, AssignableBlock* source)
 	{
-		Module1.AssignIterator((HolderSlotAllocator*)target, (HolderSlotAllocator*)source);
+		Module1.AssignAllocator((HolderSlotAllocator*)target, (HolderSlotAllocator*)source);
 	}
 }

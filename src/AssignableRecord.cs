@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using Microsoft.VisualC;
 
 /// <summary>
-/// Assignment forwards to Module1.AssignIterator with the target first.
+/// Assignment forwards to Module1.AssignAllocator with the target first.
 /// </summary>
 [MiscellaneousBits(64)]
 [NativeCppClass]
@@ -12,6 +12,6 @@ internal struct AssignableRecord
 	[SpecialName]
 	public unsafe static void AssignFrom(AssignableRecord* target, AssignableRecord* source)
 	{
-		Module1.AssignIterator((HolderSlotAllocator*)target, (HolderSlotAllocator*)source);
+		Module1.AssignAllocator((HolderSlotAllocator*)target, (HolderSlotAllocator*)source);
 	}
 }

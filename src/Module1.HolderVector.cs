@@ -8,7 +8,7 @@ internal partial class Module1
 	/// The result takes the table's owner word and its end position; when begin lies past end, ThrowInvalidState
 	/// is called before the result is filled.
 	/// </summary>
-	internal static unsafe NativeRegionRef* MakeRangeView(NativeRegionTable* table, NativeRegionRef* result)
+	internal static unsafe NativeRegionRef* GetTableEnd(NativeRegionTable* table, NativeRegionRef* result)
 	{
 		NativeGcHandleHolder** last = (NativeGcHandleHolder**)*(int*)((byte*)table + 16);
 		*(int*)result = 0;
@@ -31,7 +31,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsSameHandle(RegionIterator* left, RegionIterator* right)
+	internal static unsafe bool IsSamePosition(RegionIterator* left, RegionIterator* right)
 	{
 		uint owner = (uint)*(int*)left;
 		int hasOwner;
@@ -50,13 +50,13 @@ internal partial class Module1
 		return *(int*)((byte*)left + 4) == *(int*)((byte*)right + 4);
 	}
 
-	internal static unsafe void ReleaseHandle(HolderObjectRef* node)
+	internal static unsafe void ReleaseHolderObjectRef(HolderObjectRef* reference)
 	{
-		FreeMemory((void*)*(int*)node);
+		FreeMemory((void*)*(int*)reference);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsSameIterator(RefCountedHandle* left, RefCountedHandle* right)
+	internal static unsafe bool IsSameText(RefCountedHandle* left, RefCountedHandle* right)
 	{
 		return CompareText(left, GetStorageText((StringStorage*)right)) == 0;
 	}
@@ -143,7 +143,7 @@ internal partial class Module1
 		return (NativeGcHandleHolder**)((byte*)destination + count * 4u);
 	}
 
-	internal static unsafe HolderObjectRef* AllocateNode(HolderObjectRef* node, HolderSlotAllocator* allocator)
+	internal static unsafe HolderObjectRef* AllocateHolderObjectRef(HolderObjectRef* reference, HolderSlotAllocator* allocator)
 	{
 		void* block = AllocateMemory(4u);
 		SlotPointer* created;
@@ -153,7 +153,7 @@ internal partial class Module1
 		{
 			if (block != null)
 			{
-				*(int*)block = (int)node;
+				*(int*)block = (int)reference;
 				created = (SlotPointer*)block;
 			}
 			else
@@ -169,22 +169,22 @@ internal partial class Module1
 				PlacementDelete((void*)pending, block);
 			}
 		}
-		*(int*)node = (int)created;
-		return node;
+		*(int*)reference = (int)created;
+		return reference;
 	}
 
-	internal static unsafe void ReleaseNodeHandle(HolderObjectHandle* node)
+	internal static unsafe void ReleaseHolderObjectHandle(HolderObjectHandle* handle)
 	{
-		FreeMemory((void*)*(int*)node);
+		FreeMemory((void*)*(int*)handle);
 	}
 
-	internal static unsafe HolderSlotAllocator* PassThroughIterator(HolderSlotAllocator* iterator)
+	internal static unsafe HolderSlotAllocator* PassThroughAllocator(HolderSlotAllocator* iterator)
 	{
 		return iterator;
 	}
 
 	[SpecialName]
-	internal static unsafe HolderSlotAllocator* AssignIterator(HolderSlotAllocator* target, HolderSlotAllocator* source)
+	internal static unsafe HolderSlotAllocator* AssignAllocator(HolderSlotAllocator* target, HolderSlotAllocator* source)
 	{
 		return target;
 	}
@@ -204,7 +204,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsSameHandleChecked(RegionIterator* left, RegionIterator* right)
+	internal static unsafe bool IsSamePositionChecked(RegionIterator* left, RegionIterator* right)
 	{
 		uint owner = (uint)*(int*)left;
 		int hasOwner;
@@ -229,7 +229,7 @@ internal partial class Module1
 		return 1073741823u;
 	}
 
-	internal static unsafe HolderObjectHandle* AllocateNodeHandle(HolderObjectHandle* node, HolderSlotAllocator* allocator)
+	internal static unsafe HolderObjectHandle* AllocateHolderObjectHandle(HolderObjectHandle* handle, HolderSlotAllocator* allocator)
 	{
 		void* block = AllocateMemory(4u);
 		SlotPointer* created;
@@ -239,7 +239,7 @@ internal partial class Module1
 		{
 			if (block != null)
 			{
-				*(int*)block = (int)node;
+				*(int*)block = (int)handle;
 				created = (SlotPointer*)block;
 			}
 			else
@@ -255,8 +255,8 @@ internal partial class Module1
 				PlacementDelete((void*)pending, block);
 			}
 		}
-		*(int*)node = (int)created;
-		return node;
+		*(int*)handle = (int)created;
+		return handle;
 	}
 
 	internal static unsafe void DeallocateBlock(HolderSlotAllocator* allocator, NativeGcHandleHolder** block, uint count)
@@ -269,7 +269,7 @@ internal partial class Module1
 		FreeMemory((void*)block);
 	}
 
-	internal static unsafe RegionIterator* InitSpan(RegionIterator* result, NativeGcHandleHolder** position, AllocatorState* state)
+	internal static unsafe RegionIterator* InitRegionIterator(RegionIterator* result, NativeGcHandleHolder** position, AllocatorState* state)
 	{
 		*(int*)result = 0;
 		// The same bounds rule as InitIteratorRange applies: the position must lie within begin
@@ -324,9 +324,9 @@ internal partial class Module1
 		return 1073741823u;
 	}
 
-	internal static unsafe NativeRegionRef* InitFromInt(NativeRegionRef* range, int value)
+	internal static unsafe NativeRegionRef* AdvanceRegionRef(NativeRegionRef* range, int offset)
 	{
-		AdvanceRange((VectorRange*)range, value);
+		AdvanceRange((VectorRange*)range, offset);
 		return range;
 	}
 
@@ -334,7 +334,7 @@ internal partial class Module1
 	/// The copy runs as one block of count * 4 bytes, and the end of the written range is returned.
 	/// For example, 3 slots copy 12 bytes and return destination + 12.
 	/// </summary>
-	internal static unsafe NativeGcHandleHolder** UninitCopyBackward(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination)
+	internal static unsafe NativeGcHandleHolder** UninitCopy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination)
 	{
 		int count = (int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = count * 4;
@@ -382,7 +382,7 @@ internal partial class Module1
 	/// The loop stops only when the cursor equals last, so last must be reachable from first in
 	/// 4-byte steps.
 	/// </summary>
-	internal static unsafe void CopyRangeForward(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** value)
+	internal static unsafe void FillRangeForward(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** value)
 	{
 		NativeGcHandleHolder** cursor = first;
 		if (first != last)
@@ -412,7 +412,7 @@ internal partial class Module1
 		return start;
 	}
 
-	internal static unsafe ChunkRef* PassThroughDx8(ChunkRef* chunk, HolderSlotAllocator* allocator)
+	internal static unsafe ChunkRef* PassThroughChunkRef(ChunkRef* chunk, HolderSlotAllocator* allocator)
 	{
 		return chunk;
 	}
@@ -422,17 +422,17 @@ internal partial class Module1
 		return (NativeGcHandleHolder**)*(int*)pointer;
 	}
 
-	internal static unsafe SlotOwner* PassThroughD9d(SlotOwner* owner, NativeGcHandleHolder*** first, NativeGcHandleHolder*** last)
+	internal static unsafe SlotOwner* PassThroughSlotOwner(SlotOwner* owner, NativeGcHandleHolder*** first, NativeGcHandleHolder*** last)
 	{
 		return owner;
 	}
 
-	internal static unsafe SlotCursor MakeEmptyHqj(NativeGcHandleHolder*** first, NativeGcHandleHolder*** last)
+	internal static unsafe SlotCursor MakeEmptySlotCursor(NativeGcHandleHolder*** first, NativeGcHandleHolder*** last)
 	{
 		return default(SlotCursor);
 	}
 
-	internal static unsafe NativeGcHandleHolder** UninitCopyBackwardPolicy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, SlotOwner owner, SlotCursor cursor, AllocatorTag tag)
+	internal static unsafe NativeGcHandleHolder** UninitCopyPolicy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, SlotOwner owner, SlotCursor cursor, AllocatorTag tag)
 	{
 		int count = (int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = count * 4;
@@ -464,7 +464,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe NativeGcHandleHolder** UninitCopyBackwardAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator)
+	internal static unsafe NativeGcHandleHolder** UninitCopyAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator)
 	{
 		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
@@ -489,12 +489,12 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe SlotCopy MakeEmptyGcy(NativeGcHandleHolder*** pointer)
+	internal static unsafe SlotCopy MakeEmptySlotCopy(NativeGcHandleHolder*** pointer)
 	{
 		return default(SlotCopy);
 	}
 
-	internal static unsafe NativeGcHandleHolder** CopyRangeBackwardGcy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destinationEnd, SlotOwner owner, SlotCopy copy, AllocatorTag tag)
+	internal static unsafe NativeGcHandleHolder** CopyRangeBackwardWithSlotCopy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destinationEnd, SlotOwner owner, SlotCopy copy, AllocatorTag tag)
 	{
 		int count = (int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = count * 4;
@@ -506,7 +506,7 @@ internal partial class Module1
 		return start;
 	}
 
-	internal static unsafe NativeGcHandleHolder** GetPointerFromHp(NativeGcHandleHolder*** pointer, SlotKey key)
+	internal static unsafe NativeGcHandleHolder** GetPointerWithSlotKey(NativeGcHandleHolder*** pointer, SlotKey key)
 	{
 		return (NativeGcHandleHolder**)*(int*)pointer;
 	}
@@ -528,7 +528,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe NativeGcHandleHolder** UninitCopyForwardGcy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator, SlotCopy copy, AllocatorTag tag)
+	internal static unsafe NativeGcHandleHolder** UninitCopyForwardWithSlotCopy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator, SlotCopy copy, AllocatorTag tag)
 	{
 		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
@@ -540,7 +540,7 @@ internal partial class Module1
 		return end;
 	}
 
-	internal static unsafe NativeGcHandleHolder** CopyRangeBackwardHqj(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destinationEnd, SlotOwner owner, SlotCursor cursor, AllocatorTag tag)
+	internal static unsafe NativeGcHandleHolder** CopyRangeBackwardWithSlotCursor(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destinationEnd, SlotOwner owner, SlotCursor cursor, AllocatorTag tag)
 	{
 		int count = (int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = count * 4;
@@ -552,7 +552,7 @@ internal partial class Module1
 		return start;
 	}
 
-	internal static unsafe SlotOwner* PassThroughD9dPointer(SlotOwner* owner, NativeGcHandleHolder*** pointer)
+	internal static unsafe SlotOwner* PassThroughSlotOwnerPointer(SlotOwner* owner, NativeGcHandleHolder*** pointer)
 	{
 		return owner;
 	}
@@ -600,7 +600,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe NativeGcHandleHolder** UninitCopyForwardHqj(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator, SlotCursor cursor, AllocatorTag tag)
+	internal static unsafe NativeGcHandleHolder** UninitCopyForwardWithSlotCursor(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator, SlotCursor cursor, AllocatorTag tag)
 	{
 		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
@@ -612,14 +612,14 @@ internal partial class Module1
 		return end;
 	}
 
-	internal static unsafe NativeTypeTag* GetDefaultAc0()
+	internal static unsafe NativeTypeTag* GetDefaultTypeTag()
 	{
-		return GetDefaultAc0Instance();
+		return GetDefaultTypeTagCore();
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetB73FromCrm(crm* value)
+	internal static unsafe NativeTypeDescriptor* GetCrmDescriptor(crm* value)
 	{
-		return GetCrmB73Instance();
+		return GetCrmDescriptorCore();
 	}
 
 	internal static unsafe void NoOpCrm(crm* value)
@@ -630,14 +630,14 @@ internal partial class Module1
 	{
 	}
 
-	internal static unsafe NativeTypeTag* GetAc0Fallback()
+	internal static unsafe NativeTypeTag* GetFallbackTypeTag()
 	{
-		return GetFallbackAc0Instance();
+		return GetFallbackTypeTagCore();
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetB73FromB18(b18* value)
+	internal static unsafe NativeTypeDescriptor* GetB18Descriptor(b18* value)
 	{
-		return GetB18B73Instance();
+		return GetB18DescriptorCore();
 	}
 
 	internal static unsafe int ReturnOne(b18* value)
@@ -645,22 +645,22 @@ internal partial class Module1
 		return 1;
 	}
 
-	internal static unsafe NativeTypeTag* GetAc0Secondary()
+	internal static unsafe NativeTypeTag* GetSecondaryTypeTag()
 	{
-		return GetFallbackAc0Instance();
+		return GetFallbackTypeTagCore();
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetB73FromDxo(dxo* value)
+	internal static unsafe NativeTypeDescriptor* GetDxoDescriptor(dxo* value)
 	{
-		return GetDxoB73Instance();
+		return GetDxoDescriptorCore();
 	}
 
-	internal static unsafe int GetCy0Field204(NativeContextBlock* block)
+	internal static unsafe int GetContextField204(NativeContextBlock* block)
 	{
 		return *(int*)((byte*)block + 204);
 	}
 
-	internal static unsafe ManagedContext GetTargetAfe(NativeGcHandleHolder* holder)
+	internal static unsafe ManagedContext GetManagedContext(NativeGcHandleHolder* holder)
 	{
 		// The GCHandle is stored as a 32-bit int at +92. A zero slot makes the conversion throw,
 		// and a target of another type fails the cast.
@@ -671,38 +671,38 @@ internal partial class Module1
 
 	internal static unsafe string[] GetTargetStringArray(NativeGcHandleHolder* holder)
 	{
-		// Same pattern as GetTargetAfe, with the slot at +100 and a string array as the target.
+		// Same pattern as GetManagedContext, with the slot at +100 and a string array as the target.
 		IntPtr handle = new IntPtr(*(int*)((byte*)holder + 100));
 		GCHandle gcHandle = (GCHandle)handle;
 		return (string[])gcHandle.Target;
 	}
 
-	internal static unsafe int GetEaxField164(NativeFlagsA* flags)
+	internal static unsafe int GetFlagsAField164(NativeFlagsA* flags)
 	{
 		return *(int*)((byte*)flags + 164);
 	}
 
-	internal static unsafe int GetEaxField168(NativeFlagsA* flags)
+	internal static unsafe int GetFlagsAField168(NativeFlagsA* flags)
 	{
 		return *(int*)((byte*)flags + 168);
 	}
 
-	internal static unsafe int GetEaxField172(NativeFlagsA* flags)
+	internal static unsafe int GetFlagsAField172(NativeFlagsA* flags)
 	{
 		return *(int*)((byte*)flags + 172);
 	}
 
-	internal static unsafe int GetEaxField192(NativeFlagsA* flags)
+	internal static unsafe int GetFlagsAField192(NativeFlagsA* flags)
 	{
 		return *(int*)((byte*)flags + 192);
 	}
 
-	internal static unsafe int GetAzeField272(NativeSessionContext* context)
+	internal static unsafe int GetCreatedObjectCount(NativeSessionContext* context)
 	{
 		return *(int*)((byte*)context + 272);
 	}
 
-	internal static unsafe int GetAzeField276(NativeSessionContext* context)
+	internal static unsafe int GetHandedOutMatchCount(NativeSessionContext* context)
 	{
 		return *(int*)((byte*)context + 276);
 	}
@@ -786,17 +786,17 @@ internal partial class Module1
 		return GetE6kValue(value);
 	}
 
-	internal static unsafe ThreadInfo* GetHa8Instance()
+	internal static unsafe ThreadInfo* GetThreadInfo()
 	{
 		return (ThreadInfo*)*(int*)((byte*)GetThreadData() + 64);
 	}
 
-	internal static unsafe void SetHa8Field40(ThreadInfo* target, int value)
+	internal static unsafe void SetThreadInfoField40(ThreadInfo* target, int value)
 	{
 		*(int*)((byte*)target + 40) = value;
 	}
 
-	internal static unsafe void SetHa8Field44(ThreadInfo* target, int value)
+	internal static unsafe void SetThreadInfoField44(ThreadInfo* target, int value)
 	{
 		*(int*)((byte*)target + 44) = value;
 	}
@@ -811,36 +811,36 @@ internal partial class Module1
 		djc = value;
 	}
 
-	internal static void SetDxu(int value)
+	internal static void SetShortLimit(int value)
 	{
-		dxu = value;
+		shortLimit = value;
 	}
 
-	internal static void SetDxa(int value)
+	internal static void SetLongLimit(int value)
 	{
-		dxa = value;
+		longLimit = value;
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetB73FromCy0(NativeContextBlock* block)
+	internal static unsafe NativeTypeDescriptor* GetContextBlockDescriptor(NativeContextBlock* block)
 	{
-		return GetCy0B73Instance();
+		return GetContextBlockDescriptorCore();
 	}
 
-	internal static unsafe NativeTypeTag* GetAc0Ad()
+	internal static unsafe NativeTypeTag* GetAdTypeTag()
 	{
-		return GetAdAc0Instance();
+		return GetAdTypeTagCore();
 	}
 
-	internal static unsafe void UpdateCy0Limits(NativeContextBlock* block)
+	internal static unsafe void UpdateContextLimits(NativeContextBlock* block)
 	{
-		// The int at +192 serves both as the argument to bd and as a NativeFlagsA pointer. Its
-		// field at +168 is stored at +204, which GetCy0Field204 reads.
+		// The int at +192 serves both as the argument to HasLimitFlags and as a NativeFlagsA pointer. Its
+		// field at +168 is stored at +204, which GetContextField204 reads.
 		int flags = *(int*)((byte*)block + 192);
 		if (HasLimitFlags(flags) != 0)
 		{
-			dxu = (int)GetShortLimit(flags, 250u);
-			dxa = (int)GetLongLimit(flags, 1000u);
-			*(int*)((byte*)block + 204) = GetEaxField168((NativeFlagsA*)flags);
+			shortLimit = (int)GetShortLimit(flags, 250u);
+			longLimit = (int)GetLongLimit(flags, 1000u);
+			*(int*)((byte*)block + 204) = GetFlagsAField168((NativeFlagsA*)flags);
 		}
 	}
 
@@ -868,22 +868,22 @@ internal partial class Module1
 		return 3u;
 	}
 
-	internal static unsafe int GetBwiField8(NativeByteArray* queue)
+	internal static unsafe int GetByteArraySize(NativeByteArray* queue)
 	{
 		return *(int*)((byte*)queue + 8);
 	}
 
-	internal static unsafe byte* GetBwiBytePointer(NativeByteArray* queue)
+	internal static unsafe byte* GetByteArrayPointer(NativeByteArray* queue)
 	{
 		return (byte*)*(int*)((byte*)queue + 4);
 	}
 
-	internal static unsafe int GetF56Count(NativeWordArray* array)
+	internal static unsafe int GetWordArrayCount(NativeWordArray* array)
 	{
 		return *(int*)((byte*)array + 8);
 	}
 
-	internal static unsafe ushort* GetF56ElementAt(NativeWordArray* array, int index)
+	internal static unsafe ushort* GetWordArrayElementAt(NativeWordArray* array, int index)
 	{
 		// Elements are 2 bytes from the base at +4, and the count is at +8, so index 3 reads base
 		// + 6. An out-of-range index calls ThrowInvalidState and returns null.
@@ -895,15 +895,15 @@ internal partial class Module1
 		return null;
 	}
 
-	internal static unsafe int AppendF56Element(NativeWordArray* array, ushort value)
+	internal static unsafe int AppendWordArrayElement(NativeWordArray* array, ushort value)
 	{
 		// The returned index is the count before the append.
 		int index = *(int*)((byte*)array + 8);
-		SetF56ElementAtGrow(array, index, value);
+		SetWordArrayElementAtGrow(array, index, value);
 		return index;
 	}
 
-	internal static unsafe ushort* GetF56ElementPointer(NativeWordArray* array, int index)
+	internal static unsafe ushort* GetWordArrayElementPointer(NativeWordArray* array, int index)
 	{
 		if (index >= 0 && index < *(int*)((byte*)array + 8))
 		{
@@ -924,44 +924,44 @@ internal partial class Module1
 		return GetStorageText((StringStorage*)((byte*)value + 8));
 	}
 
-	internal static unsafe void SetAlyValue(NativeContext* context, ulong value)
+	internal static unsafe void SetContextValue(NativeContext* context, ulong value)
 	{
 		*(long*)((byte*)context + 80) = (long)value;
 	}
 
-	internal static unsafe ulong GetAlyValue(NativeContext* context)
+	internal static unsafe ulong GetContextValue(NativeContext* context)
 	{
 		return (ulong)*(long*)((byte*)context + 80);
 	}
 
-	internal static unsafe int GetGh9Length(NativeTextBuffer* buffer)
+	internal static unsafe int GetTextBufferLength(NativeTextBuffer* buffer)
 	{
 		// The length is at +0 and the characters start at +8.
 		return *(int*)buffer;
 	}
 
-	internal static unsafe char* GetGh9Chars(NativeTextBuffer* buffer)
+	internal static unsafe char* GetTextBufferChars(NativeTextBuffer* buffer)
 	{
 		return (char*)((byte*)buffer + 8);
 	}
 
-	internal static unsafe NativeTypeTag* GetDefaultAc0Alt()
+	internal static unsafe NativeTypeTag* GetDefaultTypeTagAlt()
 	{
-		return GetDefaultAc0Instance();
+		return GetDefaultTypeTagCore();
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetB73FromEax(NativeFlagsA* flags)
+	internal static unsafe NativeTypeDescriptor* GetFlagsADescriptor(NativeFlagsA* flags)
 	{
-		return GetEaxB73Instance();
+		return GetFlagsADescriptorCore();
 	}
 
-	internal static unsafe NativeFlagsA.a* InitEaxA(NativeFlagsA.a* value)
+	internal static unsafe NativeFlagsA.a* InitFlagsARecord(NativeFlagsA.a* value)
 	{
 		InitHandle((RefCountedHandle*)value);
 		return value;
 	}
 
-	internal static unsafe void ReleaseEaxA(NativeFlagsA.a* value)
+	internal static unsafe void ReleaseFlagsARecord(NativeFlagsA.a* value)
 	{
 		DestroyHandle((RefCountedHandle*)value);
 	}
@@ -978,7 +978,7 @@ internal partial class Module1
 		return (void*)value;
 	}
 
-	internal static unsafe int GetEaxCountIfLocked(NativeFlagsA* flags)
+	internal static unsafe int GetHeldItemCountIfLocked(NativeFlagsA* flags)
 	{
 		int count = 0;
 		// LeaveModuleLock is called only on the path where TryEnterModuleLock(0) returned nonzero; otherwise the count stays 0.
@@ -990,7 +990,7 @@ internal partial class Module1
 		return count;
 	}
 
-	internal static unsafe void HandleEaxError(NativeFlagsA* flags, gze* error)
+	internal static unsafe void HandleFlagsAError(NativeFlagsA* flags, gze* error)
 	{
 		// The subtraction is compared as unsigned, so only codes 28 and 29 pass; lower codes wrap
 		// to large values.
@@ -1004,7 +1004,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe NativeFlagsA.a* CopyEaxA(NativeFlagsA.a* target, NativeFlagsA.a* source)
+	internal static unsafe NativeFlagsA.a* CopyFlagsARecord(NativeFlagsA.a* target, NativeFlagsA.a* source)
 	{
 		AssignHandle((RefCountedHandle*)target, (RefCountedHandle*)source);
 		*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
@@ -1012,7 +1012,7 @@ internal partial class Module1
 		return target;
 	}
 
-	internal static unsafe void UnlockEax(NativeFlagsA* flags)
+	internal static unsafe void ClearHeldItemsIfLocked(NativeFlagsA* flags)
 	{
 		// ClearHeldItems and LeaveModuleLock run only when TryEnterModuleLock(0) returns nonzero.
 		if (TryEnterModuleLock(0) != 0)
@@ -1022,12 +1022,12 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe int GetEaxSize(NativeFlagsA* flags)
+	internal static unsafe int GetFlagsASize(NativeFlagsA* flags)
 	{
 		return ReadItemSize(*(int*)((byte*)flags + 108) + 8);
 	}
 
-	internal static unsafe int GetEaxIndex(NativeFlagsA* flags)
+	internal static unsafe int GetFlagsALastIndex(NativeFlagsA* flags)
 	{
 		return GetLastItemIndex(*(int*)((byte*)flags + 108));
 	}
@@ -1054,34 +1054,34 @@ internal partial class Module1
 		return value;
 	}
 
-	internal static unsafe int IsEaxEmpty(NativeFlagsA* flags)
+	internal static unsafe int IsFlagsAEmpty(NativeFlagsA* flags)
 	{
 		return GetItemCount(*(int*)((byte*)flags + 108)) == 0u ? 1 : 0;
 	}
 
-	internal static unsafe uint GetEaxLookup(NativeFlagsA* flags, int index, int value)
+	internal static unsafe uint GetFlagsALookup(NativeFlagsA* flags, int index, int value)
 	{
 		return (uint)SendMessage((ActiveWindow*)*(int*)((byte*)flags + 32), 33804u, (uint)index, value);
 	}
 
-	internal static unsafe int SetEaxValue(NativeFlagsA* flags, int value)
+	internal static unsafe int SendFlagsAValue(NativeFlagsA* flags, int value)
 	{
 		SendMessage((ActiveWindow*)*(int*)((byte*)flags + 32), 33833u, 0u, value);
 		// The result is always 1, whatever SendMessage returns.
 		return 1;
 	}
 
-	internal static unsafe int GetEaxFirstIndex(NativeFlagsA* flags)
+	internal static unsafe int GetFlagsAFirstIndex(NativeFlagsA* flags)
 	{
 		return GetFirstItemIndex(*(int*)((byte*)flags + 108));
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetB73FromBpm(bpm* value)
+	internal static unsafe NativeTypeDescriptor* GetBpmDescriptor(bpm* value)
 	{
-		return GetBpmB73Instance();
+		return GetBpmDescriptorCore();
 	}
 
-	internal static unsafe int ComputeBpmResult(bpm* value, NativeCreateStruct* origin)
+	internal static unsafe int HandleBpmCreate(bpm* value, NativeCreateStruct* origin)
 	{
 		// The value is -1 when QueryWriterState returns -1; otherwise ~(-1) gives 0.
 		int result = -1;
@@ -1159,7 +1159,7 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	internal static unsafe CountedReference* AssignFmj(CountedReference* target, CountedReference* source)
+	internal static unsafe CountedReference* AssignCountedReference(CountedReference* target, CountedReference* source)
 	{
 		int handle = *(int*)source;
 		*(int*)target = handle;
@@ -1172,7 +1172,7 @@ internal partial class Module1
 		return target;
 	}
 
-	internal static unsafe void ReleaseFmj(CountedReference* value)
+	internal static unsafe void ReleaseCountedReference(CountedReference* value)
 	{
 		uint handle = (uint)*(int*)value;
 		if (handle != 0u)
@@ -1181,7 +1181,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe uint GetFmjAField(CountedReference.CountedData* value)
+	internal static unsafe uint AddRefCountedData(CountedReference.CountedData* value)
 	{
 		CountedReference.CountedData* field = (CountedReference.CountedData*)((byte*)value + 8);
 		InterlockedIncrement((int*)field);
@@ -1189,9 +1189,9 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	internal static unsafe NativeVariantWrapper* AssignFze(NativeVariantWrapper* target, NativeVariantWrapper* source)
+	internal static unsafe NativeVariantWrapper* AssignVariantWrapper(NativeVariantWrapper* target, NativeVariantWrapper* source)
 	{
-		ClearStatus((NativeVariant*)target);
+		ClearVariant((NativeVariant*)target);
 		// A negative result from the copy is passed to ThrowHResult; the target is returned on every other
 		// result.
 		int result = CopyStatus((NativeVariant*)target, (NativeVariant*)source);
@@ -1202,7 +1202,7 @@ internal partial class Module1
 		return target;
 	}
 
-	internal static unsafe NativeComPtrA* InitB9pWithCheck(NativeComPtrA* handle, int value)
+	internal static unsafe NativeComPtrA* InitComPtrAWithCheck(NativeComPtrA* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1212,10 +1212,10 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe g9z* GetB9pChecked(NativeComPtrA* handle)
+	internal static unsafe g9z* GetComPtrAChecked(NativeComPtrA* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
-		// A zero handle is passed to a with the same code that the Init methods use.
+		// A zero handle is passed to ThrowHResult with the same code that the Init methods use.
 		if (pointer == 0u)
 		{
 			ThrowHResult(-2147467261);
@@ -1224,12 +1224,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsB9pNonZero(NativeComPtrA* handle)
+	internal static unsafe bool IsComPtrANonZero(NativeComPtrA* handle)
 	{
 		return *(int*)handle != 0;
 	}
 
-	internal static unsafe NativeComPtrB* InitFq1WithCheck(NativeComPtrB* handle, int value)
+	internal static unsafe NativeComPtrB* InitComPtrBWithCheck(NativeComPtrB* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1239,7 +1239,7 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe dp0* GetFq1Checked(NativeComPtrB* handle)
+	internal static unsafe dp0* GetComPtrBChecked(NativeComPtrB* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
@@ -1250,12 +1250,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsFq1NonZero(NativeComPtrB* handle)
+	internal static unsafe bool IsComPtrBNonZero(NativeComPtrB* handle)
 	{
 		return *(int*)handle != 0;
 	}
 
-	internal static unsafe NativeComPtrC* InitFb5WithCheck(NativeComPtrC* handle, int value)
+	internal static unsafe NativeComPtrC* InitComPtrCWithCheck(NativeComPtrC* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1265,7 +1265,7 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe f83* GetFb5Checked(NativeComPtrC* handle)
+	internal static unsafe f83* GetComPtrCChecked(NativeComPtrC* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
@@ -1276,12 +1276,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsFb5NonZero(NativeComPtrC* handle)
+	internal static unsafe bool IsComPtrCNonZero(NativeComPtrC* handle)
 	{
 		return *(int*)handle != 0;
 	}
 
-	internal static unsafe NativeComPtrD* InitDeeWithCheck(NativeComPtrD* handle, int value)
+	internal static unsafe NativeComPtrD* InitComPtrDWithCheck(NativeComPtrD* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1291,7 +1291,7 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe hrw* GetDeeChecked(NativeComPtrD* handle)
+	internal static unsafe hrw* GetComPtrDChecked(NativeComPtrD* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)
@@ -1302,12 +1302,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsDeeNonZero(NativeComPtrD* handle)
+	internal static unsafe bool IsComPtrDNonZero(NativeComPtrD* handle)
 	{
 		return *(int*)handle != 0;
 	}
 
-	internal static unsafe NativeComPtrE* InitCogWithCheck(NativeComPtrE* handle, int value)
+	internal static unsafe NativeComPtrE* InitComPtrEWithCheck(NativeComPtrE* handle, int value)
 	{
 		*(int*)handle = 0;
 		if (value != 0)
@@ -1317,12 +1317,12 @@ internal partial class Module1
 		return handle;
 	}
 
-	internal static unsafe b8w* GetCogPointer(NativeComPtrE* handle)
+	internal static unsafe b8w* GetComPtrEPointer(NativeComPtrE* handle)
 	{
 		return (b8w*)*(int*)handle;
 	}
 
-	internal static unsafe b8w* GetCogChecked(NativeComPtrE* handle)
+	internal static unsafe b8w* GetComPtrEChecked(NativeComPtrE* handle)
 	{
 		uint pointer = (uint)*(int*)handle;
 		if (pointer == 0u)

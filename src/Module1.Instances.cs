@@ -5,64 +5,64 @@ internal partial class Module1
 {
 	internal static int djp;
 	internal static int djc;
-	internal static int dxu;
-	internal static int dxa;
+	internal static int shortLimit;
+	internal static int longLimit;
 
 	private static readonly object moduleLock = new object();
 
-	private static int defaultAc0;
-	private static int fallbackAc0;
-	private static int adAc0;
-	private static int crmB73;
-	private static int b18B73;
-	private static int dxoB73;
-	private static int cy0B73;
-	private static int eaxB73;
-	private static int bpmB73;
+	private static int defaultTypeTag;
+	private static int fallbackTypeTag;
+	private static int adTypeTag;
+	private static int crmDescriptor;
+	private static int b18Descriptor;
+	private static int dxoDescriptor;
+	private static int contextBlockDescriptor;
+	private static int flagsADescriptor;
+	private static int bpmDescriptor;
 
-	internal static unsafe NativeTypeTag* GetDefaultAc0Instance()
+	internal static unsafe NativeTypeTag* GetDefaultTypeTagCore()
 	{
-		return (NativeTypeTag*)GetStaticBlock(ref defaultAc0, (uint)sizeof(NativeTypeTag));
+		return (NativeTypeTag*)GetStaticBlock(ref defaultTypeTag, (uint)sizeof(NativeTypeTag));
 	}
 
-	internal static unsafe NativeTypeTag* GetFallbackAc0Instance()
+	internal static unsafe NativeTypeTag* GetFallbackTypeTagCore()
 	{
-		return (NativeTypeTag*)GetStaticBlock(ref fallbackAc0, (uint)sizeof(NativeTypeTag));
+		return (NativeTypeTag*)GetStaticBlock(ref fallbackTypeTag, (uint)sizeof(NativeTypeTag));
 	}
 
-	internal static unsafe NativeTypeTag* GetAdAc0Instance()
+	internal static unsafe NativeTypeTag* GetAdTypeTagCore()
 	{
-		return (NativeTypeTag*)GetStaticBlock(ref adAc0, (uint)sizeof(NativeTypeTag));
+		return (NativeTypeTag*)GetStaticBlock(ref adTypeTag, (uint)sizeof(NativeTypeTag));
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetCrmB73Instance()
+	internal static unsafe NativeTypeDescriptor* GetCrmDescriptorCore()
 	{
-		return (NativeTypeDescriptor*)GetStaticBlock(ref crmB73, (uint)sizeof(NativeTypeDescriptor));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref crmDescriptor, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetB18B73Instance()
+	internal static unsafe NativeTypeDescriptor* GetB18DescriptorCore()
 	{
-		return (NativeTypeDescriptor*)GetStaticBlock(ref b18B73, (uint)sizeof(NativeTypeDescriptor));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref b18Descriptor, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetDxoB73Instance()
+	internal static unsafe NativeTypeDescriptor* GetDxoDescriptorCore()
 	{
-		return (NativeTypeDescriptor*)GetStaticBlock(ref dxoB73, (uint)sizeof(NativeTypeDescriptor));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref dxoDescriptor, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetCy0B73Instance()
+	internal static unsafe NativeTypeDescriptor* GetContextBlockDescriptorCore()
 	{
-		return (NativeTypeDescriptor*)GetStaticBlock(ref cy0B73, (uint)sizeof(NativeTypeDescriptor));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref contextBlockDescriptor, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetEaxB73Instance()
+	internal static unsafe NativeTypeDescriptor* GetFlagsADescriptorCore()
 	{
-		return (NativeTypeDescriptor*)GetStaticBlock(ref eaxB73, (uint)sizeof(NativeTypeDescriptor));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref flagsADescriptor, (uint)sizeof(NativeTypeDescriptor));
 	}
 
-	internal static unsafe NativeTypeDescriptor* GetBpmB73Instance()
+	internal static unsafe NativeTypeDescriptor* GetBpmDescriptorCore()
 	{
-		return (NativeTypeDescriptor*)GetStaticBlock(ref bpmB73, (uint)sizeof(NativeTypeDescriptor));
+		return (NativeTypeDescriptor*)GetStaticBlock(ref bpmDescriptor, (uint)sizeof(NativeTypeDescriptor));
 	}
 
 	/// <summary>
@@ -82,7 +82,7 @@ internal partial class Module1
 	/// Stores value at index, growing the array (base at +4, count at +8, capacity at +12) to index + 1
 	/// elements when index is past the end; elements added in between are zero.
 	/// </summary>
-	internal static unsafe void SetF56ElementAtGrow(NativeWordArray* array, int index, ushort value)
+	internal static unsafe void SetWordArrayElementAtGrow(NativeWordArray* array, int index, ushort value)
 	{
 		int count = *(int*)((byte*)array + 8);
 		if (index >= count)
@@ -205,7 +205,7 @@ internal partial class Module1
 	/// <summary>
 	/// Empties the status: its type word at +0 becomes 0.
 	/// </summary>
-	internal static unsafe void ClearStatus(NativeVariant* status)
+	internal static unsafe void ClearVariant(NativeVariant* status)
 	{
 		*(short*)status = 0;
 	}

@@ -10,9 +10,9 @@ public sealed class CompareTests
 	{
 		int* left = stackalloc int[] { 1, 5 };
 		int* right = stackalloc int[] { 1, 5 };
-		Assert.True(Module1.IsSameHandle((RegionIterator*)left, (RegionIterator*)right));
+		Assert.True(Module1.IsSamePosition((RegionIterator*)left, (RegionIterator*)right));
 		right[1] = 6;
-		Assert.False(Module1.IsSameHandle((RegionIterator*)left, (RegionIterator*)right));
+		Assert.False(Module1.IsSamePosition((RegionIterator*)left, (RegionIterator*)right));
 	}
 
 	[Fact]
@@ -21,10 +21,10 @@ public sealed class CompareTests
 		int left = 0, right = 0;
 		Module1.InitHandleFromString((RefCountedHandle*)&left, "alpha");
 		Module1.InitHandleFromString((RefCountedHandle*)&right, "alpha");
-		Assert.True(Module1.IsSameIterator((RefCountedHandle*)&left, (RefCountedHandle*)&right));
+		Assert.True(Module1.IsSameText((RefCountedHandle*)&left, (RefCountedHandle*)&right));
 		Assert.Equal(0, Module1.IsBucketEmpty((Bucket*)&left));
 		Module1.DestroyHandle((RefCountedHandle*)&right);
-		Assert.False(Module1.IsSameIterator((RefCountedHandle*)&left, (RefCountedHandle*)&right));
+		Assert.False(Module1.IsSameText((RefCountedHandle*)&left, (RefCountedHandle*)&right));
 		Assert.Equal(1, Module1.IsBucketEmpty((Bucket*)&right));
 		Module1.DestroyHandle((RefCountedHandle*)&left);
 	}
