@@ -868,14 +868,14 @@ internal partial class Module1
 		return 3u;
 	}
 
-	internal static unsafe int GetByteArraySize(NativeByteArray* queue)
+	internal static unsafe int GetByteArraySize(NativeByteArray* byteArray)
 	{
-		return *(int*)((byte*)queue + 8);
+		return *(int*)((byte*)byteArray + 8);
 	}
 
-	internal static unsafe byte* GetByteArrayPointer(NativeByteArray* queue)
+	internal static unsafe byte* GetByteArrayPointer(NativeByteArray* byteArray)
 	{
-		return (byte*)*(int*)((byte*)queue + 4);
+		return (byte*)*(int*)((byte*)byteArray + 4);
 	}
 
 	internal static unsafe int GetWordArrayCount(NativeWordArray* array)

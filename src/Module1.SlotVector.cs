@@ -1,10 +1,10 @@
 internal unsafe partial class Module1
 {
-    internal static NativeNode* GetFieldAt52(NativeContext2* context) => (NativeNode*)(*(int*)((nint)context + 52));
+    internal static NativeNode* GetContextNode(NativeContext2* context) => (NativeNode*)(*(int*)((nint)context + 52));
 
-    internal static void ReleaseNodeAt44(NativeNode* node) => AcquireLock((NativeLock*)((nint)node + 44));
+    internal static void LockNode(NativeNode* node) => AcquireLock((NativeLock*)((nint)node + 44));
 
-    internal static void DisposeNodeAt44(NativeNode* node) => ReleaseLock((NativeLock*)((nint)node + 44));
+    internal static void UnlockNode(NativeNode* node) => ReleaseLock((NativeLock*)((nint)node + 44));
 
     /// <summary>
     /// Returns 0 when no device is given or the node's handle at offset 28 is 0.
@@ -50,7 +50,7 @@ internal unsafe partial class Module1
     internal static void InsertTreeNode(NativeTreeNode* node, uint key, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool flag)
     {
         NativeTreeNodeList* list = (NativeTreeNodeList*)(*(int*)((nint)node + 28));
-        RemoveFreeNode(list, node);
+        RemoveListNode(list, node);
         *(int*)((nint)node + 12) = (int)key;
         *(bool*)((nint)node + 16) = flag;
         NativeTreeNode* keyField = (NativeTreeNode*)((nint)node + 20);
@@ -104,7 +104,7 @@ internal unsafe partial class Module1
     /// Returns true only when the node was found and unlinked from the list at offset 28.
     /// </summary>
     [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static bool IsTreeNodeEmpty(NativeTreeNode* node) => RemoveFreeNode((void*)(*(int*)((nint)node + 28)), node) == 0;
+    internal static bool TryUnlinkTreeNode(NativeTreeNode* node) => RemoveListNode((void*)(*(int*)((nint)node + 28)), node) == 0;
 
     /// <summary>
     /// Unlinks the node from its list and then pushes it onto the free chain kept at offset 8 of
@@ -116,7 +116,7 @@ internal unsafe partial class Module1
         if (node != null)
         {
             NativeTreeNodeList* list = (NativeTreeNodeList*)(*(int*)((nint)node + 28));
-            RemoveFreeNode(list, node);
+            RemoveListNode(list, node);
             *(int*)node = *(int*)((nint)list + 8);
             *(int*)((nint)list + 8) = (int)node;
         }
@@ -179,18 +179,18 @@ internal unsafe partial class Module1
         return 1;
     }
 
-    internal static void ReleaseContextLock(NativeContext2* context) => AcquireLock((NativeLock*)((nint)context + 60));
+    internal static void LockContext(NativeContext2* context) => AcquireLock((NativeLock*)((nint)context + 60));
 
-    internal static void DisposeContextLock(NativeContext2* context) => ReleaseLock((NativeLock*)((nint)context + 60));
+    internal static void UnlockContext(NativeContext2* context) => ReleaseLock((NativeLock*)((nint)context + 60));
 
     internal static int IsEventActive(NativeEvent* nativeEvent)
     {
         return 1;
     }
 
-    internal static void ReleaseEventLock(NativeEvent* nativeEvent) => AcquireLock((NativeLock*)((nint)nativeEvent + 152));
+    internal static void LockEvent(NativeEvent* nativeEvent) => AcquireLock((NativeLock*)((nint)nativeEvent + 152));
 
-    internal static void DisposeEventLock(NativeEvent* nativeEvent) => ReleaseLock((NativeLock*)((nint)nativeEvent + 152));
+    internal static void UnlockEvent(NativeEvent* nativeEvent) => ReleaseLock((NativeLock*)((nint)nativeEvent + 152));
 
     /// <summary>
     /// Pushes the node onto the front of the chain at head. It returns -1 only for a null node;
@@ -209,7 +209,7 @@ internal unsafe partial class Module1
     /// the list is empty, the node is null or the node is not in the list, and 0 once it has been
     /// unlinked. The removed node keeps its own next pointer.
     /// </summary>
-    internal static int RemoveFreeNode(void* head, void* node)
+    internal static int RemoveListNode(void* head, void* node)
     {
         ListNode* current;
         ListNode* previous;
@@ -248,7 +248,7 @@ internal unsafe partial class Module1
     /// component 4. Division truncates toward zero, so a negative span gives negative components;
     /// -90 gives minutes -1 and seconds -30.
     /// </summary>
-    internal static TimeSpan* SetTimeSpanTicks(TimeSpan* span, long seconds)
+    internal static TimeSpan* SetTimeSpanSeconds(TimeSpan* span, long seconds)
     {
         *(long*)span = seconds;
         return span;
@@ -267,7 +267,7 @@ internal unsafe partial class Module1
 
     internal static int GetMinutesComponent(TimeSpan* span) { long seconds = *(long*)span; return (int)(seconds / 60 - seconds / 3600 * 60); }
 
-    internal static long GetTotalTicks(TimeSpan* span) => *(long*)span;
+    internal static long GetTotalSeconds(TimeSpan* span) => *(long*)span;
 
     internal static int GetSecondsComponent(TimeSpan* span) { long seconds = *(long*)span; return (int)(seconds - seconds / 60 * 60); }
 
@@ -285,9 +285,9 @@ internal unsafe partial class Module1
         return (uint)(((value & 65280) | (value << 16)) << 8 | ((value & 16711680) | (value >> 16)) >> 8);
     }
 
-    internal static void ReleaseVectorLock(NativeVector* vector, sbyte* caller) => AcquireLock((NativeLock*)((nint)vector + 32));
+    internal static void LockVector(NativeVector* vector, sbyte* caller) => AcquireLock((NativeLock*)((nint)vector + 32));
 
-    internal static void DisposeVectorLock(NativeVector* vector, sbyte* caller) => ReleaseLock((NativeLock*)((nint)vector + 32));
+    internal static void UnlockVector(NativeVector* vector, sbyte* caller) => ReleaseLock((NativeLock*)((nint)vector + 32));
 
     internal static uint GetVectorCount(NativeVector* vector)
     {
@@ -303,7 +303,7 @@ internal unsafe partial class Module1
 
     /// <summary>
     /// The iterator is a pair of owner and position. Its owner field is zeroed first, and
-    /// ReportInvalidIterator is called when first lies past last.
+    /// ThrowInvalidState is called when first lies past last.
     /// </summary>
     internal static VectorIterator* GetBufferBegin(VectorBuffer* buffer, VectorIterator* iterator)
     {
@@ -340,11 +340,11 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// Both ranges must have a non-null owner, and the same one, or ReportInvalidIterator is
+    /// Both ranges must have a non-null owner, and the same one, or ThrowInvalidState is
     /// called. The result is true when the two positions differ.
     /// </summary>
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static bool IsRangeEqualStrict(VectorRange* left, VectorRange* right)
+    internal static bool IsRangeNotEqual(VectorRange* left, VectorRange* right)
     {
         uint owner = (uint)(*(int*)left);
         int hasOwner;
@@ -371,7 +371,7 @@ internal unsafe partial class Module1
     /// Capacity in slots, measured up to end of storage rather than to last; it is 0 when no
     /// storage is held.
     /// </summary>
-    internal static uint GetBufferLength(VectorBuffer* buffer)
+    internal static uint GetBufferCapacity(VectorBuffer* buffer)
     {
         uint first = (uint)(*(int*)((nint)buffer + 12));
         int count;
@@ -442,7 +442,7 @@ internal unsafe partial class Module1
     /// Writes the same value into count slots and returns the address just past them; a count of 3
     /// returns destination plus 12 bytes.
     /// </summary>
-    internal static NativeVector.VectorSlot** CopySlotsForward(VectorBuffer* buffer, NativeVector.VectorSlot** destination, uint count, NativeVector.VectorSlot** value)
+    internal static NativeVector.VectorSlot** FillBufferSlots(VectorBuffer* buffer, NativeVector.VectorSlot** destination, uint count, NativeVector.VectorSlot** value)
     {
         NativeVector.VectorSlot** target = destination;
         uint remaining = count;
@@ -644,7 +644,7 @@ internal unsafe partial class Module1
     /// Copies the slots in [first, last) to destination and returns the end of the copied block. An
     /// empty range copies nothing but still returns destination.
     /// </summary>
-    internal static NativeVector.VectorSlot** MoveSlotsBackward(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** destination)
+    internal static NativeVector.VectorSlot** MoveSlots(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** destination)
     {
         int size;
         int count = (int)((nint)last - (nint)first >> 2);
@@ -662,7 +662,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void CopySlotsToRange(NativeVector.VectorSlot** destination, uint count, NativeVector.VectorSlot** value, AllocatorBase* allocator)
+    internal static void FillSlotsWithAllocator(NativeVector.VectorSlot** destination, uint count, NativeVector.VectorSlot** value, AllocatorBase* allocator)
     {
         NativeVector.VectorSlot** target;
         uint remaining = count;
@@ -693,7 +693,7 @@ internal unsafe partial class Module1
         return (NativeVector.VectorSlot**)end;
     }
 
-    internal static void CopySlotRange(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** value)
+    internal static void FillSlotRange(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** value)
     {
         NativeVector.VectorSlot** target = first;
         if ((nint)first != (nint)last)
@@ -751,11 +751,11 @@ internal unsafe partial class Module1
         return (NativeVector.VectorSlot**)end;
     }
 
-    internal static void ReleaseSlotCursor(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, AllocatorBase* allocator, SlotCursor cursor)
+    internal static void ReleaseSlotRangeWithCursor(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, AllocatorBase* allocator, SlotCursor cursor)
     {
     }
 
-    internal static void CopySlotsWithCursor(NativeVector.VectorSlot** destination, uint count, NativeVector.VectorSlot** value, AllocatorBase* allocator, SlotCursor cursor, AllocatorTag tag)
+    internal static void FillSlotsWithCursor(NativeVector.VectorSlot** destination, uint count, NativeVector.VectorSlot** value, AllocatorBase* allocator, SlotCursor cursor, AllocatorTag tag)
     {
         NativeVector.VectorSlot** target;
         uint remaining = count;
@@ -786,7 +786,7 @@ internal unsafe partial class Module1
         return (NativeVector.VectorSlot**)end;
     }
 
-    internal static void CopySlotRangeForward(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** value)
+    internal static void FillSlotRangeForward(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** value)
     {
         if ((nint)first != (nint)last)
         {
@@ -934,24 +934,24 @@ internal unsafe partial class Module1
     /// </summary>
     internal static int ParseWithLock(byte* data, ParseResult** results)
     {
-        ReleaseDunLockB(ParseLock);
+        AcquireLockBlock(ParseLock);
         int result = ParseUnlocked(data, results);
-        ReleaseDunLockC(ParseLock);
+        ReleaseLockBlock(ParseLock);
         return result;
     }
 
-    internal static long ReadInt64(long* value) => QueryTime(value);
+    internal static long ReadCurrentTime(long* value) => QueryTime(value);
 
     /// <summary>
     /// Only the low 32 bits of the value are kept.
     /// </summary>
-    internal static uint GetDefaultCount() => (uint)QueryTime(null);
+    internal static uint GetCurrentTime32() => (uint)QueryTime(null);
 
-    internal static void ReleaseDunLockA(void* lockObject) => DestroyLock((NativeLock*)lockObject);
+    internal static void DestroyLockBlock(void* lockObject) => DestroyLock((NativeLock*)lockObject);
 
-    internal static void ReleaseDunLockB(void* lockObject) => AcquireLock((NativeLock*)lockObject);
+    internal static void AcquireLockBlock(void* lockObject) => AcquireLock((NativeLock*)lockObject);
 
-    internal static void ReleaseDunLockC(void* lockObject) => ReleaseLock((NativeLock*)lockObject);
+    internal static void ReleaseLockBlock(void* lockObject) => ReleaseLock((NativeLock*)lockObject);
 
     /// <summary>
     /// The inner buffer at offset 8 is freed before the handle, because the handle holds the only
@@ -969,22 +969,22 @@ internal unsafe partial class Module1
         return 0;
     }
 
-    internal static byte* GetSegmentPointer(NativeByteArray* queue)
+    internal static byte* GetByteArrayData(NativeByteArray* byteArray)
     {
-        return (byte*)(*(int*)((nint)queue + 4));
+        return (byte*)(*(int*)((nint)byteArray + 4));
     }
 
-    internal static void SetBuilderCapacity(NativeRegistryKey* builder, uint access)
+    internal static void SetKeyAccess(NativeRegistryKey* registryKey, uint access)
     {
-        *(int*)((nint)builder + 20) = (int)access;
+        *(int*)((nint)registryKey + 20) = (int)access;
     }
 
     /// <summary>
     /// A stored value of 0 means DefaultAccess.
     /// </summary>
-    internal static uint GetBuilderCapacity(NativeRegistryKey* builder)
+    internal static uint GetKeyAccess(NativeRegistryKey* registryKey)
     {
-        uint configured = (uint)(*(int*)((nint)builder + 20));
+        uint configured = (uint)(*(int*)((nint)registryKey + 20));
         uint access;
         if (configured != 0)
         {
@@ -999,18 +999,18 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// Assigning a builder to itself does nothing. Otherwise this builder's own key and event are
+    /// Assigning a registry key to itself does nothing. Otherwise its own key and event are
     /// released, then the source's key is opened again into it, using the configured access or
-    /// DefaultAccess when it is 0. A failed open releases this builder, so its key and event fields
+    /// DefaultAccess when it is 0. A failed open releases this registry key, so its key and event fields
     /// are cleared.
     /// </summary>
-    internal static NativeRegistryKey* AssignBuilder(NativeRegistryKey* builder, NativeRegistryKey* source)
+    internal static NativeRegistryKey* AssignRegistryKey(NativeRegistryKey* registryKey, NativeRegistryKey* source)
     {
-        if ((nint)builder != (nint)source)
+        if ((nint)registryKey != (nint)source)
         {
             int result;
             uint access;
-            uint configured = (uint)(*(int*)((nint)builder + 20));
+            uint configured = (uint)(*(int*)((nint)registryKey + 20));
             if (configured != 0)
             {
                 access = configured;
@@ -1020,16 +1020,16 @@ internal unsafe partial class Module1
                 access = DefaultAccess;
             }
 
-            ReleaseBuilder(builder);
-            result = OpenRegistryKey((RegistryKeyHandle*)(*(int*)((nint)source + 8)), null, 0, access | 983103, (RegistryKeyHandle**)((nint)builder + 8));
-            *(int*)((nint)builder + 4) = result;
+            ReleaseRegistryKey(registryKey);
+            result = OpenRegistryKey((RegistryKeyHandle*)(*(int*)((nint)source + 8)), null, 0, access | 983103, (RegistryKeyHandle**)((nint)registryKey + 8));
+            *(int*)((nint)registryKey + 4) = result;
             if (result != 0)
             {
-                ReleaseBuilder(builder);
+                ReleaseRegistryKey(registryKey);
             }
         }
 
-        return builder;
+        return registryKey;
     }
 
     /// <summary>
@@ -1037,7 +1037,7 @@ internal unsafe partial class Module1
     /// buffer with a terminator. The returned next points just past that backslash. For example,
     /// with "ab\cd" the buffer gets "ab", size becomes 3 and next points at "cd".
     /// </summary>
-    internal static uint ReadQuotedPath(char* path, char** next, char* buffer, uint* size)
+    internal static uint ReadPathComponent(char* path, char** next, char* buffer, uint* size)
     {
         char* end = path;
         *(int*)next = (int)path;
@@ -1100,63 +1100,63 @@ internal unsafe partial class Module1
     /// Closes the event before the key, and keeps the key's close result as the status. The key
     /// field is cleared even when it was already zero, so a second call closes nothing.
     /// </summary>
-    internal static void ReleaseBuilder(NativeRegistryKey* builder)
+    internal static void ReleaseRegistryKey(NativeRegistryKey* registryKey)
     {
         uint key;
-        uint eventHandle = (uint)(*(int*)((nint)builder + 12));
+        uint eventHandle = (uint)(*(int*)((nint)registryKey + 12));
         if (eventHandle != 0)
         {
             CloseNativeHandle((void*)eventHandle);
-            *(int*)((nint)builder + 12) = 0;
+            *(int*)((nint)registryKey + 12) = 0;
         }
-        key = (uint)(*(int*)((nint)builder + 8));
+        key = (uint)(*(int*)((nint)registryKey + 8));
         if (key != 0)
         {
-            *(int*)((nint)builder + 4) = CloseRegistryKey(key);
+            *(int*)((nint)registryKey + 4) = CloseRegistryKey(key);
         }
 
-        *(int*)((nint)builder + 8) = 0;
+        *(int*)((nint)registryKey + 8) = 0;
     }
 
     /// <summary>
     /// The size covers the characters plus the terminator in 2-byte units; a length of 5 writes 12
     /// bytes.
     /// </summary>
-    internal static void AppendStringView(NativeRegistryKey* builder, RegistryKeyHandle* key, char* name, RefCountedHandle* value)
+    internal static void SetKeyStringValue(NativeRegistryKey* registryKey, RegistryKeyHandle* key, char* name, RefCountedHandle* value)
     {
         int length = GetStorageLength((StringStorage*)value);
-        *(int*)((nint)builder + 4) = SetRegistryValue(key, name, 0, 1, (byte*)GetStorageText((StringStorage*)value), (uint)(length * 2 + 2));
+        *(int*)((nint)registryKey + 4) = SetRegistryValue(key, name, 0, 1, (byte*)GetStorageText((StringStorage*)value), (uint)(length * 2 + 2));
     }
 
-    internal static void AppendStringViewPair(NativeRegistryKey* builder, RefCountedHandle* name, RefCountedHandle* value)
+    internal static void SetStringBinaryValue(NativeRegistryKey* registryKey, RefCountedHandle* name, RefCountedHandle* value)
     {
         int length = GetStorageLength((StringStorage*)value);
         char* buffer = LockStringBuffer((StringStorage*)value, length);
-        SetBinaryValue(builder, name, (byte*)buffer, (uint)(length * 2 + 2));
+        SetBinaryValue(registryKey, name, (byte*)buffer, (uint)(length * 2 + 2));
         ReleaseStringBuffer((StringStorage*)value, length);
     }
 
-    internal static void AppendSegment(NativeRegistryKey* builder, RefCountedHandle* name, NativeByteArray* queue)
+    internal static void SetByteArrayBinaryValue(NativeRegistryKey* registryKey, RefCountedHandle* name, NativeByteArray* byteArray)
     {
-        SetBinaryValue(builder, name, (byte*)(*(int*)((nint)queue + 4)), (uint)(*(int*)((nint)queue + 8)));
+        SetBinaryValue(registryKey, name, (byte*)(*(int*)((nint)byteArray + 4)), (uint)(*(int*)((nint)byteArray + 8)));
     }
 
-    internal static void AppendRawBytes(NativeRegistryKey* builder, RegistryKeyHandle* key, char* name, byte* data, uint size)
+    internal static void SetKeyBinaryValue(NativeRegistryKey* registryKey, RegistryKeyHandle* key, char* name, byte* data, uint size)
     {
-        *(int*)((nint)builder + 4) = SetRegistryValue(key, name, 0, 3, data, size);
+        *(int*)((nint)registryKey + 4) = SetRegistryValue(key, name, 0, 3, data, size);
     }
 
     /// <summary>
     /// Tries to delete a value with that name first. Only when that fails does it try a key with
     /// the same name, and the status keeps the later result.
     /// </summary>
-    internal static void AppendCharBuffer(NativeRegistryKey* builder, RegistryKeyHandle* key, char* name)
+    internal static void DeleteValueOrSubKey(NativeRegistryKey* registryKey, RegistryKeyHandle* key, char* name)
     {
         int result = DeleteRegistryValue(key, name);
-        *(int*)((nint)builder + 4) = result;
+        *(int*)((nint)registryKey + 4) = result;
         if (result != 0)
         {
-            *(int*)((nint)builder + 4) = DeleteRegistryKey(key, name);
+            *(int*)((nint)registryKey + 4) = DeleteRegistryKey(key, name);
         }
     }
 
@@ -1165,34 +1165,34 @@ internal unsafe partial class Module1
     /// cleared again. The status at offset 4 holds the watch result or, when the event could not be
     /// created, the last native error.
     /// </summary>
-    internal static void InitBuilderBuffer(NativeRegistryKey* builder)
+    internal static void StartChangeWatch(NativeRegistryKey* registryKey)
     {
         void* eventHandle = CreateNativeEvent(null, 0, 1, null);
-        *(int*)((nint)builder + 12) = (int)eventHandle;
+        *(int*)((nint)registryKey + 12) = (int)eventHandle;
         if (eventHandle != null)
         {
-            int result = WatchRegistryKey((RegistryKeyHandle*)(*(int*)((nint)builder + 8)), 1, 5, eventHandle, 1);
-            *(int*)((nint)builder + 4) = result;
+            int result = WatchRegistryKey((RegistryKeyHandle*)(*(int*)((nint)registryKey + 8)), 1, 5, eventHandle, 1);
+            *(int*)((nint)registryKey + 4) = result;
             if (result != 0)
             {
-                CloseNativeHandle((void*)(*(int*)((nint)builder + 12)));
-                *(int*)((nint)builder + 12) = 0;
+                CloseNativeHandle((void*)(*(int*)((nint)registryKey + 12)));
+                *(int*)((nint)registryKey + 12) = 0;
             }
             else
             {
                 // The event is reset after the watch is set, so only a later change signals it.
-                ResetNativeEvent((void*)(*(int*)((nint)builder + 12)));
+                ResetNativeEvent((void*)(*(int*)((nint)registryKey + 12)));
             }
         }
         else
         {
-            *(int*)((nint)builder + 4) = (int)GetLastNativeError();
+            *(int*)((nint)registryKey + 4) = (int)GetLastNativeError();
         }
     }
 
-    internal static void* GetBuilderBuffer(NativeRegistryKey* builder)
+    internal static void* GetChangeEvent(NativeRegistryKey* registryKey)
     {
-        return (void*)(*(int*)((nint)builder + 12));
+        return (void*)(*(int*)((nint)registryKey + 12));
     }
 
     /// <summary>
@@ -1200,23 +1200,23 @@ internal unsafe partial class Module1
     /// next change with the same arguments so later changes are also seen. The result of that call
     /// is kept only at offset 4.
     /// </summary>
-    internal static int TryUseBuilderBuffer(NativeRegistryKey* builder)
+    internal static int PollKeyChange(NativeRegistryKey* registryKey)
     {
         uint eventHandle;
         int signaled = 0;
-        eventHandle = (uint)(*(int*)((nint)builder + 12));
+        eventHandle = (uint)(*(int*)((nint)registryKey + 12));
         if (eventHandle != 0 && WaitForObject(eventHandle, 0) == 0)
         {
             signaled = 1;
-            *(int*)((nint)builder + 4) = WatchRegistryKey((RegistryKeyHandle*)(*(int*)((nint)builder + 8)), 1, 5, (void*)(*(int*)((nint)builder + 12)), 1);
+            *(int*)((nint)registryKey + 4) = WatchRegistryKey((RegistryKeyHandle*)(*(int*)((nint)registryKey + 8)), 1, 5, (void*)(*(int*)((nint)registryKey + 12)), 1);
         }
 
         return signaled;
     }
 
-    internal static uint ParseBuilderOptions(NativeRegistryKey* builder, char* className, uint* classLength, uint* subKeyCount, uint* maxSubKeyLength, uint* maxClassLength, uint* valueCount, uint* maxValueNameLength, uint* maxValueLength, uint* securityDescriptorLength, NativeFileTime* lastWriteTime)
+    internal static uint QueryKeyInfo(NativeRegistryKey* registryKey, char* className, uint* classLength, uint* subKeyCount, uint* maxSubKeyLength, uint* maxClassLength, uint* valueCount, uint* maxValueNameLength, uint* maxValueLength, uint* securityDescriptorLength, NativeFileTime* lastWriteTime)
     {
-        return (uint)QueryRegistryKeyInfo((RegistryKeyHandle*)(*(int*)((nint)builder + 8)), className, classLength, null, subKeyCount, maxSubKeyLength, maxClassLength, valueCount, maxValueNameLength, maxValueLength, securityDescriptorLength, lastWriteTime);
+        return (uint)QueryRegistryKeyInfo((RegistryKeyHandle*)(*(int*)((nint)registryKey + 8)), className, classLength, null, subKeyCount, maxSubKeyLength, maxClassLength, valueCount, maxValueNameLength, maxValueLength, securityDescriptorLength, lastWriteTime);
     }
 
     internal static char* GetCharStart(char* text)
@@ -1229,7 +1229,7 @@ internal unsafe partial class Module1
         return ResolveChars((char*)(*(int*)text));
     }
 
-    internal static uint ParseWithBuilder(uint flags, void* source, uint messageId, uint languageId, char* buffer, uint size, sbyte** arguments)
+    internal static uint FormatMessageText(uint flags, void* source, uint messageId, uint languageId, char* buffer, uint size, sbyte** arguments)
     {
         return FormatNativeMessage(flags, source, messageId, languageId, buffer, size, arguments);
     }
@@ -1244,7 +1244,7 @@ internal unsafe partial class Module1
         return 0;
     }
 
-    internal static long ReadInt64Again(long* value) => QueryTime(value);
+    internal static long ReadCurrentTime64(long* value) => QueryTime(value);
 
     /// <summary>
     /// The target is cleared first, so a length of 0 or less leaves it empty. The buffer has room

@@ -6,7 +6,7 @@ internal partial class Module1
 	internal static int notificationsSuppressed;
 
 	/// <summary>
-	/// The access a string builder uses when none is configured (a stored 0).
+	/// The access a registry key uses when none is configured (a stored 0).
 	/// </summary>
 	internal static uint DefaultAccess;
 
@@ -214,17 +214,17 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Writes the bytes as a binary value (type 3) named name under the builder's key (+8); the result is the
-	/// builder's status (+4).
+	/// Writes the bytes as a binary value (type 3) named name under the registry key's HKEY (+8); the result is the
+	/// registry key's status (+4).
 	/// </summary>
-	internal unsafe static void SetBinaryValue(NativeRegistryKey* builder, RefCountedHandle* name, byte* data, uint size)
+	internal unsafe static void SetBinaryValue(NativeRegistryKey* registryKey, RefCountedHandle* name, byte* data, uint size)
 	{
-		*(int*)((byte*)builder + 4) = SetRegistryValue((RegistryKeyHandle*)*(int*)((byte*)builder + 8), GetStorageText((StringStorage*)name), 0u, 3u, data, size);
+		*(int*)((byte*)registryKey + 4) = SetRegistryValue((RegistryKeyHandle*)*(int*)((byte*)registryKey + 8), GetStorageText((StringStorage*)name), 0u, 3u, data, size);
 	}
 
 	/// <summary>
 	/// Widens the *size bytes at data into buffer, one character per byte. With checkCapacity set and more bytes than
-	/// capacity characters, nothing is written and 234 is returned, as in ReadQuotedPath; otherwise 0. *size keeps the
+	/// capacity characters, nothing is written and 234 is returned, as in ReadPathComponent; otherwise 0. *size keeps the
 	/// count written or needed.
 	/// </summary>
 	internal unsafe static int ParseWithFlag(int checkCapacity, byte* data, uint* size, uint capacity, char* buffer)
