@@ -4,7 +4,7 @@
 internal partial class Module1
 {
     internal static unsafe void
-	FlushFrame(Frame* frame)
+	CloseFrame(Frame* frame)
 	{
 		CloseFrameHandle(*(int*)((nint)frame + 100));
 	}
@@ -101,7 +101,7 @@ internal partial class Module1
     /// the current one. A null cursor throws, so callers stop when the cursor becomes null.
     /// </summary>
     internal static unsafe void*
-	PopNode(
+	NextNodeItem(
 		NativePtrList* allocator,
 		NativeCursor** position)
 	{
@@ -116,7 +116,7 @@ internal partial class Module1
 	}
 
     internal static unsafe void**
-	NodeNextSlot(
+	GetNodeItemSlot(
 		NativePtrList* allocator,
 		NativeCursor* position)
 	{
@@ -243,7 +243,7 @@ internal partial class Module1
 	}
 
     internal static unsafe Table*
-	PopSetNode(
+	NextSetHeadTable(
 		SetHead* head,
 		NativeCursor** position)
 	{
@@ -258,7 +258,7 @@ internal partial class Module1
 	}
 
     internal static unsafe Table**
-	SetNodeSlot(SetHead* head, NativeCursor* position)
+	GetSetHeadTableSlot(SetHead* head, NativeCursor* position)
 	{
 		if (position == null)
 		{
@@ -274,7 +274,7 @@ internal partial class Module1
 	}
 
     internal static unsafe TimeSpan*
-	ClearFlag(TimeSpan* span)
+	InitTimeSpanZero(TimeSpan* span)
 	{
 		*(long*)span = 0L;
 		return span;
@@ -287,10 +287,10 @@ internal partial class Module1
 	}
 
     /// <summary>
-    /// An empty bucket never contains anything; the text is compared only when storage is present.
+    /// An empty bucket never equals anything; the text is compared only when storage is present.
     /// </summary>
     internal static unsafe int
-	BucketContains(Bucket* bucket, RefCountedHandle* handle)
+	BucketTextEquals(Bucket* bucket, RefCountedHandle* handle)
 	{
         int result;
 		if (!IsStorageEmpty((StringStorage*)bucket) && (byte)(CompareText((RefCountedHandle*)bucket, GetStorageText((StringStorage*)handle)) == 0 ? 1 : 0) != 0)
@@ -311,13 +311,13 @@ internal partial class Module1
 	}
 
     internal static unsafe NativeLongBox*
-	GetBucketRange(Bucket* bucket)
+	GetBucketTime(Bucket* bucket)
 	{
 		return (NativeLongBox*)((nint)bucket + 4);
 	}
 
     internal static unsafe RefCountedHandle*
-	BucketAsSlot(Bucket* bucket)
+	GetBucketString(Bucket* bucket)
 	{
 		return (RefCountedHandle*)bucket;
 	}
@@ -367,11 +367,11 @@ internal partial class Module1
     internal static unsafe void
 	ResetCache(Cache* cache)
 	{
-		ResetNativeList((NativeStringMap*)cache);
+		ResetStringMap((NativeStringMap*)cache);
 	}
 
     internal static unsafe void
-	ClearBucket(Bucket* bucket)
+	DestroyBucket(Bucket* bucket)
 	{
 		DestroyHandle((RefCountedHandle*)bucket);
 	}
@@ -389,7 +389,7 @@ internal partial class Module1
 	}
 
     internal static unsafe int
-	TestBitByte(
+	IsBitByteInStorage(
 		BitSet* bits,
 		BitSet.BitByte* bitByte)
 	{
@@ -397,7 +397,7 @@ internal partial class Module1
 	}
 
     internal static unsafe int
-	TestBitByteAlt(
+	IsBitByteInStorageAlt(
 		BitSet* bits,
 		BitSet.BitByte* bitByte)
 	{
@@ -410,7 +410,7 @@ internal partial class Module1
 		char* key,
 		Bucket** bucket)
 	{
-		return LookupNativeList((NativeStringMap*)cache, key, (void**)bucket);
+		return LookupStringMap((NativeStringMap*)cache, key, (void**)bucket);
 	}
 
     internal static unsafe void
@@ -425,7 +425,7 @@ internal partial class Module1
 		byte tag)
 	{
 		// Only the low byte of the tag short is compared; the high byte carries a copied value.
-		// CreateRecord stores 0 there and CreateMap stores 1.
+		// CreateEntryFromRecord stores 0 there and CreateEntryFromMap stores 1.
 		return (byte)(*(ushort*)((nint)entry + 20)) == tag ? 1 : 0;
 	}
 
@@ -512,13 +512,13 @@ internal partial class Module1
 	}
 
     internal static unsafe int
-	GetBuilderFlag(NativeStreamState* stream)
+	IsStreamLoading(NativeStreamState* stream)
 	{
 		return *(int*)((nint)stream + 24) & 1;
 	}
 
     internal static unsafe NativeStreamState*
-	BuilderAppend(
+	InitStreamForFile(
 		NativeStreamState* stream,
 		NativeFileHandle* file)
 	{
@@ -527,7 +527,7 @@ internal partial class Module1
 	}
 
     internal static unsafe NativeFileHandle*
-	CreateResult()
+	CreateEntry()
 	{
         Entry* memory;
 		memory = (Entry*)AllocateMemory(112u);
@@ -564,12 +564,12 @@ internal partial class Module1
 	}
 
     /// <summary>
-    /// Builds an entry from a record, the same way as CreateMap. The tag's low byte is 0 here,
+    /// Builds an entry from a record, the same way as CreateEntryFromMap. The tag's low byte is 0 here,
     /// which is how EntryHasTag tells record entries (0) from map entries (1). For example, a value
     /// of 5 at offset 16 gives 0x0500.
     /// </summary>
     internal static unsafe Entry*
-	CreateRecord(
+	CreateEntryFromRecord(
 		Record* record,
 		int fresh)
 	{
@@ -626,7 +626,7 @@ internal partial class Module1
     /// gives 0x0501.
     /// </summary>
     internal static unsafe Entry*
-	CreateMap(
+	CreateEntryFromMap(
 		Map* map,
 		int fresh)
 	{
@@ -719,7 +719,7 @@ internal partial class Module1
     /// before the key address at offset 8 is returned.
     /// </summary>
     internal static unsafe ushort*
-	PopHashNode(
+	NextHashKey(
 		HashTable* table,
 		NativeCursor** position)
 	{
@@ -772,7 +772,7 @@ internal partial class Module1
     /// 10 bytes after the prefix.
     /// </summary>
     internal static unsafe NativeStreamState*
-	BuilderAppendSlot(NativeStreamState* stream, RefCountedHandle* handle)
+	WriteString(NativeStreamState* stream, RefCountedHandle* handle)
 	{
 		WriteStringLength(stream, (uint)GetStorageLength((StringStorage*)handle), 1);
 		WriteBytes(stream, (void*)GetStorageText((StringStorage*)handle), (uint)(GetStorageLength((StringStorage*)handle) << 1));
@@ -826,7 +826,7 @@ internal partial class Module1
     /// before the items are read, so the item buffer is large enough.
     /// </summary>
     internal static unsafe void
-	ListWriteTo(
+	SerializeList(
 		List* list,
 		NativeStreamState* stream)
 	{
@@ -840,7 +840,7 @@ internal partial class Module1
 			count = ReadCount(stream);
 			ResizeList(list, (int)count, -1);
 		}
-		BuilderAppendItems(stream, (Entry.EntryItem*)*(int*)((nint)list + 4), *(int*)((nint)list + 8));
+		SerializeItems(stream, (Entry.EntryItem*)*(int*)((nint)list + 4), *(int*)((nint)list + 8));
 	}
 
     /// <summary>
@@ -1124,12 +1124,12 @@ internal partial class Module1
 	}
 
     /// <summary>
-    /// Same chunking as BuilderAppendItems, for 2-byte characters. A chunk is at most 1073741823
+    /// Same chunking as SerializeItems, for 2-byte characters. A chunk is at most 1073741823
     /// characters, which is 2147483646 bytes and still fits in an int. A zero count accepts a null
     /// pointer.
     /// </summary>
     internal static unsafe void
-	BuilderAppendText(
+	SerializeChars(
 		NativeStreamState* stream,
 		ushort* text,
 		int count)
@@ -1215,7 +1215,7 @@ internal partial class Module1
     /// range. A zero count accepts a null pointer, and a short read raises an archive error.
     /// </summary>
     internal static unsafe void
-	BuilderAppendItems(
+	SerializeItems(
 		NativeStreamState* stream,
 		Entry.EntryItem* items,
 		int count)
@@ -1335,7 +1335,7 @@ internal partial class Module1
     /// case.
     /// </summary>
     internal static unsafe void*
-	BlockAlloc(
+	DeleteBlock(
 		Block* block,
 		uint flags)
 	{
@@ -1348,7 +1348,7 @@ internal partial class Module1
 	}
 
     internal static unsafe void*
-	ChunkAlloc(
+	DeleteChunk(
 		Chunk* chunk,
 		uint flags)
 	{
@@ -1361,7 +1361,7 @@ internal partial class Module1
 	}
 
     internal static unsafe void
-	ChunkInit(Chunk* chunk)
+	DestroyChunk(Chunk* chunk)
 	{
 		DestroyBlock((Block*)chunk);
 	}
@@ -1580,7 +1580,7 @@ internal partial class Module1
 		Chunk* chunk)
 	{
 		NativeCursor* position;
-		position = FindAllocatorNode((NativePtrList*)wrapper, (void*)chunk);
+		position = FindPtrListNode((NativePtrList*)wrapper, (void*)chunk);
 		return position;
 	}
 }

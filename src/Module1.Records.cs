@@ -19,7 +19,7 @@ internal static partial class Module1
 	}
 	internal static unsafe NativeCursor* DetachNode(a16* list, hne* node)
 	{
-		return FindAllocatorNode((NativePtrList*)list, (void*)node);
+		return FindPtrListNode((NativePtrList*)list, (void*)node);
 	}
 	internal static unsafe hne** DetachNodeAt(iz* list, NativeCursor** cursor)
 	{

@@ -32,7 +32,7 @@ internal partial class Module1
 		NativeCursor* cursor = (NativeCursor*)*(int*)((byte*)session + 48);
 		while (cursor != null)
 		{
-			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)PopNode((NativePtrList*)((byte*)session + 44), &cursor);
+			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)NextNodeItem((NativePtrList*)((byte*)session + 44), &cursor);
 			global::SessionHost.Untrack(holder);
 			ReleaseHolder(holder);
 		}
@@ -118,7 +118,7 @@ internal partial class Module1
 		NativeCursor* cursor = (NativeCursor*)*(int*)((byte*)session + 48);
 		for (int position = 0; cursor != null; position++)
 		{
-			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)PopNode((NativePtrList*)((byte*)session + 44), &cursor);
+			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)NextNodeItem((NativePtrList*)((byte*)session + 44), &cursor);
 			if (position == index)
 			{
 				return GetHolderKind(holder);
@@ -138,7 +138,7 @@ internal partial class Module1
 		NativeCursor* cursor = (NativeCursor*)*(int*)((byte*)session + 48);
 		while (cursor != null)
 		{
-			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)PopNode((NativePtrList*)((byte*)session + 44), &cursor);
+			NativeGcHandleHolder* holder = (NativeGcHandleHolder*)NextNodeItem((NativePtrList*)((byte*)session + 44), &cursor);
 			if (EqualsHandle((RefCountedHandle*)((byte*)holder + 84), name))
 			{
 				results.Add(GetHolderProxy(holder));

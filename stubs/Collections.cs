@@ -25,7 +25,7 @@ internal unsafe partial class Module1
 	internal static void* AddTailNode(NativePtrList* list, void* data) => InsertNodeAfter(list, null, data);
 
 	/// <summary>CPtrList::Find: the first node holding data, or null.</summary>
-	internal static NativeCursor* FindAllocatorNode(NativePtrList* list, void* data)
+	internal static NativeCursor* FindPtrListNode(NativePtrList* list, void* data)
 	{
 		int node = *(int*)((byte*)list + 4);
 		while (node != 0 && *(int*)(node + 8) != (int)data)
@@ -70,7 +70,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>CMapStringToPtr::Lookup: 1 and the key's value in *value, or 0 with *value untouched.</summary>
-	internal static int LookupNativeList(NativeStringMap* map, char* key, void** value)
+	internal static int LookupStringMap(NativeStringMap* map, char* key, void** value)
 	{
 		for (int association = *(int*)((byte*)map + 4); association != 0; association = *(int*)association)
 		{
@@ -84,7 +84,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>CMapStringToPtr::RemoveAll: destroys every key and frees every association.</summary>
-	internal static void ResetNativeList(NativeStringMap* map)
+	internal static void ResetStringMap(NativeStringMap* map)
 	{
 		int association = *(int*)((byte*)map + 4);
 		while (association != 0)
