@@ -1081,11 +1081,11 @@ internal partial class Module1
 		return GetBpmDescriptorCore();
 	}
 
-	internal static unsafe int HandleBpmCreate(bpm* value, NativeCreateStruct* origin)
+	internal static unsafe int HandleBpmCreate(bpm* value, NativeCreateStruct* createStruct)
 	{
-		// The value is -1 when QueryWriterState returns -1; otherwise ~(-1) gives 0.
+		// The value is -1 when DefaultProcessing returns -1; otherwise ~(-1) gives 0.
 		int result = -1;
-		if (QueryWriterState((NativeWindowObject*)value) != -1)
+		if (DefaultProcessing((NativeWindowObject*)value) != -1)
 		{
 			result = ~result;
 		}
@@ -1194,7 +1194,7 @@ internal partial class Module1
 		ClearVariant((NativeVariant*)target);
 		// A negative result from the copy is passed to ThrowHResult; the target is returned on every other
 		// result.
-		int result = CopyStatus((NativeVariant*)target, (NativeVariant*)source);
+		int result = CopyVariant((NativeVariant*)target, (NativeVariant*)source);
 		if (result < 0)
 		{
 			ThrowHResult(result);

@@ -17,7 +17,7 @@ internal static partial class Module1
 		*(int*)cursor = *(int*)node;
 		return (n9**)((byte*)node + 8);
 	}
-	internal static unsafe NativeCursor* DetachNode(a16* list, hne* node)
+	internal static unsafe NativeCursor* FindListNode(a16* list, hne* node)
 	{
 		return FindPtrListNode((NativePtrList*)list, (void*)node);
 	}
@@ -40,10 +40,10 @@ internal static partial class Module1
 		ReleaseAllNodes((NativePtrList*)list);
 	}
 	/// <summary>
-	/// Writes count records of 20 bytes each. A nonzero count with null records goes to ThrowInvalidState(); a
-	/// zero count writes nothing.
+	/// Writes or reads count records of 20 bytes each, as bit 0 of the word at stream+24 says. A nonzero count
+	/// with null records goes to ThrowInvalidState(); a zero count writes nothing.
 	/// </summary>
-	internal static unsafe void CopyRecords(NativeStreamState* stream, acg* records, int count)
+	internal static unsafe void SerializeQuads(NativeStreamState* stream, acg* records, int count)
 	{
 		if (count != 0 && records == null)
 		{
@@ -98,7 +98,7 @@ internal static partial class Module1
 					chunk = 107374182u;
 				}
 				byteCount = chunk * 20;
-				// On a short write, ThrowArchiveException(3, 0) runs and the remaining chunks are skipped.
+				// On a short read, ThrowArchiveException(3, 0) runs and the remaining chunks are skipped.
 				if (ReadBytes(stream, (void*)current, byteCount) != byteCount)
 				{
 					ThrowArchiveException(3, 0);
@@ -306,7 +306,7 @@ internal static partial class Module1
 		*(int*)cursor = *(int*)node;
 		return (acg*)((byte*)node + 8);
 	}
-	internal static unsafe b2o* AssignPairIfDifferentB2o(b2o* target, b2o* source)
+	internal static unsafe b2o* AssignTwoFieldsIfDifferent(b2o* target, b2o* source)
 	{
 		if (target != source)
 		{
@@ -346,7 +346,7 @@ internal static partial class Module1
 	/// the first list element that also lies on node's chain, or 0 when none does. The byte
 	/// position wraps after 255.
 	/// </summary>
-	internal static unsafe byte CountOccurrences(hn3* list, d05* node)
+	internal static unsafe byte FindChainPosition(hn3* list, d05* node)
 	{
 		d05* current;
 		d05* candidate;

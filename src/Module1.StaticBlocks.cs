@@ -79,7 +79,7 @@ internal partial class Module1
 	/// <summary>
 	/// Copies the 16-byte status block (type tag at +0, value from +8) and returns 0.
 	/// </summary>
-	internal unsafe static int CopyStatus(NativeVariant* target, NativeVariant* source)
+	internal unsafe static int CopyVariant(NativeVariant* target, NativeVariant* source)
 	{
 		*(long*)target = *(long*)source;
 		*(long*)((byte*)target + 8) = *(long*)((byte*)source + 8);
@@ -92,39 +92,39 @@ internal partial class Module1
 	internal unsafe static sbyte* GetNameChars(NativeNameField* field) => (sbyte*)*(int*)field;
 
 	/// <summary>
-	/// A counter pair keeps at +4 the handle of an event made from the four arguments; +0 stays 0.
+	/// A sync event keeps at +4 the handle of an event made from the four arguments; +0 stays 0.
 	/// </summary>
-	internal unsafe static NativeSyncEvent* InitCounterPair(NativeSyncEvent* pair, int initialState, int manualReset, int name, int attributes)
+	internal unsafe static NativeSyncEvent* InitSyncEvent(NativeSyncEvent* syncEvent, int initialState, int manualReset, int name, int attributes)
 	{
-		*(int*)pair = 0;
-		*(int*)((byte*)pair + 4) = (int)CreateNativeEvent((void*)attributes, manualReset, initialState, (char*)name);
-		return pair;
+		*(int*)syncEvent = 0;
+		*(int*)((byte*)syncEvent + 4) = (int)CreateNativeEvent((void*)attributes, manualReset, initialState, (char*)name);
+		return syncEvent;
 	}
 
 	/// <summary>
-	/// The value of a counter's event: 1 when it is signaled, else 0. It is polled, never waited on.
+	/// The state of a sync event's handle: 1 when it is signaled, else 0. It is polled, never waited on.
 	/// </summary>
-	internal static int TranslateValue(int handle) => WaitForObject((uint)handle, 0u) == 0u ? 1 : 0;
+	internal static int IsEventSignaled(int handle) => WaitForObject((uint)handle, 0u) == 0u ? 1 : 0;
 
 	/// <summary>
 	/// The window's default processing of the create message; -1 means failure.
 	/// </summary>
-	internal unsafe static int CheckDeviceSession(NativeDeviceSession* session, NativeCreateStruct* origin) => QueryWriterState((NativeWindowObject*)session);
+	internal unsafe static int HandleDeviceSessionCreate(NativeDeviceSession* session, NativeCreateStruct* createStruct) => DefaultProcessing((NativeWindowObject*)session);
 
 	internal unsafe static int GetDeviceSessionState(NativeDeviceSession* session) => IsDeviceReady(session);
 
 	/// <summary>
-	/// Releases the counters EnsureCounters made at +164 and +168 (the event, then the block) and clears both slots.
+	/// Releases the sync events EnsureSyncEvents made at +164 and +168 (the event, then the block) and clears both slots.
 	/// </summary>
 	internal unsafe static void CloseDeviceSession(NativeDeviceSession* session)
 	{
 		for (int offset = 164; offset <= 168; offset += 4)
 		{
-			int pair = *(int*)((byte*)session + offset);
-			if (pair != 0)
+			int syncEvent = *(int*)((byte*)session + offset);
+			if (syncEvent != 0)
 			{
-				CloseNativeHandle((void*)*(int*)(pair + 4));
-				FreeMemory((void*)pair);
+				CloseNativeHandle((void*)*(int*)(syncEvent + 4));
+				FreeMemory((void*)syncEvent);
 				*(int*)((byte*)session + offset) = 0;
 			}
 		}

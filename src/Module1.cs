@@ -75,7 +75,7 @@ internal partial class Module1
 	internal unsafe static NativeResultBlock* CopyResultBlock(NativeResultBlock* target, NativeResultBlock* source)
 	{
 		*(short*)target = 0;
-		int status = CopyStatus((NativeVariant*)target, (NativeVariant*)source);
+		int status = CopyVariant((NativeVariant*)target, (NativeVariant*)source);
 		// On failure the block is tagged 10 and keeps the failing status at offset 8 before the
 		// throw, so the target still records why it is invalid.
 		if (status < 0)
@@ -91,12 +91,12 @@ internal partial class Module1
 	{
 		// Unlike AssignStatus, a negative status is returned to the caller and the block is not
 		// tagged.
-		return CopyStatus((NativeVariant*)target, source);
+		return CopyVariant((NativeVariant*)target, source);
 	}
 
 	internal unsafe static void AssignStatus(NativeResultBlock* target, NativeVariant* source)
 	{
-		int status = CopyStatus((NativeVariant*)target, source);
+		int status = CopyVariant((NativeVariant*)target, source);
 		if (status < 0)
 		{
 			*(short*)target = 10;
@@ -223,49 +223,49 @@ internal partial class Module1
 		return *(NativeTaskInfo**)((byte*)GetThreadData() + 4);
 	}
 
-	internal unsafe static ActiveWindow* GetWriterWindow(NativeWindowObject* writer)
+	internal unsafe static ActiveWindow* GetObjectWindow(NativeWindowObject* window)
 	{
-		// Only this accessor accepts a null writer. The send, post and enable helpers below read
+		// Only this accessor accepts a null window. The send, post and enable helpers below read
 		// offset 32 without a check.
-		if (writer == null)
+		if (window == null)
 		{
 			return null;
 		}
-		return *(ActiveWindow**)((byte*)writer + 32);
+		return *(ActiveWindow**)((byte*)window + 32);
 	}
 
-	internal unsafe static int SendWriterMessage(NativeWindowObject* writer, uint message, uint wParam, int lParam)
+	internal unsafe static int SendObjectMessage(NativeWindowObject* window, uint message, uint wParam, int lParam)
 	{
-		return SendMessage(*(ActiveWindow**)((byte*)writer + 32), message, wParam, lParam);
+		return SendMessage(*(ActiveWindow**)((byte*)window + 32), message, wParam, lParam);
 	}
 
-	internal unsafe static int SendWriterMessageDirect(NativeWindowObject* writer, uint message, uint wParam, int lParam)
+	internal unsafe static int SendObjectMessageDirect(NativeWindowObject* window, uint message, uint wParam, int lParam)
 	{
-		return SendMessage(*(ActiveWindow**)((byte*)writer + 32), message, wParam, lParam);
+		return SendMessage(*(ActiveWindow**)((byte*)window + 32), message, wParam, lParam);
 	}
 
-	internal unsafe static int PostWriterMessage(NativeWindowObject* writer, uint message, uint wParam, int lParam)
+	internal unsafe static int PostObjectMessage(NativeWindowObject* window, uint message, uint wParam, int lParam)
 	{
-		return PostMessage(*(ActiveWindow**)((byte*)writer + 32), message, wParam, lParam);
+		return PostMessage(*(ActiveWindow**)((byte*)window + 32), message, wParam, lParam);
 	}
 
-	internal unsafe static int GetWriterState(NativeWindowObject* writer, NativeCreateStruct* origin)
+	internal unsafe static int HandleWindowCreate(NativeWindowObject* window, NativeCreateStruct* createStruct)
 	{
-		return QueryWriterState(writer);
+		return DefaultProcessing(window);
 	}
 
-	internal unsafe static void ApplyWriterState(NativeWindowObject* writer, NativeWriterState* state)
+	internal unsafe static void ApplyWriterState(NativeWindowObject* window, NativeWriterState* state)
 	{
 	}
 
-	internal unsafe static void DisableWriterWindow(NativeWindowObject* writer)
+	internal unsafe static void DisableObjectWindow(NativeWindowObject* window)
 	{
-		EnableWindow(*(ActiveWindow**)((byte*)writer + 32), 0);
+		EnableWindow(*(ActiveWindow**)((byte*)window + 32), 0);
 	}
 
-	internal unsafe static void EnableWriterWindow(NativeWindowObject* writer)
+	internal unsafe static void EnableObjectWindow(NativeWindowObject* window)
 	{
-		EnableWindow(*(ActiveWindow**)((byte*)writer + 32), 1);
+		EnableWindow(*(ActiveWindow**)((byte*)window + 32), 1);
 	}
 
 	internal unsafe static void* GetBlockData(NativeBlockHandle* block)
@@ -324,11 +324,11 @@ internal partial class Module1
 		return GetHolderDescriptorCore();
 	}
 
-	internal unsafe static int CheckHolderState(NativeGcHandleHolder* holder, NativeCreateStruct* origin)
+	internal unsafe static int CheckHolderState(NativeGcHandleHolder* holder, NativeCreateStruct* createStruct)
 	{
 		int result;
 		// The result is 1 whenever the state is anything other than -1.
-		if (QueryWriterState((NativeWindowObject*)holder) != -1)
+		if (DefaultProcessing((NativeWindowObject*)holder) != -1)
 		{
 			result = 1;
 		}
@@ -616,9 +616,9 @@ internal partial class Module1
 		return quad;
 	}
 
-	internal unsafe static int GetCounterValue(NativeSyncEvent* pair)
+	internal unsafe static int IsSyncEventSignaled(NativeSyncEvent* syncEvent)
 	{
-		return TranslateValue(*(int*)((byte*)pair + 4));
+		return IsEventSignaled(*(int*)((byte*)syncEvent + 4));
 	}
 
 	internal unsafe static LocaleData* GetLocaleData(LocaleInfo* locale)
@@ -631,7 +631,7 @@ internal partial class Module1
 		return GetDeviceSessionDescriptorCore();
 	}
 
-	internal unsafe static int EnsureCounters(NativeDeviceSession* session)
+	internal unsafe static int EnsureSyncEvents(NativeDeviceSession* session)
 	{
 		int created = 0;
 		// Only the first slot is checked, and both slots are filled together. The result is 1 only
@@ -644,7 +644,7 @@ internal partial class Module1
 			{
 				// A null allocation stores a null pointer. If initialisation throws, the block is
 				// freed before the exception continues.
-				first = firstBlock != null ? InitCounterPair(firstBlock, 0, 1, 0, 0) : null;
+				first = firstBlock != null ? InitSyncEvent(firstBlock, 0, 1, 0, 0) : null;
 			}
 			catch
 			{
@@ -656,7 +656,7 @@ internal partial class Module1
 			NativeSyncEvent* second;
 			try
 			{
-				second = secondBlock != null ? InitCounterPair(secondBlock, 0, 1, 0, 0) : null;
+				second = secondBlock != null ? InitSyncEvent(secondBlock, 0, 1, 0, 0) : null;
 			}
 			catch
 			{
@@ -689,12 +689,12 @@ internal partial class Module1
 		return GetSessionExDescriptorCore();
 	}
 
-	internal unsafe static int CheckSessionEx(NativeDeviceSessionEx* session, NativeCreateStruct* origin)
+	internal unsafe static int CheckSessionEx(NativeDeviceSessionEx* session, NativeCreateStruct* createStruct)
 	{
 		// Returns 0 when the inner check gives anything other than -1, because ~(-1) = 0, and
 		// returns -1 otherwise.
 		int result = -1;
-		if (CheckDeviceSession((NativeDeviceSession*)session, origin) != -1)
+		if (HandleDeviceSessionCreate((NativeDeviceSession*)session, createStruct) != -1)
 		{
 			result = ~result;
 		}
@@ -930,19 +930,19 @@ internal partial class Module1
 		return *(NativeCultureInfo**)((byte*)GetThreadData() + 8);
 	}
 
-	internal unsafe static void RefreshWriterWindow(NativeWindowObject* writer)
+	internal unsafe static void RefreshObjectWindow(NativeWindowObject* window)
 	{
-		RefreshWindow(*(ActiveWindow**)((byte*)writer + 32));
+		RefreshWindow(*(ActiveWindow**)((byte*)window + 32));
 	}
 
-	internal unsafe static int ShowWriterWindow(NativeWindowObject* writer, uint command)
+	internal unsafe static int ShowObjectWindow(NativeWindowObject* window, uint command)
 	{
-		return ShowWindow(*(ActiveWindow**)((byte*)writer + 32), command);
+		return ShowWindow(*(ActiveWindow**)((byte*)window + 32), command);
 	}
 
-	internal unsafe static void UpdateWriterState(NativeWindowObject* writer, uint flags)
+	internal unsafe static void UpdateWriterState(NativeWindowObject* window, uint flags)
 	{
-		QueryWriterState(writer);
+		DefaultProcessing(window);
 	}
 
 	internal unsafe static int GetContextField188(NativeContextBlock* context)

@@ -4,7 +4,7 @@
 internal unsafe partial class Module1
 {
 	/// <summary>The stand-in windows (stubs/Windows.cs) have no default processing: every message gives 0.</summary>
-	internal static int QueryWriterState(NativeWindowObject* window)
+	internal static int DefaultProcessing(NativeWindowObject* window)
 	{
 		return 0;
 	}
