@@ -9,7 +9,7 @@ using System.Collections.Generic;
 internal partial class Module1
 {
 	/// <summary>
-	/// The block comes zero-filled from the heap. AllocGcRefA and AllocGcRefB write 8 bytes, so
+	/// The block comes zero-filled from the heap. AllocContextRef and AllocNamesRef write 8 bytes, so
 	/// they also zero +96 and +104; nothing is stored there before them.
 	/// </summary>
 	internal unsafe static NativeGcHandleHolder* CreateHolder(RefCountedHandle* name, int kind)
@@ -22,8 +22,8 @@ internal partial class Module1
 		InitHandle((RefCountedHandle*)((byte*)holder + 84));
 		AssignHandle((RefCountedHandle*)((byte*)holder + 84), name);
 		*(int*)((byte*)holder + 88) = kind;
-		AllocGcRefA((NativeGcRefA*)((byte*)holder + 92));
-		AllocGcRefB((NativeGcRefB*)((byte*)holder + 100));
+		AllocContextRef((NativeContextRef*)((byte*)holder + 92));
+		AllocNamesRef((NativeNamesRef*)((byte*)holder + 100));
 		return holder;
 	}
 
@@ -33,8 +33,8 @@ internal partial class Module1
 	internal unsafe static void ReleaseHolder(NativeGcHandleHolder* holder)
 	{
 		ReleaseHandles(holder, 0u, 0);
-		FreeGcRefA((NativeGcRefA*)((byte*)holder + 92));
-		FreeGcRefB((NativeGcRefB*)((byte*)holder + 100));
+		FreeContextRef((NativeContextRef*)((byte*)holder + 92));
+		FreeNamesRef((NativeNamesRef*)((byte*)holder + 100));
 		DestroyHandle((RefCountedHandle*)((byte*)holder + 84));
 		DestroyWindow((ActiveWindow*)*(int*)((byte*)holder + 32));
 		DeleteObject(holder);

@@ -418,7 +418,7 @@ internal static partial class Module1
 		*(int*)((byte*)device + 1424) = value;
 		return (ResultCode)0;
 	}
-	internal static unsafe ResultCode SetDeviceKind(fdf* device, bbw kind)
+	internal static unsafe ResultCode SetDeviceKind(fdf* device, WifiDisplayConnectivity kind)
 	{
 		if (0 == (nint)device)
 		{
@@ -488,10 +488,12 @@ internal static partial class Module1
 		return (ushort)((value << 8) & 0xFF00u | value >> 8);
 	}
 	/// <summary>
+	/// Writes the header of a Wi-Fi Display element: id 221 (vendor specific), the length, the Wi-Fi Alliance OUI
+	/// 50-6F-9A and OUI type 10.
 	/// Byte 1 gets the low 8 bits of *length before the six header bytes are added. For example,
 	/// length 20 writes 20 and leaves *length at 26. The return points just past the header.
 	/// </summary>
-	internal static unsafe byte* WriteHeader(ea8* header, ushort* length)
+	internal static unsafe byte* WriteWifiDisplayHeader(WifiDisplayHeader* header, ushort* length)
 	{
 		*(sbyte*)header = -35;
 		*((sbyte*)header + 1) = (sbyte)(*length);
@@ -503,56 +505,56 @@ internal static partial class Module1
 		return (byte*)header + 6;
 	}
 	/// <summary>
-	/// A null result returns false and writes nothing.
+	/// Decodes the Wi-Fi Display device information bits. A null result returns false and writes nothing.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool DecodeFlags(ushort flags, hq1* result)
+	internal static unsafe bool DecodeDeviceInfo(ushort flags, WifiDisplayDeviceInfo* result)
 	{
 		if (result == null)
 		{
 			return false;
 		}
 		// The low two bits give the type, so the default branch is never reached.
-		uint type = flags & 3u;
-		*(int*)result = (int)type;
-		int typeFlag;
-		switch (type)
+		uint deviceType = flags & 3u;
+		*(int*)result = (int)deviceType;
+		int coupledSink;
+		switch (deviceType)
 		{
 		case 0u:
-			typeFlag = (flags >> 2) & 1;
+			coupledSink = (flags >> 2) & 1;
 			break;
 		case 1u:
 		case 2u:
-			typeFlag = (flags >> 3) & 1;
+			coupledSink = (flags >> 3) & 1;
 			break;
-		// Type 3 sets the flag when either bit 2 or bit 3 is set.
+		// Type 3 sets coupledSink when either bit 2 or bit 3 is set.
 		case 3u:
 			if ((flags & 4) == 0 && (flags & 8) == 0)
 			{
-				typeFlag = 0;
+				coupledSink = 0;
 			}
 			else
 			{
-				typeFlag = 1;
+				coupledSink = 1;
 			}
 			break;
 		default:
-			typeFlag = 0;
+			coupledSink = 0;
 			break;
 		}
-		*(int*)((byte*)result + 4) = typeFlag;
+		*(int*)((byte*)result + 4) = coupledSink;
 		// Bits 4, 6, 7, 8 and 9 go to offsets 8 through 24; bit 5 is not read. For example, 0x0089
-		// gives type 1, flag 1 and kind 1, with the rest 0.
-		int bit4 = (flags >> 4) & 1;
-		*(int*)((byte*)result + 8) = bit4;
-		int bit6 = (flags >> 6) & 1;
-		*(int*)((byte*)result + 12) = bit6;
-		bbw kind = (bbw)((flags >> 7) & 1);
-		*(int*)((byte*)result + 16) = (int)kind;
-		int bit8 = (flags >> 8) & 1;
-		*(int*)((byte*)result + 20) = bit8;
-		int bit9 = (flags >> 9) & 1;
-		*(int*)((byte*)result + 24) = bit9;
+		// gives type 1, coupledSink 1 and connectivity 1, with the rest 0.
+		int sessionAvailable = (flags >> 4) & 1;
+		*(int*)((byte*)result + 8) = sessionAvailable;
+		int serviceDiscovery = (flags >> 6) & 1;
+		*(int*)((byte*)result + 12) = serviceDiscovery;
+		WifiDisplayConnectivity connectivity = (WifiDisplayConnectivity)((flags >> 7) & 1);
+		*(int*)((byte*)result + 16) = (int)connectivity;
+		int contentProtection = (flags >> 8) & 1;
+		*(int*)((byte*)result + 20) = contentProtection;
+		int timeSync = (flags >> 9) & 1;
+		*(int*)((byte*)result + 24) = timeSync;
 		return true;
 	}
 	/// <summary>

@@ -620,13 +620,13 @@ internal unsafe partial class Module1
         return *(int*)((nint)left + 4) - *(int*)((nint)right + 4) >> 2;
     }
 
-    internal static NativeFlag2* ResetFlag(NativeFlag2* flag)
+    internal static NativeFlag* ResetFlag(NativeFlag* flag)
     {
         *(int*)flag = 0;
         return flag;
     }
 
-    internal static NativeCounter2* ResetCounter(NativeCounter2* counter)
+    internal static NativeCounter* ResetCounter(NativeCounter* counter)
     {
         *(int*)counter = 0;
         return counter;

@@ -30,7 +30,7 @@ internal partial class Module1
 	private static int sessionExDescriptor;
 	private static int sessionTypeTag;
 	private static int sessionDescriptor;
-	private static int context3;
+	private static int moduleContext;
 
 	/// <summary>
 	/// A module-wide native block kept in slot: made zeroed from the heap on first use, the same block after that.
@@ -74,7 +74,7 @@ internal partial class Module1
 	/// <summary>
 	/// The module-wide context block.
 	/// </summary>
-	internal unsafe static NativeContext3* GetContext3Core() => (NativeContext3*)GetStaticBlock(ref context3, 8u);
+	internal unsafe static NativeModuleContext* GetModuleContextCore() => (NativeModuleContext*)GetStaticBlock(ref moduleContext, 8u);
 
 	/// <summary>
 	/// Copies the 16-byte status block (type tag at +0, value from +8) and returns 0.

@@ -344,7 +344,7 @@ internal partial class Module1
 		// Both managed targets are cleared first, so the old context is disposed before a new one
 		// is stored or the buffer is freed.
 		ClearManagedTarget(holder);
-		ClearAuxTarget(holder);
+		ClearNamesTarget(holder);
 		ContextChangeKind kind;
 		// A nonzero keepContext leaves an empty context in the handle, with both bounds null, so
 		// the handle stays usable. Zero frees the buffer at offset 96 instead and zeroes the
@@ -463,7 +463,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void ClearAuxTarget(NativeGcHandleHolder* holder)
+	internal unsafe static void ClearNamesTarget(NativeGcHandleHolder* holder)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)holder + 100)));
 		if (handle.Target != null)
@@ -476,7 +476,7 @@ internal partial class Module1
 	{
 		// The array is copied shallowly, so the strings are shared but later changes to the
 		// caller's array are not seen. A null array throws before any event is logged.
-		ClearAuxTarget(holder);
+		ClearNamesTarget(holder);
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)holder + 100)));
 		handle.Target = new string[values.GetLength(0)];
 		values.CopyTo((string[])handle.Target, 0);
@@ -484,14 +484,14 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static NativeGcRefA* AllocGcRefA(NativeGcRefA* reference)
+	internal unsafe static NativeContextRef* AllocContextRef(NativeContextRef* reference)
 	{
 		*(void**)reference = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToPointer();
 		return reference;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeGcRefA(NativeGcRefA* reference)
+	internal unsafe static void FreeContextRef(NativeContextRef* reference)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(void**)reference));
 		// The slot is zeroed after the free. Any later FromIntPtr on it then throws instead of
@@ -501,34 +501,34 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static NativeGcRefA* SetGcRefA(NativeGcRefA* reference, ManagedContext value)
+	internal unsafe static NativeContextRef* SetContextRef(NativeContextRef* reference, ManagedContext value)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(void**)reference));
 		handle.Target = value;
 		return reference;
 	}
 
-	internal unsafe static ManagedContext GetGcRefA(NativeGcRefA* reference)
+	internal unsafe static ManagedContext GetContextRef(NativeContextRef* reference)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(void**)reference));
 		return (ManagedContext)handle.Target;
 	}
 
-	internal unsafe static ManagedContext GetGcRefATarget(NativeGcRefA* reference)
+	internal unsafe static ManagedContext GetContextRefTarget(NativeContextRef* reference)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(void**)reference));
 		return (ManagedContext)handle.Target;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static NativeGcRefB* AllocGcRefB(NativeGcRefB* reference)
+	internal unsafe static NativeNamesRef* AllocNamesRef(NativeNamesRef* reference)
 	{
 		*(void**)reference = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToPointer();
 		return reference;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeGcRefB(NativeGcRefB* reference)
+	internal unsafe static void FreeNamesRef(NativeNamesRef* reference)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(void**)reference));
 		handle.Free();
@@ -536,22 +536,22 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static NativeGcRefB* SetGcRefB(NativeGcRefB* reference, string[] values)
+	internal unsafe static NativeNamesRef* SetNamesRef(NativeNamesRef* reference, string[] values)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(void**)reference));
 		handle.Target = values;
 		return reference;
 	}
 
-	internal unsafe static string[] GetGcRefB(NativeGcRefB* reference)
+	internal unsafe static string[] GetNamesRef(NativeNamesRef* reference)
 	{
 		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(void**)reference));
 		return (string[])handle.Target;
 	}
 
-	internal unsafe static NativeContext3* GetContext3()
+	internal unsafe static NativeModuleContext* GetModuleContext()
 	{
-		return GetContext3Core();
+		return GetModuleContextCore();
 	}
 
 	internal unsafe static NativeCursor* GetEntryListHead(NativeEntryList* list)

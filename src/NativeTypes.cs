@@ -98,7 +98,7 @@ internal struct e0d
 [NativeCppClass]
 internal struct e6k { }
 [NativeCppClass]
-internal struct ea8 { }
+internal struct WifiDisplayHeader { }
 [NativeCppClass]
 internal struct emb { }
 
@@ -166,7 +166,7 @@ internal struct hne { }
 [NativeCppClass]
 internal struct Holder { }
 [NativeCppClass]
-internal struct hq1 { }
+internal struct WifiDisplayDeviceInfo { }
 [NativeCppClass]
 internal struct hrw { }
 [NativeCppClass]
@@ -217,13 +217,13 @@ internal struct NativeContext { }
 [NativeCppClass]
 internal struct NativeContext2 { }
 [NativeCppClass]
-internal struct NativeContext3 { }
+internal struct NativeModuleContext { }
 [NativeCppClass]
 internal struct NativeContextBlock { }
 [NativeCppClass]
 internal struct NativeContextLink { }
 [NativeCppClass]
-internal struct NativeCounter2 { }
+internal struct NativeCounter { }
 [NativeCppClass]
 internal struct NativeSyncEvent { }
 [NativeCppClass]
@@ -261,7 +261,7 @@ internal struct NativeFileHandle { }
 [NativeCppClass]
 internal struct NativeFileOptions { }
 [NativeCppClass]
-internal struct NativeFlag2 { }
+internal struct NativeFlag { }
 
 [NativeCppClass]
 internal struct NativeFlagsA
@@ -275,9 +275,9 @@ internal struct NativeFlagsB { }
 [NativeCppClass]
 internal struct NativeGcHandleHolder { }
 [NativeCppClass]
-internal struct NativeGcRefA { }
+internal struct NativeContextRef { }
 [NativeCppClass]
-internal struct NativeGcRefB { }
+internal struct NativeNamesRef { }
 [NativeCppClass]
 internal struct NativeHandle { }
 [NativeCppClass]
@@ -416,7 +416,7 @@ internal struct TimeSpan { }
 
 // Native enums; the code casts ints to them and stores them back as ints.
 internal enum a5p { }
-internal enum bbw { }
+internal enum WifiDisplayConnectivity { }
 internal enum ResultCode { }
 internal enum ConfigMode { }
 internal enum hes { }

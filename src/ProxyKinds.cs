@@ -3,7 +3,7 @@
 /// </summary>
 internal class fka : NativeProxy
 {
-	public ObjectOwner a;
+	public ObjectOwner Owner;
 }
 
 /// <summary>
@@ -11,7 +11,7 @@ internal class fka : NativeProxy
 /// </summary>
 internal class anb : NativeProxy
 {
-	public ObjectOwner a;
+	public ObjectOwner Owner;
 }
 
 /// <summary>
@@ -19,7 +19,7 @@ internal class anb : NativeProxy
 /// </summary>
 internal class b4a : NativeProxy
 {
-	public ObjectOwner a;
+	public ObjectOwner Owner;
 }
 
 /// <summary>
@@ -27,5 +27,5 @@ internal class b4a : NativeProxy
 /// </summary>
 internal class e4l : NativeProxy
 {
-	public ObjectOwner a;
+	public ObjectOwner Owner;
 }

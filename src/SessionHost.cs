@@ -143,16 +143,16 @@ internal class SessionHost : MarshalByRefObject, ISessionHost
 			switch (Module1.GetHolderKind(holder))
 			{
 			case 2:
-				((object)proxy as fka).a = null;
+				(proxy as fka).Owner = null;
 				break;
 			case 4:
-				((object)proxy as anb).a = null;
+				(proxy as anb).Owner = null;
 				break;
 			case 5:
-				((object)proxy as b4a).a = null;
+				(proxy as b4a).Owner = null;
 				break;
 			case 8:
-				((object)proxy as e4l).a = null;
+				(proxy as e4l).Owner = null;
 				break;
 			}
 			trackedObjects.RemoveAt(index);
