@@ -43,7 +43,7 @@ internal partial class Module1
 		{
 			hasOwner = 1;
 		}
-		if ((byte)hasOwner == 0 || (int)owner != *(int*)right)
+		if (hasOwner == 0 || (int)owner != *(int*)right)
 		{
 			ThrowInvalidState();
 		}
@@ -147,7 +147,6 @@ internal partial class Module1
 	{
 		void* block = AllocateMemory(4u);
 		SlotPointer* created;
-		SlotPointer* pending = (SlotPointer*)block;
 		bool done = false;
 		try
 		{
@@ -166,7 +165,7 @@ internal partial class Module1
 		{
 			if (!done)
 			{
-				PlacementDelete((void*)pending, block);
+				PlacementDelete(block, block);
 			}
 		}
 		*(int*)reference = (int)created;
@@ -216,7 +215,7 @@ internal partial class Module1
 		{
 			hasOwner = 1;
 		}
-		if ((byte)hasOwner == 0 || (int)owner != *(int*)right)
+		if (hasOwner == 0 || (int)owner != *(int*)right)
 		{
 			ThrowInvalidState();
 		}
@@ -233,7 +232,6 @@ internal partial class Module1
 	{
 		void* block = AllocateMemory(4u);
 		SlotPointer* created;
-		SlotPointer* pending = (SlotPointer*)block;
 		bool done = false;
 		try
 		{
@@ -252,7 +250,7 @@ internal partial class Module1
 		{
 			if (!done)
 			{
-				PlacementDelete((void*)pending, block);
+				PlacementDelete(block, block);
 			}
 		}
 		*(int*)handle = (int)created;
@@ -261,12 +259,12 @@ internal partial class Module1
 
 	internal static unsafe void DeallocateBlock(HolderSlotAllocator* allocator, NativeGcHandleHolder** block, uint count)
 	{
-		FreeMemory((void*)block);
+		FreeMemory(block);
 	}
 
 	internal static unsafe void DeallocateRaw(ChunkRef* chunk, SlotPointer* block, uint count)
 	{
-		FreeMemory((void*)block);
+		FreeMemory(block);
 	}
 
 	internal static unsafe RegionIterator* InitRegionIterator(RegionIterator* result, NativeGcHandleHolder** position, AllocatorState* state)
@@ -299,7 +297,7 @@ internal partial class Module1
 		{
 			hasOwner = 1;
 		}
-		if ((byte)hasOwner == 0 || (int)owner != *(int*)right)
+		if (hasOwner == 0 || (int)owner != *(int*)right)
 		{
 			ThrowInvalidState();
 		}
@@ -341,7 +339,7 @@ internal partial class Module1
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0)
 		{
-			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(destination, (uint)bytes, first, (uint)bytes);
 		}
 		return end;
 	}
@@ -368,12 +366,12 @@ internal partial class Module1
 
 	internal static unsafe NativeGcHandleHolder** UninitCopyForward(NativeRegionTable* table, NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination)
 	{
-		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		uint count = (uint)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(destination, (uint)bytes, first, (uint)bytes);
 		}
 		return end;
 	}
@@ -407,7 +405,7 @@ internal partial class Module1
 		NativeGcHandleHolder** start = (NativeGcHandleHolder**)((byte*)destinationEnd - bytes);
 		if (count > 0)
 		{
-			CopyMemoryChecked((void*)start, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(start, (uint)bytes, first, (uint)bytes);
 		}
 		return start;
 	}
@@ -439,7 +437,7 @@ internal partial class Module1
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0)
 		{
-			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(destination, (uint)bytes, first, (uint)bytes);
 		}
 		return end;
 	}
@@ -466,12 +464,12 @@ internal partial class Module1
 
 	internal static unsafe NativeGcHandleHolder** UninitCopyAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator)
 	{
-		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		uint count = (uint)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(destination, (uint)bytes, first, (uint)bytes);
 		}
 		return end;
 	}
@@ -501,7 +499,7 @@ internal partial class Module1
 		NativeGcHandleHolder** start = (NativeGcHandleHolder**)((byte*)destinationEnd - bytes);
 		if (count > 0)
 		{
-			CopyMemoryChecked((void*)start, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(start, (uint)bytes, first, (uint)bytes);
 		}
 		return start;
 	}
@@ -530,12 +528,12 @@ internal partial class Module1
 
 	internal static unsafe NativeGcHandleHolder** UninitCopyForwardWithSlotCopy(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator, SlotCopy copy, AllocatorTag tag)
 	{
-		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		uint count = (uint)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(destination, (uint)bytes, first, (uint)bytes);
 		}
 		return end;
 	}
@@ -547,7 +545,7 @@ internal partial class Module1
 		NativeGcHandleHolder** start = (NativeGcHandleHolder**)((byte*)destinationEnd - bytes);
 		if (count > 0)
 		{
-			CopyMemoryChecked((void*)start, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(start, (uint)bytes, first, (uint)bytes);
 		}
 		return start;
 	}
@@ -576,12 +574,12 @@ internal partial class Module1
 
 	internal static unsafe NativeGcHandleHolder** UninitCopyForwardAlloc(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator)
 	{
-		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		uint count = (uint)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(destination, (uint)bytes, first, (uint)bytes);
 		}
 		return end;
 	}
@@ -602,12 +600,12 @@ internal partial class Module1
 
 	internal static unsafe NativeGcHandleHolder** UninitCopyForwardWithSlotCursor(NativeGcHandleHolder** first, NativeGcHandleHolder** last, NativeGcHandleHolder** destination, HolderSlotAllocator* allocator, SlotCursor cursor, AllocatorTag tag)
 	{
-		uint count = (uint)(int)(((byte*)last - (byte*)first) >> 2);
+		uint count = (uint)(((byte*)last - (byte*)first) >> 2);
 		int bytes = (int)count * 4;
 		NativeGcHandleHolder** end = (NativeGcHandleHolder**)((byte*)destination + bytes);
 		if (count > 0u)
 		{
-			CopyMemoryChecked((void*)destination, (uint)bytes, (void*)first, (uint)bytes);
+			CopyMemoryChecked(destination, (uint)bytes, first, (uint)bytes);
 		}
 		return end;
 	}
@@ -664,16 +662,14 @@ internal partial class Module1
 	{
 		// The GCHandle is stored as a 32-bit int at +92. A zero slot makes the conversion throw,
 		// and a target of another type fails the cast.
-		IntPtr handle = new IntPtr(*(int*)((byte*)holder + 92));
-		GCHandle gcHandle = (GCHandle)handle;
+		GCHandle gcHandle = (GCHandle)new IntPtr(*(int*)((byte*)holder + 92));
 		return (ManagedContext)gcHandle.Target;
 	}
 
 	internal static unsafe string[] GetTargetStringArray(NativeGcHandleHolder* holder)
 	{
 		// Same pattern as GetManagedContext, with the slot at +100 and a string array as the target.
-		IntPtr handle = new IntPtr(*(int*)((byte*)holder + 100));
-		GCHandle gcHandle = (GCHandle)handle;
+		GCHandle gcHandle = (GCHandle)new IntPtr(*(int*)((byte*)holder + 100));
 		return (string[])gcHandle.Target;
 	}
 
@@ -720,7 +716,7 @@ internal partial class Module1
 			int length = (int)(byteLength >> 1);
 			int capacity = length + 1;
 			int size;
-			if ((uint)capacity <= 2147483647u)
+			if ((uint)capacity <= int.MaxValue)
 			{
 				size = capacity << 1;
 			}
@@ -753,7 +749,7 @@ internal partial class Module1
 			return null;
 		}
 		int size;
-		if ((uint)length <= 2147483647u)
+		if ((uint)length <= int.MaxValue)
 		{
 			size = length << 1;
 		}
@@ -973,9 +969,9 @@ internal partial class Module1
 		// returned either way.
 		if ((flags & 1u) != 0u)
 		{
-			FreeMemory((void*)value);
+			FreeMemory(value);
 		}
-		return (void*)value;
+		return value;
 	}
 
 	internal static unsafe int GetHeldItemCountIfLocked(NativeFlagsA* flags)
@@ -999,7 +995,7 @@ internal partial class Module1
 			NativeFlagsB* target = GetFlagsOwner(flags);
 			if (target != null)
 			{
-				SendMessage((ActiveWindow*)*(int*)((byte*)target + 32), 33830u, 0u, (int)*(ushort*)((byte*)error + 6));
+				SendMessage((ActiveWindow*)*(int*)((byte*)target + 32), 33830u, 0u, *(ushort*)((byte*)error + 6));
 			}
 		}
 	}
@@ -1038,9 +1034,9 @@ internal partial class Module1
 		// Same flag rule as ReleaseDikWithFlag: bit 0 adds the call to FreeMemory after DestroyHandle.
 		if ((flags & 1u) != 0u)
 		{
-			FreeMemory((void*)value);
+			FreeMemory(value);
 		}
-		return (void*)value;
+		return value;
 	}
 
 	internal static unsafe void ReleaseGch(gch* value)
