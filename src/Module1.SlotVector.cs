@@ -53,8 +53,8 @@ internal unsafe partial class Module1
         RemoveListNode(list, node);
         *(int*)((nint)node + 12) = (int)key;
         *(bool*)((nint)node + 16) = flag;
-        NativeTreeNode* keyField = (NativeTreeNode*)((nint)node + 20);
-        BuildTreeKey(key, (TreeKey*)keyField);
+        TreeKey* keyField = (TreeKey*)((nint)node + 20);
+        BuildTreeKey(key, keyField);
         NativeTreeNode* current = (NativeTreeNode*)(*(int*)list);
         if (current == null)
         {
@@ -64,14 +64,13 @@ internal unsafe partial class Module1
         else
         {
             NativeTreeNode* previous = null;
-            TreeKey* nodeKey = (TreeKey*)keyField;
-            int keyHigh = *(int*)nodeKey;
+            int keyHigh = *(int*)keyField;
             while (true)
             {
                 int currentHigh = *(int*)((nint)current + 20);
                 // The node goes in front of the first entry whose key is not smaller. Because of
                 // the <=, ties stop here instead of walking past equal keys.
-                if (keyHigh <= currentHigh && (keyHigh < currentHigh || *(int*)((nint)nodeKey + 4) <= *(int*)((nint)current + 20 + 4)))
+                if (keyHigh <= currentHigh && (keyHigh < currentHigh || *(int*)((nint)keyField + 4) <= *(int*)((nint)current + 20 + 4)))
                 {
                     *(int*)node = (int)current;
                     if (previous == null)
@@ -220,7 +219,7 @@ internal unsafe partial class Module1
         previous = null;
         do
         {
-            if ((nint)current == (nint)node)
+            if (current == node)
             {
                 if (previous == null)
                 {
@@ -274,7 +273,7 @@ internal unsafe partial class Module1
     internal static ushort SwapBytes16(ushort value)
     {
         // Swaps the two bytes; 0x1234 becomes 0x3412.
-        return (ushort)((ushort)(value << 8 & 65280) | (uint)value >> 8);
+        return (ushort)((value << 8 & 65280) | value >> 8);
     }
 
     internal static uint SwapBytes32(uint value)
@@ -282,7 +281,7 @@ internal unsafe partial class Module1
         // Reverses all four bytes; 0x11223344 becomes 0x44332211. The left half moves the two low
         // bytes up, and the bits shifted past 32 drop off. The right half moves the two high bytes
         // down.
-        return (uint)(((value & 65280) | (value << 16)) << 8 | ((value & 16711680) | (value >> 16)) >> 8);
+        return ((value & 65280) | (value << 16)) << 8 | ((value & 16711680) | (value >> 16)) >> 8;
     }
 
     internal static void LockVector(NativeVector* vector, sbyte* caller) => AcquireLock((NativeLock*)((nint)vector + 32));
@@ -291,13 +290,13 @@ internal unsafe partial class Module1
 
     internal static uint GetVectorCount(NativeVector* vector)
     {
-        NativeVector* lockField = (NativeVector*)((nint)vector + 32);
-        AcquireLock((NativeLock*)lockField);
+        NativeLock* lockField = (NativeLock*)((nint)vector + 32);
+        AcquireLock(lockField);
         // The slot array holds 4-byte entries, so the byte distance shifted right by 2 is the
         // count; 16 bytes gives 4. It is read under the lock at offset 32 so both pointers come
         // from the same state.
         int count = *(int*)((nint)vector + 4 + 16) - *(int*)((nint)vector + 4 + 12) >> 2;
-        ReleaseLock((NativeLock*)lockField);
+        ReleaseLock(lockField);
         return (uint)count;
     }
 
@@ -309,7 +308,7 @@ internal unsafe partial class Module1
     {
         NativeVector.VectorSlot** first = (NativeVector.VectorSlot**)(*(int*)((nint)buffer + 12));
         *(int*)iterator = 0;
-        if (!((nuint)(nint)first <= (uint)(*(int*)((nint)buffer + 16))))
+        if (!((nuint)first <= (uint)(*(int*)((nint)buffer + 16))))
         {
             ThrowInvalidState();
         }
@@ -323,7 +322,7 @@ internal unsafe partial class Module1
     {
         NativeVector.VectorSlot** last = (NativeVector.VectorSlot**)(*(int*)((nint)buffer + 16));
         *(int*)iterator = 0;
-        if (!((uint)(*(int*)((nint)buffer + 12)) <= (nuint)(nint)last))
+        if (!((uint)(*(int*)((nint)buffer + 12)) <= (nuint)last))
         {
             ThrowInvalidState();
         }
@@ -357,12 +356,12 @@ internal unsafe partial class Module1
             hasOwner = 1;
         }
 
-        if ((byte)hasOwner == 0 || (byte)((int)owner == *(int*)right ? 1 : 0) == 0)
+        if (hasOwner == 0 || (int)owner != *(int*)right)
         {
             ThrowInvalidState();
         }
 
-        return (byte)((byte)(*(int*)((nint)left + 4) == *(int*)((nint)right + 4) ? 1 : 0) == 0 ? 1 : 0) != 0;
+        return *(int*)((nint)left + 4) != *(int*)((nint)right + 4);
     }
 
     internal static void ReleaseObjectRef(ObjectRef* reference) => FreeMemory((void*)(*(int*)reference));
@@ -511,7 +510,7 @@ internal unsafe partial class Module1
     internal static VectorIterator* InitIteratorFromState(VectorIterator* iterator, NativeVector.VectorSlot** position, AllocatorState* state)
     {
         *(int*)iterator = 0;
-        if (state == null || (uint)(*(int*)((nint)state + 12)) > (nuint)(nint)position || (nuint)(nint)position > (uint)(*(int*)((nint)state + 16)))
+        if (state == null || (uint)(*(int*)((nint)state + 12)) > (nuint)position || (nuint)position > (uint)(*(int*)((nint)state + 16)))
         {
             ThrowInvalidState();
         }
@@ -539,12 +538,12 @@ internal unsafe partial class Module1
             hasOwner = 1;
         }
 
-        if ((byte)hasOwner == 0 || (byte)((int)owner == *(int*)right ? 1 : 0) == 0)
+        if (hasOwner == 0 || (int)owner != *(int*)right)
         {
             ThrowInvalidState();
         }
 
-        return (byte)(*(int*)((nint)left + 4) == *(int*)((nint)right + 4) ? 1 : 0) != 0;
+        return *(int*)((nint)left + 4) == *(int*)((nint)right + 4);
     }
 
     internal static uint GetBufferMaxSize(VectorBuffer* buffer) => 1073741823;
@@ -586,7 +585,7 @@ internal unsafe partial class Module1
     internal static VectorRange* InitRangeFromState(VectorRange* range, NativeVector.VectorSlot** position, AllocatorState* state)
     {
         *(int*)range = 0;
-        if (state == null || (uint)(*(int*)((nint)state + 12)) > (nuint)(nint)position || (nuint)(nint)position > (uint)(*(int*)((nint)state + 16)))
+        if (state == null || (uint)(*(int*)((nint)state + 12)) > (nuint)position || (nuint)position > (uint)(*(int*)((nint)state + 16)))
         {
             ThrowInvalidState();
         }
@@ -612,7 +611,7 @@ internal unsafe partial class Module1
             hasOwner = 1;
         }
 
-        if ((byte)hasOwner == 0 || (byte)((int)owner == *(int*)right ? 1 : 0) == 0)
+        if (hasOwner == 0 || (int)owner != *(int*)right)
         {
             ThrowInvalidState();
         }
@@ -682,7 +681,7 @@ internal unsafe partial class Module1
     internal static NativeVector.VectorSlot** MoveSlotsForward(VectorBuffer* buffer, NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** destination)
     {
         int size;
-        uint count = (uint)(int)((nint)last - (nint)first >> 2);
+        uint count = (uint)((nint)last - (nint)first >> 2);
         size = (int)count * 4;
         nint end = size + (nint)destination;
         if (count > 0)
@@ -696,14 +695,14 @@ internal unsafe partial class Module1
     internal static void FillSlotRange(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** value)
     {
         NativeVector.VectorSlot** target = first;
-        if ((nint)first != (nint)last)
+        if (first != last)
         {
             do
             {
                 *(int*)target = *(int*)value;
                 target = (NativeVector.VectorSlot**)((nint)target + 4);
             }
-            while ((nint)target != (nint)last);
+            while (target != last);
         }
     }
 
@@ -775,7 +774,7 @@ internal unsafe partial class Module1
     internal static NativeVector.VectorSlot** MoveSlotsToRange(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** destination, AllocatorBase* allocator)
     {
         int size;
-        uint count = (uint)(int)((nint)last - (nint)first >> 2);
+        uint count = (uint)((nint)last - (nint)first >> 2);
         size = (int)count * 4;
         nint end = size + (nint)destination;
         if (count > 0)
@@ -788,14 +787,14 @@ internal unsafe partial class Module1
 
     internal static void FillSlotRangeForward(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** value)
     {
-        if ((nint)first != (nint)last)
+        if (first != last)
         {
             do
             {
                 *(int*)first = *(int*)value;
                 first = (NativeVector.VectorSlot**)((nint)first + 4);
             }
-            while ((nint)first != (nint)last);
+            while (first != last);
         }
     }
 
@@ -842,7 +841,7 @@ internal unsafe partial class Module1
     internal static NativeVector.VectorSlot** MoveSlotsWithCopy(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** destination, AllocatorBase* allocator, SlotCopy copy, AllocatorTag tag)
     {
         int size;
-        uint count = (uint)(int)((nint)last - (nint)first >> 2);
+        uint count = (uint)((nint)last - (nint)first >> 2);
         size = (int)count * 4;
         nint end = size + (nint)destination;
         if (count > 0)
@@ -890,7 +889,7 @@ internal unsafe partial class Module1
     internal static NativeVector.VectorSlot** MoveSlotsWithAllocator(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** destination, AllocatorBase* allocator)
     {
         int size;
-        uint count = (uint)(int)((nint)last - (nint)first >> 2);
+        uint count = (uint)((nint)last - (nint)first >> 2);
         size = (int)count * 4;
         nint end = size + (nint)destination;
         if (count > 0)
@@ -918,7 +917,7 @@ internal unsafe partial class Module1
     internal static NativeVector.VectorSlot** MoveSlotsWithCursorAndTag(NativeVector.VectorSlot** first, NativeVector.VectorSlot** last, NativeVector.VectorSlot** destination, AllocatorBase* allocator, SlotCursor cursor, AllocatorTag tag)
     {
         int size;
-        uint count = (uint)(int)((nint)last - (nint)first >> 2);
+        uint count = (uint)((nint)last - (nint)first >> 2);
         size = (int)count * 4;
         nint end = size + (nint)destination;
         if (count > 0)
@@ -1006,7 +1005,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static NativeRegistryKey* AssignRegistryKey(NativeRegistryKey* registryKey, NativeRegistryKey* source)
     {
-        if ((nint)registryKey != (nint)source)
+        if (registryKey != source)
         {
             int result;
             uint access;
@@ -1061,18 +1060,18 @@ internal unsafe partial class Module1
         }
 
         // The required size counts the terminator, so an empty string still needs 1.
-        required = (uint)(int)(((nint)end - (nint)path >> 1) + 1);
+        required = (uint)(((nint)end - (nint)path >> 1) + 1);
         // When buffer is too small, size is set to the required count and 234 is returned. In that
         // case buffer is not written and next is left at path.
-        if (required > (uint)(*(int*)size))
+        if (required > *size)
         {
-            *(int*)size = (int)required;
+            *size = required;
             return 234;
         }
 
         index = 0;
         source = path;
-        if ((nuint)(nint)path < (nuint)(nint)end)
+        if (path < end)
         {
             do
             {
@@ -1080,7 +1079,7 @@ internal unsafe partial class Module1
                 index = index + 1;
                 source = (char*)((nint)source + 2);
             }
-            while ((nuint)(nint)source < (nuint)(nint)end);
+            while (source < end);
         }
 
         *(short*)(index * 2 + (nint)buffer) = 0;
@@ -1288,7 +1287,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The current value of size is also passed as the mode.
     /// </summary>
-    internal static int ParseDefault(byte* data, uint* size, char* buffer) => ParseWithFlag(0, data, size, (uint)(*(int*)size), buffer);
+    internal static int ParseDefault(byte* data, uint* size, char* buffer) => ParseWithFlag(0, data, size, *size, buffer);
 
     internal static void SetLocaleCapacity(LocaleInfo* locale, uint capacity)
     {
