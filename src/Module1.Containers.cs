@@ -36,7 +36,7 @@ internal partial class Module1
 		char* name)
 	{
 		*(int*)((nint)frame + 92) = (int)((nint)name);
-		return (CallFrameRef*)((nint)frame);
+		return (CallFrameRef*)frame;
 	}
 
     internal static unsafe int
@@ -231,7 +231,7 @@ internal partial class Module1
 		cursor = (NativeCursor*)*(int*)((nint)container + 8);
 		while (cursor != null)
 		{
-			node = (NativePtrList.ListNode*)((nint)cursor);
+			node = (NativePtrList.ListNode*)cursor;
 			cursor = (NativeCursor*)*(int*)cursor;
 			if (TableKeyEquals((Table*)*(int*)((nint)node + 8), table) != 0)
 			{
@@ -270,7 +270,7 @@ internal partial class Module1
     internal static unsafe NativeCursor*
 	InsertSetNode(SetHead* head, NativeCursor* position, Table* table)
 	{
-		return InsertNodeAfter((NativePtrList*)head, position, (void*)table);
+		return InsertNodeAfter((NativePtrList*)head, position, table);
 	}
 
     internal static unsafe TimeSpan*
@@ -293,7 +293,7 @@ internal partial class Module1
 	BucketTextEquals(Bucket* bucket, RefCountedHandle* handle)
 	{
         int result;
-		if (!IsStorageEmpty((StringStorage*)bucket) && (byte)(CompareText((RefCountedHandle*)bucket, GetStorageText((StringStorage*)handle)) == 0 ? 1 : 0) != 0)
+		if (!IsStorageEmpty((StringStorage*)bucket) && CompareText((RefCountedHandle*)bucket, GetStorageText((StringStorage*)handle)) == 0)
 		{
 			result = 1;
 		}
@@ -491,7 +491,7 @@ internal partial class Module1
 	{
         ulong product;
 		product = (ulong)left * (ulong)right;
-		if (product > 4294967295ul)
+		if (product > uint.MaxValue)
 		{
 			return -2147024809;
 		}
@@ -551,7 +551,7 @@ internal partial class Module1
 			// so it does not leak. On success the entry owns it.
 			if (!constructed)
 			{
-				InvokeCleanup((delegate*<void*, void>)(&DeleteObject), (void*)memory);
+				InvokeCleanup((delegate*<void*, void>)(&DeleteObject), memory);
 			}
 		}
 		return (NativeFileHandle*)created;
@@ -599,7 +599,7 @@ internal partial class Module1
 			{
 				if (!constructed)
 				{
-					InvokeCleanup((delegate*<void*, void>)(&DeleteObject), (void*)memory);
+					InvokeCleanup((delegate*<void*, void>)(&DeleteObject), memory);
 				}
 			}
 			entry = created;
@@ -656,7 +656,7 @@ internal partial class Module1
 			{
 				if (!constructed)
 				{
-					InvokeCleanup((delegate*<void*, void>)(&DeleteObject), (void*)memory);
+					InvokeCleanup((delegate*<void*, void>)(&DeleteObject), memory);
 				}
 			}
 			entry = created;
@@ -775,7 +775,7 @@ internal partial class Module1
 	WriteString(NativeStreamState* stream, RefCountedHandle* handle)
 	{
 		WriteStringLength(stream, (uint)GetStorageLength((StringStorage*)handle), 1);
-		WriteBytes(stream, (void*)GetStorageText((StringStorage*)handle), (uint)(GetStorageLength((StringStorage*)handle) << 1));
+		WriteBytes(stream, GetStorageText((StringStorage*)handle), (uint)(GetStorageLength((StringStorage*)handle) << 1));
 		return stream;
 	}
 
@@ -836,9 +836,7 @@ internal partial class Module1
 		}
 		else
 		{
-            uint count;
-			count = ReadCount(stream);
-			ResizeList(list, (int)count, -1);
+			ResizeList(list, (int)ReadCount(stream), -1);
 		}
 		SerializeItems(stream, (Entry.EntryItem*)*(int*)((nint)list + 4), *(int*)((nint)list + 8));
 	}
@@ -856,7 +854,7 @@ internal partial class Module1
         uint size = default;
         ulong total;
 		total = count;
-		if (total <= 4294967295ul)
+		if (total <= uint.MaxValue)
 		{
 			size = (uint)total;
 		}
@@ -908,7 +906,7 @@ internal partial class Module1
         uint size = default;
         ulong total;
 		total = count * 2ul;
-		if (total <= 4294967295ul)
+		if (total <= uint.MaxValue)
 		{
 			size = (uint)total;
 		}
@@ -950,7 +948,7 @@ internal partial class Module1
         uint size = default;
         ulong total;
 		total = count;
-		if (total <= 4294967295ul)
+		if (total <= uint.MaxValue)
 		{
 			size = (uint)total;
 		}
@@ -983,7 +981,7 @@ internal partial class Module1
         uint size = default;
         ulong total;
 		total = count * 2ul;
-		if (total <= 4294967295ul)
+		if (total <= uint.MaxValue)
 		{
 			size = (uint)total;
 		}
@@ -1159,7 +1157,7 @@ internal partial class Module1
 					{
 						writeChunk = 1073741823u;
 					}
-					WriteBytes(stream, (void*)writeCursor, writeChunk * 2u);
+					WriteBytes(stream, writeCursor, writeChunk * 2u);
 					remainingWrite = remainingWrite - writeChunk;
 					writeCursor = (ushort*)((int)(writeChunk * 2u) + (nint)writeCursor);
 				}
@@ -1183,7 +1181,7 @@ internal partial class Module1
 						readChunk = 1073741823u;
 					}
 					uint byteCount = readChunk * 2u;
-					if (ReadBytes(stream, (void*)readCursor, byteCount) != byteCount)
+					if (ReadBytes(stream, readCursor, byteCount) != byteCount)
 					{
 						ThrowArchiveException(3, 0);
 						break;
@@ -1245,7 +1243,7 @@ internal partial class Module1
 					{
 						writeChunk = 268435455u;
 					}
-					WriteBytes(stream, (void*)writeCursor, writeChunk * 8u);
+					WriteBytes(stream, writeCursor, writeChunk * 8u);
 					remainingWrite = remainingWrite - writeChunk;
 					writeCursor = (Entry.EntryItem*)((int)(writeChunk * 8u) + (nint)writeCursor);
 				}
@@ -1269,7 +1267,7 @@ internal partial class Module1
 						readChunk = 268435455u;
 					}
 					uint byteCount = readChunk * 8u;
-					if (ReadBytes(stream, (void*)readCursor, byteCount) != byteCount)
+					if (ReadBytes(stream, readCursor, byteCount) != byteCount)
 					{
 						ThrowArchiveException(3, 0);
 						break;
@@ -1293,7 +1291,7 @@ internal partial class Module1
 	{
 		ulong product = (ulong)left * (ulong)right;
         uint result = default;
-		if (product <= 4294967295ul)
+		if (product <= uint.MaxValue)
 		{
 			result = (uint)product;
 		}
@@ -1342,9 +1340,9 @@ internal partial class Module1
 		DestroyBlock(block);
 		if ((flags & 1u) != 0u)
 		{
-			FreeMemory((void*)block);
+			FreeMemory(block);
 		}
-		return (void*)block;
+		return block;
 	}
 
     internal static unsafe void*
@@ -1355,9 +1353,9 @@ internal partial class Module1
 		DestroyBlock((Block*)chunk);
 		if ((flags & 1u) != 0u)
 		{
-			FreeMemory((void*)chunk);
+			FreeMemory(chunk);
 		}
-		return (void*)chunk;
+		return chunk;
 	}
 
     internal static unsafe void
@@ -1579,8 +1577,6 @@ internal partial class Module1
 		Wrapper* wrapper,
 		Chunk* chunk)
 	{
-		NativeCursor* position;
-		position = FindPtrListNode((NativePtrList*)wrapper, (void*)chunk);
-		return position;
+		return FindPtrListNode((NativePtrList*)wrapper, chunk);
 	}
 }

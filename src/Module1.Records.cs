@@ -19,7 +19,7 @@ internal static partial class Module1
 	}
 	internal static unsafe NativeCursor* FindListNode(a16* list, hne* node)
 	{
-		return FindPtrListNode((NativePtrList*)list, (void*)node);
+		return FindPtrListNode((NativePtrList*)list, node);
 	}
 	internal static unsafe hne** DetachNodeAt(iz* list, NativeCursor** cursor)
 	{
@@ -75,7 +75,7 @@ internal static partial class Module1
 						chunk = 107374182u;
 					}
 					byteCount = chunk * 20;
-					WriteBytes(stream, (void*)current, byteCount);
+					WriteBytes(stream, current, byteCount);
 					remaining -= chunk;
 					current = (acg*)((byte*)current + byteCount);
 				}
@@ -99,7 +99,7 @@ internal static partial class Module1
 				}
 				byteCount = chunk * 20;
 				// On a short read, ThrowArchiveException(3, 0) runs and the remaining chunks are skipped.
-				if (ReadBytes(stream, (void*)current, byteCount) != byteCount)
+				if (ReadBytes(stream, current, byteCount) != byteCount)
 				{
 					ThrowArchiveException(3, 0);
 					return;
@@ -405,8 +405,7 @@ internal static partial class Module1
 		{
 			flag = 1;
 		}
-		int enabled = flag;
-		*(int*)((byte*)device + 1420) = enabled;
+		*(int*)((byte*)device + 1420) = flag;
 		return (ResultCode)0;
 	}
 	internal static unsafe ResultCode SetDeviceValue(fdf* device, int value)
@@ -473,8 +472,7 @@ internal static partial class Module1
 		{
 			level = 2;
 		}
-		LogLevel instance = (LogLevel)level;
-		WriteLogMessage(instance, 1, message);
+		WriteLogMessage((LogLevel)level, 1, message);
 	}
 	internal static ResultCode GetSuccessCode()
 	{
@@ -501,7 +499,7 @@ internal static partial class Module1
 		*((sbyte*)header + 3) = 111;
 		*((sbyte*)header + 4) = -102;
 		*((sbyte*)header + 5) = 10;
-		*(short*)length = (short)(*length + 6);
+		*length = (ushort)(*length + 6);
 		return (byte*)header + 6;
 	}
 	/// <summary>
@@ -569,7 +567,7 @@ internal static partial class Module1
 		// With fewer than 2 bytes, it returns null and *remaining is unchanged.
 		if (available >= 2)
 		{
-			int length = (byte)data[1];
+			int length = data[1];
 			available -= 2;
 			// A payload longer than what remains returns null, but 2 has already been taken off.
 			// For example, 4 remaining with length 5 leaves 2.
