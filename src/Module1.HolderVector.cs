@@ -951,13 +951,13 @@ internal partial class Module1
 		return GetFlagsADescriptorCore();
 	}
 
-	internal static unsafe NativeFlagsA.a* InitFlagsARecord(NativeFlagsA.a* value)
+	internal static unsafe NativeFlagsA.NamedRecord* InitFlagsARecord(NativeFlagsA.NamedRecord* value)
 	{
 		InitHandle((RefCountedHandle*)value);
 		return value;
 	}
 
-	internal static unsafe void ReleaseFlagsARecord(NativeFlagsA.a* value)
+	internal static unsafe void ReleaseFlagsARecord(NativeFlagsA.NamedRecord* value)
 	{
 		DestroyHandle((RefCountedHandle*)value);
 	}
@@ -1000,7 +1000,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe NativeFlagsA.a* CopyFlagsARecord(NativeFlagsA.a* target, NativeFlagsA.a* source)
+	internal static unsafe NativeFlagsA.NamedRecord* CopyFlagsARecord(NativeFlagsA.NamedRecord* target, NativeFlagsA.NamedRecord* source)
 	{
 		AssignHandle((RefCountedHandle*)target, (RefCountedHandle*)source);
 		*(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);

@@ -9,7 +9,7 @@ internal static partial class Module1
 	/// </summary>
 	internal static unsafe n9** DetachFirstNode(g5u* list, NativeCursor** cursor)
 	{
-		NativePtrList.a* node = (NativePtrList.a*)(*(int*)cursor);
+		NativePtrList.ListNode* node = (NativePtrList.ListNode*)(*(int*)cursor);
 		if (node == null)
 		{
 			ThrowInvalidState();
@@ -23,7 +23,7 @@ internal static partial class Module1
 	}
 	internal static unsafe hne** DetachNodeAt(iz* list, NativeCursor** cursor)
 	{
-		NativePtrList.a* node = (NativePtrList.a*)(*(int*)cursor);
+		NativePtrList.ListNode* node = (NativePtrList.ListNode*)(*(int*)cursor);
 		if (node == null)
 		{
 			ThrowInvalidState();
@@ -296,13 +296,13 @@ internal static partial class Module1
 	/// </summary>
 	internal static unsafe acg* PopNode(e0d* list, NativeCursor** cursor)
 	{
-		e0d.a* node = (e0d.a*)(*(int*)cursor);
+		e0d.Node* node = (e0d.Node*)(*(int*)cursor);
 		*(int*)cursor = *(int*)node;
 		return (acg*)((byte*)node + 8);
 	}
 	internal static unsafe acg* PopNodeCopy(e0d* list, NativeCursor** cursor)
 	{
-		e0d.a* node = (e0d.a*)(*(int*)cursor);
+		e0d.Node* node = (e0d.Node*)(*(int*)cursor);
 		*(int*)cursor = *(int*)node;
 		return (acg*)((byte*)node + 8);
 	}

@@ -77,7 +77,7 @@ internal partial class Module1
 	internal unsafe static NativeModuleContext* GetModuleContextCore() => (NativeModuleContext*)GetStaticBlock(ref moduleContext, 8u);
 
 	/// <summary>
-	/// Copies the 16-byte status block (type tag at +0, value from +8) and returns 0.
+	/// Copies the 16-byte variant (type tag at +0, value from +8) and returns 0.
 	/// </summary>
 	internal unsafe static int CopyVariant(NativeVariant* target, NativeVariant* source)
 	{

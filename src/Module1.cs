@@ -87,14 +87,14 @@ internal partial class Module1
 		return target;
 	}
 
-	internal unsafe static int TryAssignStatus(NativeResultBlock* target, NativeVariant* source)
+	internal unsafe static int TryAssignVariant(NativeResultBlock* target, NativeVariant* source)
 	{
-		// Unlike AssignStatus, a negative status is returned to the caller and the block is not
+		// Unlike AssignVariant, a negative status is returned to the caller and the block is not
 		// tagged.
 		return CopyVariant((NativeVariant*)target, source);
 	}
 
-	internal unsafe static void AssignStatus(NativeResultBlock* target, NativeVariant* source)
+	internal unsafe static void AssignVariant(NativeResultBlock* target, NativeVariant* source)
 	{
 		int status = CopyVariant((NativeVariant*)target, source);
 		if (status < 0)

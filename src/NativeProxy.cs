@@ -91,8 +91,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		if (holder != null)
 		{
 			// The word at offset 92 holds a GCHandle. Converting a zero IntPtr to GCHandle throws.
-			IntPtr handlePointer = new IntPtr(*(int*)((byte*)holder + 92));
-			GCHandle gcHandle = (GCHandle)handlePointer;
+			GCHandle gcHandle = (GCHandle)new IntPtr(*(int*)((byte*)holder + 92));
 			return (ManagedContext)gcHandle.Target;
 		}
 		// With no holder, this returns a fresh context rather than null.
@@ -179,8 +178,7 @@ internal class NativeProxy : MarshalByRefObject, IObjectProxy
 		{
 			// The word at offset 100 holds a GCHandle to the array. With no holder, this returns
 			// null.
-			IntPtr handlePointer = new IntPtr(*(int*)((byte*)holder + 100));
-			GCHandle gcHandle = (GCHandle)handlePointer;
+			GCHandle gcHandle = (GCHandle)new IntPtr(*(int*)((byte*)holder + 100));
 			return (string[])gcHandle.Target;
 		}
 		return null;

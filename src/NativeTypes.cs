@@ -92,7 +92,7 @@ internal struct dxo { }
 internal struct e0d
 {
 	[NativeCppClass]
-	internal struct a { }
+	internal struct Node { }
 }
 
 [NativeCppClass]
@@ -195,9 +195,6 @@ internal struct NativePtrList
 {
 	[NativeCppClass]
 	internal struct ListNode { }
-
-	[NativeCppClass]
-	internal struct a { }
 }
 
 [NativeCppClass]
@@ -267,7 +264,7 @@ internal struct NativeFlag { }
 internal struct NativeFlagsA
 {
 	[NativeCppClass]
-	internal struct a { }
+	internal struct NamedRecord { }
 }
 
 [NativeCppClass]
